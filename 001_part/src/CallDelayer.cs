@@ -14,7 +14,7 @@ public class CallDelayer
 
     public bool isArmed { get { return _isArmed; } }
 
-    public void DelayCall(Action action, float delay, UpdateType updateType = UpdateType.Update)
+    public void DelayCall(Action action, float delay = 0, UpdateType updateType = UpdateType.Update)
     {
         Cancel();
         // The tween is only there to take delay seconds; the timer value itself is not read here.

@@ -32,7 +32,7 @@ public class Controller
 	{
 		// Only a connected joystick has a device id; keyboard and mouse, or anything disconnected,
 		// reports 0.
-		get { return (_isConnected && controllerType == ControllerType.Joystick) ? zaldeLix.Controllers.GetControllerId(controllerNumber) : 0L; }
+		get { return (_isConnected && controllerType == ControllerType.Joystick) ? tinyAPI.Controllers.GetControllerId(controllerNumber) : 0L; }
 	}
 
 	public ulong activeUserId											{ get { return _activeUserId; } }
@@ -120,7 +120,7 @@ public class Controller
 		ulong steamID 	= _activeUserId;
 		// Mode 0 in demo mode, 1 on Steam, -1 elsewhere. With mode 1 and one non-guest user
 		// joined, the cached id is kept; with no such user the id is looked up again.
-		int   mode 		= (_gameManager.inDemoMode) ? 0 : ((zaldeLix.Platform.target == zaldeLix.Platform.Steam) ? 1 : -1);
+		int   mode 		= (_gameManager.inDemoMode) ? 0 : ((tinyAPI.Platform.target == tinyAPI.Platform.Steam) ? 1 : -1);
 		int   numUsers	= 0;
 
 		for (int i = 0; i < _playerManager.joinedUsers.Count; i++)
@@ -132,8 +132,8 @@ public class Controller
 		{
 			// Keyboard on Steam falls back to the local Steam account; off Steam a keyboard keeps
 			// the cached id.
-			if 		(controllerType 	 == ControllerType.Joystick)				steamID = zaldeLix.Controllers.GetUserId(controllerNumber);
-			else if (zaldeLix.Platform.target == zaldeLix.Platform.Steam)				steamID = Steamworks.SteamUser.GetSteamID().m_SteamID;
+			if 		(controllerType 	 == ControllerType.Joystick)				steamID = tinyAPI.Controllers.GetUserId(controllerNumber);
+			else if (tinyAPI.Platform.target == tinyAPI.Platform.Steam)				steamID = Steamworks.SteamUser.GetSteamID().m_SteamID;
 		}
 
 		return steamID;

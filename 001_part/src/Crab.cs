@@ -93,8 +93,8 @@ public class Crab : Boss {
 	
 	private void fireProjectiles() {
 		if (_isAttacking && !_isKilled) {
-			// Fireballs start only once health reaches Hurt or a later state.
-			if (crabHealth.crabState >= CrabHealth.CrabState.Hurt) {
+			// Fireballs start only once the crab is Damaged or in a later state.
+			if (crabHealth.crabState >= CrabHealth.CrabState.Damaged) {
 				// Eleven fireballs fanned from -5 to 5 sideways, all launched upwards at 15.
 				for (float i = -5; i <= 5; i++) {
 					FireBall fireball = (FireBall)Instantiate(fireBallPrefab, fireBallSpawnPoint.position, Quaternion.identity);

@@ -10,7 +10,7 @@ public class DebugDraw2D : MonoBehaviour
 	/// <summary>
 	/// Takes a centre and size; for example centre (0, 0) with width 4 gives xMin -2 and xMax 2.
 	/// </summary>
-	public static void Rect(float centerX, float centerY, float width, float height, Color color, float duration)
+	public static void Rect(float centerX, float centerY, float width, float height, Color color, float duration = 0)
 	{ Rect(new Rect(centerX-width/2, centerY-height/2, width, height), color, duration); }
 
 	public static void Rect(Rect rect, Color color, float duration)
@@ -21,13 +21,13 @@ public class DebugDraw2D : MonoBehaviour
 		Debug.DrawLine(new Vector2(rect.xMin, rect.yMax), new Vector3(rect.xMin, rect.yMin), color, duration);
 	}
 
-	public static void Cross(Vector2 center, Vector2 size, Color color, float duration)
+	public static void Cross(Vector2 center, Vector2 size, Color color, float duration = 0)
 	{
 		Debug.DrawLine(new Vector2(center.x-size.x/2, center.y), new Vector2(center.x+size.x/2, center.y), color, duration);
 		Debug.DrawLine(new Vector2(center.x, center.y-size.y/2), new Vector2(center.x, center.y+size.y/2), color, duration);
 	}
 
-	public static void Circle(Vector2 circle, Vector2 size, Color color, float duration)
+	public static void Circle(Vector2 circle, Vector2 size, Color color, float duration = 0)
 	{ Circle((Vector3)circle, size, color, duration); }
 	/// <summary>
 	/// Size holds the radii per axis, so unequal values draw an ellipse. It uses 24 segments of 15

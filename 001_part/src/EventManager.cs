@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Holoville.HOTween;
-using zaldeLix;
+using tinyAPI;
 
 /// <summary>
 /// Reports presence, progress, stats, help context and finished levels for each joined player, and

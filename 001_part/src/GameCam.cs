@@ -221,7 +221,7 @@ public class GameCam : MonoBehaviour {
 		
 		// Shake runs along the screen's vertical axis: world y when upright or flipped, world x at
 		// 90 or 270 degrees.
-		if (_screenRotation == Level.ScreenRotation.None || _screenRotation == Level.ScreenRotation.Rotate180) {
+		if (_screenRotation == Level.ScreenRotation.Rotate0 || _screenRotation == Level.ScreenRotation.Rotate180) {
 			pos += new Vector2(0, UnityEngine.Random.Range(-shake, shake));
 		}
 		else {

@@ -1,5 +1,5 @@
 using System;
-using zaldeLix;
+using tinyAPI;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Holoville.HOTween;
-using veltaTo;
 
 /// <summary>
 /// Requires the managers and Controls on this object; Awake reads Controls through GetComponent, so

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HatGame;
 
 /// <summary>
 /// A grid of menuOptionsWidth by menuOptionsHeight hats plus a back button. A row equal to

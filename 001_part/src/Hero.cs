@@ -1880,6 +1880,10 @@ public class Hero : Character
 					{
 						new CallDelayer().DelayCall(retry, 0.5f);
 					} 
+					else if(_level.dieAction == Level.DieAction.Exit)
+					{
+						new CallDelayer().DelayCall(exitLevel, 0.5f);
+					}
 
 					if(_controls.player != null)
 					{
@@ -1911,6 +1915,21 @@ public class Hero : Character
 		beInvincible(1f);
 	}
 	
+	// A level without enough safe spots is left on death: back to the editor while play-testing,
+	// else to level select.
+	protected virtual void exitLevel()
+	{
+		LevelData levelData = _sceneManager.GetCurrentLevelData();
+		if (levelData != null && levelData.playTesting)
+		{
+			_sceneManager.GoToLevelCreator(levelData, SceneManager.TransitionEffect.FadeToBlack);
+		}
+		else
+		{
+			_sceneManager.GoToLevelSelect(SceneManager.TransitionEffect.FadeToBlack);
+		}
+	}
+
 	protected virtual void retry()
 	{
 		// Without a usable retry point, one hero among several is removed; a single hero restarts

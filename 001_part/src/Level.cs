@@ -26,7 +26,8 @@ public class Level : MonoBehaviour {
 	
 	public enum DieAction {
 		Respawn,
-		Restart
+		Restart,
+		Exit
 	}
 	
 	public enum ScreenRotation {
@@ -883,7 +884,7 @@ public class Level : MonoBehaviour {
 					CamFollowPoint camFollowPoint = AddCamFollowPoint(null, entranceExitPoint.transform);
 					camFollowPoint.isActive = entranceExitPoint.camFollowPointFromStart;
 					
-					Hero.HeroType heroType = Hero.HeroType.Regular;
+					Hero.HeroType heroType = Hero.HeroType.RegularGuy;
 					if (entranceExitPoint.spawnCurrentHeroType) {
 						heroType = player.currentHeroType;
 					} else {
@@ -1074,7 +1075,7 @@ public class Level : MonoBehaviour {
 	public Hero InitializeHero (Player player, Hero.HeroType heroType, Vector2 position, bool isHighDefHero) {
 		Hero hero = null;
 		
-		if (heroType == Hero.HeroType.Regular) {
+		if (heroType == Hero.HeroType.RegularGuy) {
 			hero = ((GameObject)GameObjectExt.Instantiate(Resources.Load("Hero/NewRegularHero") as GameObject, this)).GetComponent<Hero>();
 		} else if (heroType == Hero.HeroType.RichGuy) {
 			hero = ((GameObject)GameObjectExt.Instantiate(Resources.Load("Hero/NewRichHero") as GameObject, this)).GetComponent<Hero>();

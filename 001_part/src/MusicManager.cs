@@ -172,9 +172,11 @@ public class MusicManager : MonoBehaviour
 
         for (int i = 0; i < _channels.Length; i++)
         {
-            // Every channel slot must hold a channel before this runs, or Destroy fails on the
-            // empty slots of a new array.
-            _channels[i].Destroy();
+            // The slots are empty until the first Reset, in Awake, fills them.
+            if (_channels[i] != null)
+            {
+                _channels[i].Destroy();
+            }
             _channels[i] = new SoundChannel(gameObject, _volume, true, false);
         }
 

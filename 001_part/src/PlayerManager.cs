@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using tinyAPI.UserManagement;
 
 /// <summary>
 /// Owns the Player entries, drives their Awake, Start and Update, and relays their events.

@@ -151,7 +151,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 		SafeSpot safeSpot = this._safeSpots[ 0 ];
 		for ( int i = 0; i < this._safeSpots.Count; i++ )
 		{
-			if ( this._safeSpots[ i ].x < safeSpot.x && this._safeSpots[ i ].y < safeSpot.y && this._safeSpots[ i ].screenRotation == Level.ScreenRotation.Normal )
+			if ( this._safeSpots[ i ].x < safeSpot.x && this._safeSpots[ i ].y < safeSpot.y && this._safeSpots[ i ].screenRotation == Level.ScreenRotation.Rotate0 )
 			{
 				safeSpot = this._safeSpots[ i ];
 			}
@@ -469,7 +469,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 
 				if ( isWithinBounds )
 				{
-					if ( ( screenRotation == Level.ScreenRotation.Normal &&
+					if ( ( screenRotation == Level.ScreenRotation.Rotate0 &&
                            this._occupiedTilesData.Find(delegate( TileOccupiedData t )
 						{
 							return t.x == x && t.y == y && !t.isSolid;

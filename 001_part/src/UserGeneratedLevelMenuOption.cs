@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PlatformerGameWide.Platform;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 
@@ -283,7 +282,7 @@ public class UserGeneratedLevelMenuOption : MenuOption {
 		_ugcLevelData = null;		
 	}
 
-	public override void Select( float delay ) {		
+	public override void Select( float delay = 0 ) {		
 		if( _menuOptionAlphaTweener != null )
 			_menuOptionAlphaTweener.Kill();
 		
@@ -299,7 +298,7 @@ public class UserGeneratedLevelMenuOption : MenuOption {
 		_selectedButtonFloat = 0;
 	}
 
-	public override void Deselect( float delay ) {		
+	public override void Deselect( float delay = 0 ) {		
 		_menuOptionAlphaTweener = HOTween.To( this, TWEEN_DURATION,
 		                              new TweenParms()
 		                              .Prop( "_menuOptionAlpha", 0.5f )
@@ -564,7 +563,7 @@ public class UserGeneratedLevelMenuOption : MenuOption {
 			);
 	}
 	
-	public override void Activate( float delay ) {
+	public override void Activate( float delay = 0 ) {
 		// Does nothing when the empty slot past the buttons is selected.
 		if( _visibleButtons.Count > 0 && _selectedButton < _visibleButtons.Count ) {
 			if( _visibleButtons[_selectedButton] == subscribeButton ) {

@@ -1,5 +1,4 @@
 using System;
-using PlatformerGameWide.Platform;
 
 /// <summary>
 /// Top menu for player levels; each browse entry hides this menu and opens the shared level list

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using SimpleJSON;
-using Controls;
 
 /// <summary>
 /// Menu that lists user-made levels in one horizontal strip, reusing a fixed pool of 15 option

@@ -975,7 +975,7 @@ public class UserProgressData {
         }             
 
         // if we cant find the committed save, convert old data and copy
-        if (levelOrder != LevelOrderManager.LevelOrder.Normal) {
+        if (levelOrder != LevelOrderManager.LevelOrder.Story) {
             return;
         }
 
