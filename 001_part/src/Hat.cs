@@ -7,6 +7,11 @@ using Holoville.HOTween;
 /// </summary>
 public class Hat : Item
 {
+	/// <summary>
+	/// The hat a player must wear to shoot rainbows once the game is complete (the last hat).
+	/// </summary>
+	public const int HAT_KEYS = 60;
+	
 	public tk2dSpriteAnimator background;
 	public AudioClip collectSound;
 	

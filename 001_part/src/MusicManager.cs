@@ -151,7 +151,11 @@ public class MusicManager : MonoBehaviour
     {
         for (int i = 0; i < _channels.Length; i++ )
         {
-            _channels[i].Stop();
+            // Empty before the first Reset, in Awake, fills the slots.
+            if (_channels[i] != null)
+            {
+                _channels[i].Stop();
+            }
         }
     }
 
@@ -172,7 +176,6 @@ public class MusicManager : MonoBehaviour
 
         for (int i = 0; i < _channels.Length; i++)
         {
-            // The slots are empty until the first Reset, in Awake, fills them.
             if (_channels[i] != null)
             {
                 _channels[i].Destroy();

@@ -259,7 +259,6 @@ public class SceneManager : MonoBehaviour {
 			Debug.LogError("There is no level " + levelIndex + " in level order " + _levelOrderManager.levelOrder);
 			return;
 		}
-		_isTransitioning = true;
 
 		if (_currentLevelLoader != null) {
 			_previousLevelName = GetCurrentLevelName();
@@ -275,6 +274,7 @@ public class SceneManager : MonoBehaviour {
 			discardAllLevelLoaders();
 		}
 
+		_isTransitioning = true;
 		StartCoroutine(changeLevel(levelIndex, transitionEffect, resetGame, transitionInCompleteCallback, levelActivatedCallback, transitionOutCompleteCallback));
 	}
 

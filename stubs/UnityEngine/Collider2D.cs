@@ -16,6 +16,11 @@ namespace UnityEngine
 		internal Rigidbody2D _stepBody;
 		private bool _shapeValid;
 		private float _px, _py, _exX, _exY, _eyX, _eyY, _scale;
+		// The Transform and its parents with their local values when the shape was built: while none of
+		// them changed, the world shape can't have changed either.
+		private Transform[] _chain = new Transform[0];
+		private float[] _chainValues = new float[0];
+		private int _chainLength;
 
 		protected Collider2D()
 		{
@@ -62,7 +67,11 @@ namespace UnityEngine
 		// Refreshes the world shape from the Transform; true when it changed.
 		internal bool UpdateShape()
 		{
-			Transform t = transform;
+			Transform t = _gameObject._transform;
+			if (_shapeValid && !chainChanged(t)) {
+				return false;
+			}
+			recordChain(t);
 			Vector3 p = t.position;
 			Quaternion r = t.rotation;
 			Vector3 s = t.lossyScale;
@@ -77,6 +86,46 @@ namespace UnityEngine
 			BuildShape(_shape, new Vector2(p.x, p.y), new Vector2(ex.x, ex.y), new Vector2(ey.x, ey.y), scale);
 			_shape.Finish();
 			return true;
+		}
+
+		private bool chainChanged(Transform t)
+		{
+			int i = 0;
+			float[] v = _chainValues;
+			for (; t is not null; t = t._parent, i++) {
+				if (i >= _chainLength || !ReferenceEquals(_chain[i], t)) {
+					return true;
+				}
+				int k = i * 10;
+				if (v[k] != t._localPosition.x || v[k + 1] != t._localPosition.y || v[k + 2] != t._localPosition.z
+					|| v[k + 3] != t._localRotation.x || v[k + 4] != t._localRotation.y || v[k + 5] != t._localRotation.z || v[k + 6] != t._localRotation.w
+					|| v[k + 7] != t._localScale.x || v[k + 8] != t._localScale.y || v[k + 9] != t._localScale.z) {
+					return true;
+				}
+			}
+			return i != _chainLength;
+		}
+
+		private void recordChain(Transform t)
+		{
+			int n = 0;
+			for (Transform u = t; u is not null; u = u._parent) {
+				n++;
+			}
+			if (_chain.Length < n) {
+				_chain = new Transform[n];
+				_chainValues = new float[n * 10];
+			}
+			_chainLength = n;
+			for (int i = 0; i < n; i++, t = t._parent) {
+				_chain[i] = t;
+				int k = i * 10;
+				Vector3 lp = t._localPosition, ls = t._localScale;
+				Quaternion lr = t._localRotation;
+				_chainValues[k] = lp.x; _chainValues[k + 1] = lp.y; _chainValues[k + 2] = lp.z;
+				_chainValues[k + 3] = lr.x; _chainValues[k + 4] = lr.y; _chainValues[k + 5] = lr.z; _chainValues[k + 6] = lr.w;
+				_chainValues[k + 7] = ls.x; _chainValues[k + 8] = ls.y; _chainValues[k + 9] = ls.z;
+			}
 		}
 
 		// Moves the cached shape with its body (the body's Transform was moved by the same amount).

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -426,10 +427,12 @@ namespace UnityEngine
 			if (go._isAsset || go._destroyed) return;
 			var list = new List<GameObject>();
 			Subtree(go, list, false);
+			if (nowActive) BeginDefer();
 			foreach (GameObject g in list) {
 				if (nowActive) RequestActivation(g);
 				else DeactivateComponents(g);
 			}
+			if (nowActive) EndDefer();
 		}
 
 		// The object and its descendants, parents first; all of them, or only those whose activeSelf is set.
@@ -457,13 +460,22 @@ namespace UnityEngine
 		{
 			if (--_deferDepth > 0) return;
 			while (_pendingActivation.Count > 0) {
-				List<GameObject> list = _pendingActivation;
+				// Children wake before their parents: a parent's Awake may use its children's scripts
+				// (Hero.Awake resets its child triggers), as the game's prefabs expect.
+				List<GameObject> list = _pendingActivation.OrderByDescending(Depth).ToList();
 				_pendingActivation = new List<GameObject>();
 				foreach (GameObject go in list) {
 					go._pendingActivation = false;
 					if (!go._destroyed && !go._isAsset && go.activeInHierarchy) ActivateComponents(go);
 				}
 			}
+		}
+
+		static int Depth(GameObject go)
+		{
+			int depth = 0;
+			for (Transform t = go._transform._parent; t != null; t = t._parent) depth++;
+			return depth;
 		}
 
 		internal static void BeginDefer() { _deferDepth++; }

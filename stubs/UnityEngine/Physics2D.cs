@@ -28,14 +28,14 @@ namespace UnityEngine
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
-			raycast(origin, direction, distance, layerMask);
+			raycast(origin, direction, distance, layerMask, true);
 			return _hits.Count > 0 ? _hits[0] : new RaycastHit2D();
 		}
 
 		// Fills results with the hits nearest first; returns how many were stored.
 		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
-			raycast(origin, direction, distance, layerMask);
+			raycast(origin, direction, distance, layerMask, false);
 			int count = System.Math.Min(_hits.Count, results.Length);
 			for (int i = 0; i < count; i++) {
 				results[i] = _hits[i];
@@ -142,29 +142,15 @@ namespace UnityEngine
 			return found;
 		}
 
-		// Fills _hits with the hits along the ray, nearest first.
-		private static void raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+		// Fills _hits with the hits along the ray, nearest first (only the nearest is sure to be there with nearestOnly).
+		private static void raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, bool nearestOnly)
 		{
 			_hits.Clear();
 			float length = (float)System.Math.Sqrt(direction.x * direction.x + direction.y * direction.y);
 			if (length == 0f || distance < 0f) {
 				return;
 			}
-			float dx = direction.x / length, dy = direction.y / length;
-			_candidates.Clear();
-			PhysicsWorld2D.CollectRay(origin.x, origin.y, dx, dy, distance, _candidates);
-			foreach (Collider2D c in _candidates) {
-				float d, nx, ny;
-				if (inMask(c, layerMask) && c._shape.Raycast(origin.x, origin.y, dx, dy, distance, out d, out nx, out ny)) {
-					RaycastHit2D hit = new RaycastHit2D();
-					hit.collider = c;
-					hit.point = new Vector2(origin.x + dx * d, origin.y + dy * d);
-					hit.normal = new Vector2(nx, ny);
-					hit.distance = d;
-					hit.fraction = float.IsInfinity(distance) || distance == 0f ? 0f : d / distance;
-					_hits.Add(hit);
-				}
-			}
+			PhysicsWorld2D.Raycast(origin.x, origin.y, direction.x / length, direction.y / length, distance, layerMask, _hits, nearestOnly);
 			_hits.Sort((a, b) => a.distance != b.distance ? a.distance.CompareTo(b.distance) : a.collider._physId.CompareTo(b.collider._physId));
 		}
 	}

@@ -196,12 +196,12 @@ namespace UnityEngine
 			w = 0;
 			for (int i = 0; i < _colliders.Count; i++) {
 				Collider2D c = _colliders[i];
-				if (c == null) {
+				if (c._destroyed) {
 					removeStatic(c);
 					continue;
 				}
 				_colliders[w++] = c;
-				if (c.gameObject == null) {
+				if (c._gameObject is null) {
 					continue;
 				}
 				if (c._place != Place.Loose) {
@@ -274,31 +274,21 @@ namespace UnityEngine
 			}
 		}
 
-		// Live colliders that the ray from (ox, oy) along the unit direction (dx, dy) may meet within distance.
-		internal static void CollectRay(float ox, float oy, float dx, float dy, float distance, List<Collider2D> into)
+		// Adds to hits every live collider on the layers of layerMask that the ray from (ox, oy) along the
+		// unit direction (dx, dy) meets within distance. The grid is walked cell by cell along the ray;
+		// with nearestOnly the walk stops once a hit lies before the next cell.
+		internal static void Raycast(float ox, float oy, float dx, float dy, float distance, int layerMask, List<RaycastHit2D> hits, bool nearestOnly)
 		{
 			_stamp++;
-			if (_gridX0 <= _gridX1) {
-				walkGrid(ox, oy, dx, dy, distance, into);
-			}
 			foreach (Collider2D c in _large) {
-				if (c._stamp != _stamp && IsLive(c)) {
-					c._stamp = _stamp;
-					into.Add(c);
-				}
+				rayTest(c, ox, oy, dx, dy, distance, layerMask, hits, false);
 			}
 			foreach (Collider2D c in _loose) {
-				if (c._stamp != _stamp && IsLive(c)) {
-					c._stamp = _stamp;
-					c.UpdateShape();
-					into.Add(c);
-				}
+				rayTest(c, ox, oy, dx, dy, distance, layerMask, hits, true);
 			}
-		}
-
-		// Visits the grid cells along the ray, clipped to the filled part of the grid.
-		private static void walkGrid(float ox, float oy, float dx, float dy, float distance, List<Collider2D> into)
-		{
+			if (_gridX0 > _gridX1) {
+				return;
+			}
 			float t0 = 0f, t1 = distance;
 			if (!clipSlab(ox, dx, _gridX0 * CELL, (_gridX1 + 1) * CELL, ref t0, ref t1)
 				|| !clipSlab(oy, dy, _gridY0 * CELL, (_gridY1 + 1) * CELL, ref t0, ref t1)) {
@@ -317,24 +307,56 @@ namespace UnityEngine
 				List<Collider2D> list;
 				if (_grid.TryGetValue(cellKey(cx, cy), out list)) {
 					foreach (Collider2D c in list) {
-						if (c._stamp != _stamp && IsLive(c)) {
-							c._stamp = _stamp;
-							into.Add(c);
-						}
+						rayTest(c, ox, oy, dx, dy, distance, layerMask, hits, false);
+					}
+				}
+				float cellExit = Math.Min(tMaxX, tMaxY);
+				if (cellExit > t1) {
+					break;
+				}
+				if (nearestOnly) {
+					bool done = false;
+					foreach (RaycastHit2D hit in hits) {
+						done = done || hit.distance <= cellExit;
+					}
+					if (done) {
+						break;
 					}
 				}
 				if (tMaxX < tMaxY) {
-					if (tMaxX > t1) break;
 					cx += stepX;
 					tMaxX += tDeltaX;
 				} else {
-					if (tMaxY > t1) break;
 					cy += stepY;
 					tMaxY += tDeltaY;
 				}
 				if (cx < _gridX0 || cx > _gridX1 || cy < _gridY0 || cy > _gridY1) {
 					break;
 				}
+			}
+		}
+
+		private static void rayTest(Collider2D c, float ox, float oy, float dx, float dy, float distance, int layerMask, List<RaycastHit2D> hits, bool refresh)
+		{
+			if (c._stamp == _stamp) {
+				return;
+			}
+			c._stamp = _stamp;
+			if (c == null || (layerMask & (1 << c.gameObject.layer)) == 0 || !IsLive(c)) {
+				return;
+			}
+			if (refresh) {
+				c.UpdateShape();
+			}
+			float d, nx, ny;
+			if (c._shape.Raycast(ox, oy, dx, dy, distance, out d, out nx, out ny)) {
+				RaycastHit2D hit = new RaycastHit2D();
+				hit.collider = c;
+				hit.point = new Vector2(ox + dx * d, oy + dy * d);
+				hit.normal = new Vector2(nx, ny);
+				hit.distance = d;
+				hit.fraction = float.IsInfinity(distance) || distance == 0f ? 0f : d / distance;
+				hits.Add(hit);
 			}
 		}
 
@@ -374,7 +396,7 @@ namespace UnityEngine
 				}
 			}
 			foreach (Rigidbody2D body in _bodies) {
-				if (!body.isKinematic && !body.gameObject._isAsset && body.gameObject.activeInHierarchy) {
+				if (!body.isKinematic && body._gameObject is not null && !body._gameObject._isAsset && body._gameObject.activeInHierarchy) {
 					move(body, dt);
 				}
 			}
