@@ -68,6 +68,7 @@ public class SceneManager : MonoBehaviour {
 	private PlayerManager _playerManager;
 	private UserManager _userManager;
 	private GameGUI _gameGUI;
+	private Controls _controls;
 
 	private Dictionary<int, LevelLoader> _levelLoaders = new Dictionary<int, LevelLoader>();
 	/// <summary>
@@ -140,6 +141,42 @@ public class SceneManager : MonoBehaviour {
 
 		_fadeTexture = new Texture2D(1, 1);
 		setFade(Color.black, 0);
+
+		// The debug overlay's cheat chart: level skipping and the loading toggles.
+		_controls = GetComponent<Controls>();
+		_controls.onButtonDown[(int)Controls.Button.NextLevel] += handleNextLevel;
+		_controls.onButtonDown[(int)Controls.Button.PrevLevel] += handlePrevLevel;
+		_controls.onButtonDown[(int)Controls.Button.TurboLoad] += handleTurboLoad;
+		_controls.onButtonDown[(int)Controls.Button.PreloadLevels] += handlePreloadLevels;
+		_controls.onButtonDown[(int)Controls.Button.AutoSceneLoad] += handleAutoSceneLoad;
+	}
+
+	private void OnDestroy () {
+		_controls.onButtonDown[(int)Controls.Button.NextLevel] -= handleNextLevel;
+		_controls.onButtonDown[(int)Controls.Button.PrevLevel] -= handlePrevLevel;
+		_controls.onButtonDown[(int)Controls.Button.TurboLoad] -= handleTurboLoad;
+		_controls.onButtonDown[(int)Controls.Button.PreloadLevels] -= handlePreloadLevels;
+		_controls.onButtonDown[(int)Controls.Button.AutoSceneLoad] -= handleAutoSceneLoad;
+	}
+
+	private void handleNextLevel (Controller controller) {
+		TransitionToLevel(GetNextLevelIndex(), TransitionEffect.HardCut);
+	}
+
+	private void handlePrevLevel (Controller controller) {
+		TransitionToLevel(GetPreviousLevelIndex(), TransitionEffect.HardCut);
+	}
+
+	private void handleTurboLoad (Controller controller) {
+		turboLoadEnabled = !turboLoadEnabled;
+	}
+
+	private void handlePreloadLevels (Controller controller) {
+		preloadLevelsEnabled = !preloadLevelsEnabled;
+	}
+
+	private void handleAutoSceneLoad (Controller controller) {
+		autoNextSceneEnabled = !autoNextSceneEnabled;
 	}
 
 	/// <summary>

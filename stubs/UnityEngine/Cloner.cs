@@ -174,7 +174,7 @@ namespace UnityEngine
 		static bool IsPlainSerializable(Type t)
 		{
 			if (!t.IsDefined(typeof(SerializableAttribute), false) || t.IsAbstract || t.IsGenericType || t.IsInterface) return false;
-			if (typeof(Delegate).IsAssignableFrom(t)) return false;
+			if (typeof(Delegate).IsAssignableFrom(t) || typeof(Object).IsAssignableFrom(t)) return false;
 			return t.Namespace == null || !(t.Namespace == "System" || t.Namespace.StartsWith("System.", StringComparison.Ordinal));
 		}
 

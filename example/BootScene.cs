@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scene 0 as the game's first scene holds it: the GameManager object with the managers it
+/// requires, the other managers that ObjectPool hands out, and the GameGUI with its camera, cursor
+/// and menu prefabs. Objects are made in the order their Awakes need each other: the pause manager
+/// first, the GUI before the user manager (which reads the GUI's system menu).
+/// </summary>
+internal static class BootScene
+{
+	public const string NAME = "Boot";
+
+	public static void Build(GameHost.LevelOrderSetup setup)
+	{
+		Camera guiCamera = GuiPrefabs.BuildCamera();
+		buildPauseManager(guiCamera);
+		buildGameManager(setup);
+		buildControllerManager();
+		buildPlayerManager();
+		new GameObject("CarryOverLevelData").AddComponent<CarryOverLevelData>();
+		new GameObject("EventManager").AddComponent<EventManager>();
+		new GameObject("HatsManager").AddComponent<HatsManager>();
+		new GameObject("LightManager").AddComponent<LightManager>();
+		buildZLayerGroupManager();
+		GuiPrefabs.BuildGameGUI(guiCamera);
+		new GameObject("UserManager").AddComponent<UserManager>();
+	}
+
+	/// <summary>
+	/// The pause manager fades a backdrop over the GUI camera's view while a pause asks for it.
+	/// </summary>
+	private static void buildPauseManager(Camera guiCamera)
+	{
+		GameObject go = new GameObject("PauseManager");
+		GameObject backdrop = HostParts.Child(go, "Background");
+		backdrop.transform.position = guiCamera.transform.position + new Vector3(0f, 0f, 5f);
+		HostParts.Renderer(backdrop).sharedMaterial.color = new Color(1f, 1f, 1f, 0f);
+		FullScreenQuad background = backdrop.AddComponent<FullScreenQuad>();
+		background.camera = guiCamera;
+		go.AddComponent<PauseManager>().background = background;
+	}
+
+	/// <summary>
+	/// GameManager brings SoundManager, MusicManager, ControlSettings, SceneManager,
+	/// LevelOrderManager and Controls with it; DebugOverlay (Controls, SceneManager) and the Steam
+	/// manager sit on the same object.
+	/// </summary>
+	private static void buildGameManager(GameHost.LevelOrderSetup setup)
+	{
+		GameObject go = new GameObject("GameManager");
+		go.AddComponent<GameManager>();
+		go.AddComponent<SteamManager>();
+		go.AddComponent<DebugOverlay>();
+
+		LevelOrderManager levelOrderManager = go.GetComponent<LevelOrderManager>();
+		levelOrderManager.orderedLevels = setup.orderedLevels;
+		levelOrderManager.levelOrder = setup.levelOrder;
+
+		SceneManager sceneManager = go.GetComponent<SceneManager>();
+		sceneManager.sceneNames = setup.sceneNames.ToArray();
+		sceneManager.sceneCompletable = setup.sceneCompletable.ToArray();
+		// Static in SceneManager: a level scene opened directly leaves its name there for Start.
+		sceneManager.startLevelName = setup.startLevelName;
+	}
+
+	/// <summary>
+	/// The keyboard as two controllers (the WASD half with the mouse, and the arrows half, or the
+	/// whole keyboard on number 1 when the split keyboard is off) and four game pads.
+	/// </summary>
+	private static void buildControllerManager()
+	{
+		ControllerManager controllerManager = new GameObject("ControllerManager").AddComponent<ControllerManager>();
+		List<Controller> controllers = new List<Controller>();
+		controllers.Add(controller("Keyboard 1", Controller.ControllerType.KeyboardAndMouse, 1));
+		controllers.Add(controller("Keyboard 2", Controller.ControllerType.KeyboardAndMouse, 2));
+		for (int i = 1; i <= 4; i++) {
+			controllers.Add(controller("Gamepad " + i, Controller.ControllerType.Joystick, i));
+		}
+		controllerManager.controllers = controllers.ToArray();
+	}
+
+	private static Controller controller(string name, Controller.ControllerType controllerType, int controllerNumber)
+	{
+		Controller controller = new Controller();
+		controller.name = name;
+		controller.controllerType = controllerType;
+		controller.controllerNumber = controllerNumber;
+		return controller;
+	}
+
+	/// <summary>
+	/// Four players, none paired: signing in pairs the first free player to the controller used.
+	/// </summary>
+	private static void buildPlayerManager()
+	{
+		PlayerManager playerManager = new GameObject("PlayerManager").AddComponent<PlayerManager>();
+		playerManager.players = new Player[4];
+		for (int i = 0; i < playerManager.players.Length; i++) {
+			Player player = new Player();
+			player.controllerId = -1;
+			player.currentHeroType = Hero.HeroType.RegularGuy;
+			playerManager.players[i] = player;
+		}
+	}
+
+	/// <summary>
+	/// One group per ZLayerGroupName, in the enum's order (back to front).
+	/// </summary>
+	private static void buildZLayerGroupManager()
+	{
+		ZLayerGroupManager zLayerGroupManager = new GameObject("ZLayerGroupManager").AddComponent<ZLayerGroupManager>();
+		Array names = Enum.GetValues(typeof(ZLayerGroup.ZLayerGroupName));
+		zLayerGroupManager.zLayerGroups = new ZLayerGroup[names.Length];
+		for (int i = 0; i < names.Length; i++) {
+			ZLayerGroup group = new ZLayerGroup((ZLayerGroup.ZLayerGroupName)names.GetValue(i));
+			group.index = i;
+			zLayerGroupManager.zLayerGroups[i] = group;
+		}
+	}
+}

@@ -1,0 +1,479 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The scripted world levels: each scene is the common level plus what its script reads (its
+/// triggers, animators and the actors it drives), each actor with the children its own Awake and
+/// Start read. No layout and no art: actors are placed only where the script moves them from.
+/// </summary>
+internal static class BossScenes
+{
+	private static readonly int SOLID_GROUND = LayerMask.NameToLayer("SolidGround");
+
+	private static T part<T>(GameObject parent, string name, float x = 0f, float y = 0f) where T : Component
+	{
+		return HostParts.Child(parent, name, x, y).AddComponent<T>();
+	}
+
+	private static Danger danger(GameObject parent, string name, float width = 1f, float height = 1f)
+	{
+		GameObject go = HostParts.Child(parent, name);
+		HostParts.Box(go, width, height, true);
+		return go.AddComponent<Danger>();
+	}
+
+	private static Health health(GameObject go, float width = 1f, float height = 1f)
+	{
+		HostParts.Box(go, width, height);
+		return go.AddComponent<Health>();
+	}
+
+	private static tk2dSpriteAnimator[] explosions(GameObject parent, string name, int count)
+	{
+		tk2dSpriteAnimator[] result = new tk2dSpriteAnimator[count];
+		for (int i = 0; i < count; i++) {
+			result[i] = HostParts.Animator(parent, name + (i + 1), HostParts.Clip("Explosion", 8));
+		}
+		return result;
+	}
+
+	// ---- World 3, level 1: the car that turns heroes into shot guys ----
+
+	/// <summary>
+	/// A car drives up when a hero comes near, kicks the heroes who touch its bumper out of the
+	/// level and lets shot guys out (the heroes waiting without a player at the shot guy entrances);
+	/// the car's door clip raises "Complete" when they may come out.
+	/// </summary>
+	public static LevelScenes.Parts world3Level1(string sceneName)
+	{
+		LevelScenes.Parts parts = LevelScenes.level(sceneName);
+		parts.level.treatAllEntrancePointsAsSpawned = true;
+		World3Level1 script = parts.root.AddComponent<World3Level1>();
+		script.initialEntranceExitPoint = parts.entrance;
+		script.shotguyEntrancePoint = waitingEntrance(parts, "ShotguyEntrance", 20f, 1);
+		script.otherShotguysEntrancePoint = waitingEntrance(parts, "OtherShotguysEntrance", 24f, 3);
+		List<EntranceExitPoint> points = new List<EntranceExitPoint>(parts.level.entranceExitPoints);
+		points.Insert(1, script.shotguyEntrancePoint);
+		points.Insert(2, script.otherShotguysEntrancePoint);
+		parts.level.entranceExitPoints = points.ToArray();
+
+		// The car drives in to x 7.25 (World3Level1 moves it there), its bumper sweeping the heroes
+		// who are at the trigger.
+		script.carColliderTrigger = HostParts.Trigger(parts.root, "CarTrigger", 1f, 4f, HostParts.heroMask, 7f, 4f);
+		script.car = HostParts.Animator(parts.root, "Car", HostParts.Clip("OpenDoor", 12, 15f, tk2dSpriteAnimationClip.WrapMode.Once, "Complete", 11));
+		script.car.transform.localPosition = new Vector3(-6f, 3f, 0f);
+		script.carBumperColliderTrigger = HostParts.Trigger(script.car.gameObject, "BumperTrigger", 3f, 2f, HostParts.heroMask, 1.5f, 0f);
+		script.enterHoleColliderTrigger = HostParts.Trigger(parts.root, "EnterHoleTrigger", 2f, 2f, HostParts.heroMask, 30f, 3f);
+		script.consistantShark = part<ConsistantClaw>(parts.root, "ConsistantShark", 30f, 8f);
+		script.consistantShark.randomClips = new AudioClip[] { HostParts.Silence("Claw") };
+		script.consistantShark.particleSystems = new ParticleSystem[] { HostParts.Particles(script.consistantShark.gameObject, "Bubbles") };
+		script.shotGunFans = HostParts.Child(parts.root, "ShotGunFans");
+		script.shotGunFans.SetActive(false);
+		return parts;
+	}
+
+	/// <summary>
+	/// An entrance where heroes without a player wait for the script to hand them a player.
+	/// </summary>
+	private static EntranceExitPoint waitingEntrance(LevelScenes.Parts parts, string name, float x, int heroes)
+	{
+		EntranceExitPoint point = LevelScenes.entranceExitPoint(parts, name, EntranceExitPoint.EntranceOrExit.Entrance, x);
+		point.heroType = Hero.HeroType.ShotGuy;
+		point.numHeroesWithoutPlayer = heroes;
+		point.numPlayersToSpawn = 0;
+		point.autoSpawnEnabled = false;
+		return point;
+	}
+
+	// ---- World 4, level 7: the shark, the bomb shark and the octopus shark ----
+
+	/// <summary>
+	/// The shark boss fight: the shark attacks until killed, then the octopus shark, whose death
+	/// brings the shark ship that beams the heroes up and leaves for the next level.
+	/// </summary>
+	public static LevelScenes.Parts world4Level7(string sceneName)
+	{
+		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false, 34);
+		World4Level7 script = parts.root.AddComponent<World4Level7>();
+		script.silenceClip = HostParts.Silence("Silence");
+		script.face = HostParts.Animator(parts.root, "Face");
+		script.faceHit = HostParts.Animator(parts.root, "FaceHit");
+		script.cornerLeft = HostParts.Child(parts.root, "CornerLeft", 2f, 2f).transform;
+		script.cornerRight = HostParts.Child(parts.root, "CornerRight", 32f, 2f).transform;
+		script.leftPokeCollider = danger(script.cornerLeft.gameObject, "Poke").GetComponent<Collider2D>();
+		script.rightPokeCollider = danger(script.cornerRight.gameObject, "Poke").GetComponent<Collider2D>();
+
+		script.shark = shark(parts);
+		script.sharkHealth = script.shark.health;
+		script.bombShark = bombShark(parts);
+		script.octoShark = octoShark(parts);
+		script.octoHealth = script.octoShark.health;
+
+		script.sharkShip = part<SharkShip>(parts.root, "SharkShip", 17f, 20f);
+		script.sharkShip.beam = HostParts.Animator(script.sharkShip.gameObject, "Beam", HostParts.Clip("Beam", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop), HostParts.Clip("StopBeam", 8));
+		script.sharkShip.beam.gameObject.SetActive(false);
+		script.sharkShip.octoShark = script.octoShark;
+		script.sharkShip.shipCam = LevelScenes.followCam(parts, "ShipCam", 17f, 20f);
+		return parts;
+	}
+
+	private static Shark shark(LevelScenes.Parts parts)
+	{
+		Shark shark = part<Shark>(parts.root, "Shark", 17f, -10f);
+		shark.animator = HostParts.Animator(shark.gameObject, "Body", HostParts.Clip("Jump", 9, 15f, tk2dSpriteAnimationClip.WrapMode.Single));
+		shark.health = health(shark.animator.gameObject, 3f, 2f);
+		shark.blink = HostParts.Sprite(shark.gameObject, "Blink").gameObject.AddComponent<Blink>();
+		shark.danger = danger(shark.gameObject, "Danger", 3f, 2f);
+		shark.bubbles = HostParts.Child(parts.root, "Bubbles", 0f, 1f).transform;
+		shark.bubblePrefab = EngineHost.CreatePrefab("Bubble", go => {
+			HostParts.Sprite(go);
+			go.AddComponent<Bubble>();
+		}).GetComponent<Bubble>();
+		return shark;
+	}
+
+	private static BombShark bombShark(LevelScenes.Parts parts)
+	{
+		BombShark bombShark = part<BombShark>(parts.root, "BombShark", 17f, 0f);
+		bombShark.body = HostParts.Child(bombShark.gameObject, "Body", 0f, -13f);
+		bombShark.bodySprite = HostParts.Sprite(bombShark.body);
+		bombShark.followCamBounds = parts.camBounds;
+		bombShark.missile = HostParts.Sprite(bombShark.gameObject, "Missile").gameObject;
+		bombShark.missileExplosion = missileExplosion(bombShark.gameObject);
+		bombShark.explosionDanger = danger(bombShark.gameObject, "ExplosionDanger", 4f, 4f);
+		return bombShark;
+	}
+
+	private static SharkMissileExplosion missileExplosion(GameObject parent)
+	{
+		SharkMissileExplosion explosion = part<SharkMissileExplosion>(parent, "MissileExplosion", 0f, 15f);
+		explosion.bigExplosion = HostParts.Animator(explosion.gameObject, "Big", HostParts.Clip("Explosion", 8));
+		explosion.smallExplosion1 = explosions(explosion.gameObject, "Small1_", 2);
+		explosion.smallExplosion2 = explosions(explosion.gameObject, "Small2_", 2);
+		explosion.smallExplosion3 = explosions(explosion.gameObject, "Small3_", 2);
+		explosion.smallExplosion4 = explosions(explosion.gameObject, "Small4_", 2);
+		explosion.smallExplosion5 = explosions(explosion.gameObject, "Small5_", 2);
+		return explosion;
+	}
+
+	/// <summary>
+	/// The octopus shark: a head, four legs (two line renderers each) reaching for the corners, a
+	/// missile.
+	/// </summary>
+	private static OctoShark octoShark(LevelScenes.Parts parts)
+	{
+		OctoShark octo = part<OctoShark>(parts.root, "OctoShark", 17f, -10f);
+		octo.head = HostParts.Sprite(octo.gameObject, "Head").gameObject;
+		octo.danger = danger(octo.head, "Danger", 4f, 3f);
+		octo.health = health(HostParts.Child(octo.head, "Health"), 4f, 3f);
+		octo.leg1 = sharkLeg(octo.gameObject, "Leg1");
+		octo.leg2 = sharkLeg(octo.gameObject, "Leg2");
+		octo.leg3 = sharkLeg(octo.gameObject, "Leg3");
+		octo.leg4 = sharkLeg(octo.gameObject, "Leg4");
+		octo.leg1Transform = HostParts.Child(octo.gameObject, "Leg1Root", -2f, 0f).transform;
+		octo.leg2Transform = HostParts.Child(octo.gameObject, "Leg2Root", -1f, 0f).transform;
+		octo.leg3Transform = HostParts.Child(octo.gameObject, "Leg3Root", 1f, 0f).transform;
+		octo.leg4Transform = HostParts.Child(octo.gameObject, "Leg4Root", 2f, 0f).transform;
+		octo.corner1 = HostParts.Child(parts.root, "Corner1", 0f, 2f).transform;
+		octo.corner2 = HostParts.Child(parts.root, "Corner2", 0f, 14f).transform;
+		octo.corner3 = HostParts.Child(parts.root, "Corner3", 34f, 14f).transform;
+		octo.corner4 = HostParts.Child(parts.root, "Corner4", 34f, 2f).transform;
+		octo.missile = HostParts.Sprite(octo.gameObject, "Missile").gameObject;
+		octo.missileExplosion = missileExplosion(octo.gameObject);
+		octo.explosionDanger = danger(octo.gameObject, "ExplosionDanger", 4f, 4f);
+		return octo;
+	}
+
+	private static SharkLeg sharkLeg(GameObject parent, string name)
+	{
+		SharkLeg leg = part<SharkLeg>(parent, name);
+		for (int i = 0; i < 2; i++) {
+			LineRenderer line = HostParts.Child(leg.gameObject, "Line" + i).AddComponent<LineRenderer>();
+			line.SetVertexCount(40);
+		}
+		return leg;
+	}
+
+	// ---- World 5, level 13: inside the ship ----
+
+	/// <summary>
+	/// The ship's core behind its shield throws pieces at the heroes; when it dies the future hero
+	/// and the jet hero come through time bursts, the jet hero picks everybody up and flies them
+	/// into the exit portal, which opens then.
+	/// </summary>
+	public static LevelScenes.Parts world5Level13(string sceneName)
+	{
+		LevelScenes.Parts parts = LevelScenes.level(sceneName);
+		parts.exit.portalActive = false;
+		World5Level13 script = parts.root.AddComponent<World5Level13>();
+		script.exitPoint = parts.exit;
+		script.innershipBoss = innershipBoss(parts);
+		script.abductedCrab = HostParts.Sprite(parts.root, "AbductedCrab").gameObject;
+		script.abductedCrabBackground = HostParts.Sprite(parts.root, "AbductedCrabBackground").gameObject;
+		script.crabHigh = HostParts.Child(parts.root, "CrabHigh", 0f, 20f).transform;
+
+		script.futureHeroTimeBurst = timeBurst(parts, "FutureHeroTimeBurst", 25f);
+		script.futureHero = sceneHero<RegularHero>(parts, "FutureHero", 25f);
+		script.jetHeroTimeBurst = timeBurst(parts, "JetHeroTimeBurst", 28f);
+		JetHero jetHero = sceneHero<JetHero>(parts, "JetHero", 28f);
+		jetHero.futureHero = script.futureHero;
+		script.jetHero = jetHero;
+		script.jetHeroBoss = jetHero.gameObject.AddComponent<JetHeroBoss>();
+		return parts;
+	}
+
+	private static tk2dSpriteAnimator timeBurst(LevelScenes.Parts parts, string name, float x)
+	{
+		tk2dSpriteAnimator burst = HostParts.Animator(parts.root, name, HostParts.Clip("TimeBurst", 16, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Enter", 8));
+		burst.transform.localPosition = new Vector3(x, 3f, 0f);
+		burst.gameObject.SetActive(false);
+		return burst;
+	}
+
+	/// <summary>
+	/// A hero that belongs to the scene rather than to a player; it waits inactive.
+	/// </summary>
+	private static T sceneHero<T>(LevelScenes.Parts parts, string name, float x) where T : Hero
+	{
+		GameObject go = HostParts.Child(parts.root, name, x, 3f);
+		ResourcePrefabs.beamHero<T>(go);
+		T hero = go.GetComponent<T>();
+		hero.level = parts.level;
+		go.SetActive(false);
+		return hero;
+	}
+
+	/// <summary>
+	/// The core (its Health and animator), its danger and hit sprite, the shield (panels in rows),
+	/// the piece it throws, the red alert and the electric floor, and the points it moves between.
+	/// </summary>
+	private static InnershipBoss innershipBoss(LevelScenes.Parts parts)
+	{
+		InnershipBoss boss = part<InnershipBoss>(parts.root, "InnershipBoss", 20f, 10f);
+		GameObject core = HostParts.Child(boss.gameObject, "Core");
+		HostParts.Animator(core, HostParts.Clip("Undamaged", 1), HostParts.Clip("Damaged", 1), HostParts.Clip("Open", 8), HostParts.Clip("Powerdown", 8));
+		boss.core = health(core, 2f, 2f);
+		boss.coreDanger = danger(boss.gameObject, "CoreDanger", 2f, 2f).gameObject;
+		boss.coreHit = HostParts.Sprite(boss.gameObject, "CoreHit").gameObject;
+		boss.shield = innershipShield(boss.gameObject);
+		boss.innershipPiecePrefab = innershipPiece();
+		boss.redAlert = HostParts.Sprite(parts.root, "RedAlert").gameObject;
+		boss.redAlert.SetActive(false);
+		boss.electricFloor = HostParts.Animator(parts.root, "ElectricFloor", HostParts.Clip("Electric", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
+		boss.electricFloorDanger = danger(parts.root, "ElectricFloorDanger", parts.width, 0.5f).gameObject;
+		boss.CoreCrashed = HostParts.Child(parts.root, "CoreCrashed", 20f, 3f).transform;
+		boss.CoreFloor = HostParts.Child(parts.root, "CoreFloor", 20f, 4f).transform;
+		boss.CoreWarning = HostParts.Child(parts.root, "CoreWarning", 20f, 12f).transform;
+		boss.PieceFloor = HostParts.Child(parts.root, "PieceFloor", 20f, 2.5f).transform;
+		boss.PieceHigh = HostParts.Child(parts.root, "PieceHigh", 20f, 14f).transform;
+		boss.PieceLeft = HostParts.Child(parts.root, "PieceLeft", 2f, 2.5f).transform;
+		boss.PieceRight = HostParts.Child(parts.root, "PieceRight", 38f, 2.5f).transform;
+		return boss;
+	}
+
+	/// <summary>
+	/// Shield, then a ring, then rows, then the panels (each panel's Health on a round collider).
+	/// </summary>
+	private static InnershipBossShield innershipShield(GameObject parent)
+	{
+		InnershipBossShield shield = part<InnershipBossShield>(parent, "Shield");
+		shield.explosion = HostParts.Animator(shield.gameObject, "Explosion", HostParts.Clip("Explosion", 8));
+		GameObject ring = HostParts.Child(shield.gameObject, "Ring");
+		for (int r = 0; r < 2; r++) {
+			GameObject row = HostParts.Child(ring, "Row" + r, 0f, r == 0 ? 2f : -2f);
+			for (int p = 0; p < 3; p++) {
+				GameObject panel = HostParts.Child(row, "Panel" + p, p - 1f, 0f);
+				HostParts.Sprite(panel);
+				GameObject panelHealth = HostParts.Child(panel, "Health");
+				panelHealth.AddComponent<CircleCollider2D>().radius = 0.5f;
+				panelHealth.AddComponent<Health>();
+				panel.AddComponent<InnershipBossShieldPanel>();
+			}
+		}
+		return shield;
+	}
+
+	private static InnershipPiece innershipPiece()
+	{
+		return EngineHost.CreatePrefab("InnershipPiece", go => {
+			HostParts.Sprite(go);
+			health(go, 1f, 1f);
+			HostParts.Particles(go, "Smoke");
+			InnershipPiece piece = go.AddComponent<InnershipPiece>();
+			piece.explosion = HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject;
+			piece.danger = danger(go, "Danger").gameObject;
+			piece.pieceCollider = HostParts.Trigger(go, "PieceCollider", 1f, 1f, HostParts.solidGroundMask).gameObject;
+			piece.smoke = go.transform.Find("Smoke").gameObject;
+		}).GetComponent<InnershipPiece>();
+	}
+
+	// ---- World 5, level 14: the ship falls ----
+
+	/// <summary>
+	/// The ship falls and explodes while the camera zooms out; a world 5 hero and the crab fight
+	/// until the level moves on by itself.
+	/// </summary>
+	public static LevelScenes.Parts world5Level14(string sceneName)
+	{
+		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false);
+		World5Level14 script = parts.root.AddComponent<World5Level14>();
+		script.zoomCam = LevelScenes.followCam(parts, "ZoomCam", 20f, 10f);
+		script.ship = HostParts.Sprite(parts.root, "Ship").gameObject;
+		script.ship.transform.localPosition = new Vector3(20f, 20f, 0f);
+		script.shipExplosions = part<ShipExplosions>(script.ship, "Explosions");
+		explosions(script.shipExplosions.gameObject, "Explosion", 4);
+		script.shipBigExplosion = HostParts.Animator(script.ship, "BigExplosion", HostParts.Clip("Explosion", 8)).gameObject;
+		script.shipBigExplosion.SetActive(false);
+		script.silenceClip = HostParts.Silence("Silence");
+
+		GameObject heroObject = HostParts.Child(parts.root, "World5Hero", 8f, 3f);
+		ResourcePrefabs.beamHero<RegularHero>(heroObject, typeof(AIControls));
+		heroObject.GetComponent<Hero>().level = parts.level;
+		script.hero = heroObject.AddComponent<World5Hero>();
+		script.crab = crab(parts);
+		script.hero.target = script.crab.gameObject;
+		return parts;
+	}
+
+	/// <summary>
+	/// The crab: its body (walking on leg walkers, wobbling), its health with the spikes on its
+	/// back, the claw it attacks with, the right claw it swings, and the fire balls it throws.
+	/// </summary>
+	private static Crab crab(LevelScenes.Parts parts)
+	{
+		Crab crab = part<Crab>(parts.root, "Crab", 30f, 4f);
+		crab.rightClaw = HostParts.Sprite(crab.gameObject, "RightClaw").transform;
+		crab.bottomProtection = HostParts.Child(crab.gameObject, "BottomProtection", 0f, -1f);
+		HostParts.Box(crab.bottomProtection, 3f, 0.5f);
+		crab.fireBallSpawnPoint = HostParts.Child(crab.gameObject, "FireBallSpawnPoint", 0f, 2f).transform;
+		crab.fireBallPrefab = EngineHost.CreatePrefab("FireBall", go => {
+			HostParts.Sprite(go);
+			FireBall fireBall = go.AddComponent<FireBall>();
+			fireBall.danger = danger(go, "Danger");
+			fireBall.explosion = HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject;
+		}).GetComponent<FireBall>();
+
+		GameObject bodyObject = HostParts.Child(crab.gameObject, "Body");
+		HostParts.Sprite(bodyObject);
+		HostParts.Box(bodyObject, 3f, 2f);
+		bodyObject.AddComponent<Wobble>();
+		crab.crabBody = bodyObject.AddComponent<CrabBody>();
+		crab.crabBody.solidGround = HostParts.solidGroundMask;
+		crab.crabBody.legWalkers = new CrabLegWalker[] {
+			part<CrabLegWalker>(bodyObject, "LegWalkerLeft", -1f, -1f),
+			part<CrabLegWalker>(bodyObject, "LegWalkerRight", 1f, -1f)
+		};
+
+		GameObject healthObject = HostParts.Child(crab.gameObject, "Health");
+		HostParts.Animator(healthObject, HostParts.Clip("Idle", 1));
+		health(healthObject, 3f, 2f);
+		CrabHealth crabHealth = healthObject.AddComponent<CrabHealth>();
+		crabHealth.clawRight = HostParts.Animator(healthObject, "ClawRight", HostParts.Clip("Idle", 1));
+		crabHealth.hitAnimator = HostParts.Animator(healthObject, "Hit", HostParts.Clip("Hit", 4));
+		crabHealth.explosions = explosions(healthObject, "Explosion", 3);
+		crabHealth.warningLight = HostParts.Animator(healthObject, "WarningLight", HostParts.Clip("Warning", 4, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
+		crabHealth.fire = HostParts.Animator(healthObject, "Fire", HostParts.Clip("Fire", 4, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
+		crabHealth.smokeParticles = new ParticleSystem[] { HostParts.Particles(healthObject, "Smoke") };
+		crabHealth.bigExplosion = HostParts.Animator(healthObject, "BigExplosion", HostParts.Clip("Explosion", 8));
+		crabHealth.spikesColliderTrigger = HostParts.Trigger(healthObject, "SpikesTrigger", 3f, 1f, HostParts.heroMask, 0f, 1.5f);
+		GameObject bottom = HostParts.Child(healthObject, "Bottom", 0f, -1f);
+		crabHealth.bottomCollider = HostParts.Box(bottom, 3f, 0.5f);
+		crab.crabHealth = crabHealth;
+
+		CrabSpikes spikes = healthObject.AddComponent<CrabSpikes>();
+		spikes.colliderTrigger = crabHealth.spikesColliderTrigger;
+		spikes.spikesFront = HostParts.Animator(healthObject, "SpikesFront", HostParts.Clip("Spikes", 4));
+		spikes.spikesBack = HostParts.Animator(healthObject, "SpikesBack", HostParts.Clip("Spikes", 4));
+		spikes.danger = danger(healthObject, "SpikesDanger", 3f, 0.5f);
+		crab.crabSpikes = spikes;
+
+		GameObject clawObject = HostParts.Child(crab.gameObject, "AttackClaw", -2f, 0f);
+		HostParts.Box(clawObject, 1f, 1f, true);
+		HostParts.Animator(clawObject, "Claw", HostParts.Clip("Attack", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Once, "Chop", 4));
+		crab.attackClaw = clawObject.AddComponent<AttackClaw>();
+		crab.attackClaw.danger = danger(clawObject, "Danger");
+		return crab;
+	}
+
+	// ---- World 14, level 1: the endless run ----
+
+	/// <summary>
+	/// The platforms run past the runner hero on three floors and are recycled when they leave the
+	/// screen; speed lines show the speed.
+	/// </summary>
+	public static LevelScenes.Parts world14Level1(string sceneName)
+	{
+		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false);
+		parts.entrance.heroType = Hero.HeroType.RunnerHero;
+		parts.entrance.overrideCurrentHeroType = false;
+		GameObject platforms = HostParts.Child(parts.root, "Platforms");
+		for (int floor = 0; floor < 3; floor++) {
+			for (int i = 0; i < 20; i++) {
+				runnerPlatform(platforms, floor, i * 2f);
+			}
+		}
+		World14Level1 script = parts.root.AddComponent<World14Level1>();
+		script.speedLines = part<SpeedLines>(parts.gameCam.gameObject, "SpeedLines");
+		for (int i = 0; i < 8; i++) {
+			HostParts.Sprite(script.speedLines.gameObject, "Line" + i);
+		}
+		return parts;
+	}
+
+	private static void runnerPlatform(GameObject parent, int floor, float x)
+	{
+		GameObject go = HostParts.Child(parent, "Platform" + floor + "_" + x, x, 4f + floor * 4f);
+		go.layer = SOLID_GROUND;
+		HostParts.Box(go, 2f, 0.5f);
+		RunnerPlatform platform = go.AddComponent<RunnerPlatform>();
+		platform.floor = floor;
+		platform.spriteAnimator = HostParts.Animator(go, "Tile");
+		platform.booster = HostParts.Sprite(go, "Booster").gameObject;
+		GameObject snowMan = HostParts.Child(go, "SnowMan", 0f, 1f);
+		HostParts.Box(snowMan, 1f, 1f, true);
+		snowMan.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;
+		platform.snowMan = snowMan.AddComponent<SnowMan>();
+		GameObject bomb = HostParts.Child(go, "Bomb", 0f, 1f);
+		HostParts.Box(bomb, 1f, 1f, true);
+		platform.bomb = bomb.AddComponent<RunnerBomb>();
+		platform.bomb.runnerPlatform = platform;
+		platform.bomb.explosion = part<RunnerBombExplosion>(bomb, "Explosion");
+		platform.bomb.explosion.gameObject.SetActive(false);
+	}
+
+	// ---- The walking castle ----
+
+	/// <summary>
+	/// A castle walks on four legs (their clips shake the camera) until its door is broken; then
+	/// walking into it leads to the next level.
+	/// </summary>
+	public static LevelScenes.Parts walkingCastle(string sceneName)
+	{
+		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false);
+		WalkingCastle castle = part<WalkingCastle>(parts.root, "WalkingCastle", 30f, 12f);
+		castle.level = parts.level;
+		castle.walk = true;
+		castle.leg1 = castleLeg(castle.gameObject, "Leg1");
+		castle.leg2 = castleLeg(castle.gameObject, "Leg2");
+		castle.leg4 = castleLeg(castle.gameObject, "Leg4");
+		castle.leg5 = castleLeg(castle.gameObject, "Leg5");
+		castle.castleBodyMeshRenderer = HostParts.Renderer(HostParts.Child(castle.gameObject, "Body"));
+		GameObject door = HostParts.Child(castle.gameObject, "Door", -2f, -2f);
+		HostParts.Sprite(door);
+		castle.door = health(door, 1f, 2f);
+		castle.blinkDoor = HostParts.Sprite(castle.gameObject, "BlinkDoor").gameObject;
+		castle.nextLevelColliderTrigger = HostParts.Trigger(castle.gameObject, "NextLevelTrigger", 1f, 2f, HostParts.heroMask, 0f, -2f);
+		return parts;
+	}
+
+	/// <summary>
+	/// A leg's walk cycle: 200 frames, the feet shaking the ground now and then.
+	/// </summary>
+	private static tk2dSpriteAnimator castleLeg(GameObject parent, string name)
+	{
+		tk2dSpriteAnimationClip walk = HostParts.Clip("Walk", 200, 30f, tk2dSpriteAnimationClip.WrapMode.Loop, "Shake", 40);
+		walk.frames[140].triggerEvent = true;
+		walk.frames[140].eventInfo = "Shake";
+		return HostParts.Animator(parent, name, walk);
+	}
+}
