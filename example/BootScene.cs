@@ -6,7 +6,8 @@ using UnityEngine;
 /// Scene 0 as the game's first scene holds it: the GameManager object with the managers it
 /// requires, the other managers that ObjectPool hands out, and the GameGUI with its camera, cursor
 /// and menu prefabs. Objects are made in the order their Awakes need each other: the pause manager
-/// first, the GUI before the user manager (which reads the GUI's system menu).
+/// after the Steam manager (it listens to the Steam overlay once Steam is started), the GUI before
+/// the user manager (which reads the GUI's system menu).
 /// </summary>
 internal static class BootScene
 {
@@ -15,8 +16,8 @@ internal static class BootScene
 	public static void Build(GameHost.LevelOrderSetup setup)
 	{
 		Camera guiCamera = GuiPrefabs.BuildCamera();
-		buildPauseManager(guiCamera);
 		buildGameManager(setup);
+		buildPauseManager(guiCamera);
 		buildControllerManager();
 		buildPlayerManager();
 		new GameObject("CarryOverLevelData").AddComponent<CarryOverLevelData>();
@@ -53,6 +54,7 @@ internal static class BootScene
 		go.AddComponent<GameManager>();
 		go.AddComponent<SteamManager>();
 		go.AddComponent<DebugOverlay>();
+		go.GetComponent<MusicManager>().rainbowMusic = HostParts.Silence("RainbowMusic");
 
 		LevelOrderManager levelOrderManager = go.GetComponent<LevelOrderManager>();
 		levelOrderManager.orderedLevels = setup.orderedLevels;

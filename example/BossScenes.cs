@@ -326,7 +326,7 @@ internal static class BossScenes
 		script.shipBigExplosion.SetActive(false);
 		script.silenceClip = HostParts.Silence("Silence");
 
-		GameObject heroObject = HostParts.Child(parts.root, "World5Hero", 8f, 3f);
+		GameObject heroObject = HostParts.Child(parts.root, "World5Hero", 36f, 3f);
 		ResourcePrefabs.beamHero<RegularHero>(heroObject, typeof(AIControls));
 		heroObject.GetComponent<Hero>().level = parts.level;
 		script.hero = heroObject.AddComponent<World5Hero>();
@@ -353,9 +353,11 @@ internal static class BossScenes
 			fireBall.explosion = HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject;
 		}).GetComponent<FireBall>();
 
+		// The body walks; its sprite (the Health object) moves with it and is larger than its
+		// collider, so beams reach the Health first.
 		GameObject bodyObject = HostParts.Child(crab.gameObject, "Body");
 		HostParts.Sprite(bodyObject);
-		HostParts.Box(bodyObject, 3f, 2f);
+		HostParts.Box(bodyObject, 2f, 1f);
 		bodyObject.AddComponent<Wobble>();
 		crab.crabBody = bodyObject.AddComponent<CrabBody>();
 		crab.crabBody.solidGround = HostParts.solidGroundMask;
@@ -364,9 +366,10 @@ internal static class BossScenes
 			part<CrabLegWalker>(bodyObject, "LegWalkerRight", 1f, -1f)
 		};
 
-		GameObject healthObject = HostParts.Child(crab.gameObject, "Health");
+		// CrabHealth's stages are thresholds of an amount of 15 (300 / 20).
+		GameObject healthObject = HostParts.Child(bodyObject, "Health");
 		HostParts.Animator(healthObject, HostParts.Clip("Idle", 1));
-		health(healthObject, 3f, 2f);
+		health(healthObject, 3f, 2f).maxAmount = 15f;
 		CrabHealth crabHealth = healthObject.AddComponent<CrabHealth>();
 		crabHealth.clawRight = HostParts.Animator(healthObject, "ClawRight", HostParts.Clip("Idle", 1));
 		crabHealth.hitAnimator = HostParts.Animator(healthObject, "Hit", HostParts.Clip("Hit", 4));
@@ -417,7 +420,32 @@ internal static class BossScenes
 		for (int i = 0; i < 8; i++) {
 			HostParts.Sprite(script.speedLines.gameObject, "Line" + i);
 		}
+		runnerBoss(parts, script);
 		return parts;
+	}
+
+	/// <summary>
+	/// The boss chasing the runners from behind: it eats the platforms its mouth touches and takes
+	/// 10 of its 50 health from each bomb that goes off beside it; when dead it falls, explodes and
+	/// the next level follows.
+	/// </summary>
+	private static RunnerBoss runnerBoss(LevelScenes.Parts parts, World14Level1 script)
+	{
+		RunnerBoss boss = part<RunnerBoss>(parts.root, "RunnerBoss", -3f, 4f);
+		HostParts.Animator(boss.gameObject, HostParts.Clip("Boss", 1));
+		boss.world14Level1 = script;
+		boss.runnerBossTransform = HostParts.Child(parts.root, "RunnerBossPoint", -3f, 4f).transform;
+		boss.health = health(boss.gameObject, 3f, 3f);
+		boss.health.maxAmount = 50f;
+		boss.bladeRotator = HostParts.Sprite(boss.gameObject, "Blade").gameObject.AddComponent<Rotator>();
+		boss.bladeSwoosh = HostParts.Sprite(boss.gameObject, "BladeSwoosh");
+		boss.mouthTrigger = HostParts.Trigger(boss.gameObject, "Mouth", 1f, 2f, HostParts.solidGroundMask, 2f, 0f);
+		boss.grassParticles = HostParts.Particles(boss.gameObject, "Grass");
+		boss.rocksParticles = HostParts.Particles(boss.gameObject, "Rocks");
+		boss.cloudParticles = HostParts.Particles(boss.gameObject, "Clouds");
+		boss.explosion = HostParts.Animator(boss.gameObject, "Explosion", HostParts.Clip("Explosion", 8));
+		boss.explosion.gameObject.SetActive(false);
+		return boss;
 	}
 
 	private static void runnerPlatform(GameObject parent, int floor, float x)
@@ -437,7 +465,7 @@ internal static class BossScenes
 		HostParts.Box(bomb, 1f, 1f, true);
 		platform.bomb = bomb.AddComponent<RunnerBomb>();
 		platform.bomb.runnerPlatform = platform;
-		platform.bomb.explosion = part<RunnerBombExplosion>(bomb, "Explosion");
+		platform.bomb.explosion = HostParts.Animator(bomb, "Explosion", HostParts.Clip("Explosion", 8)).gameObject.AddComponent<RunnerBombExplosion>();
 		platform.bomb.explosion.gameObject.SetActive(false);
 	}
 
@@ -475,5 +503,186 @@ internal static class BossScenes
 		walk.frames[140].triggerEvent = true;
 		walk.frames[140].eventInfo = "Shake";
 		return HostParts.Animator(parent, name, walk);
+	}
+
+	// ---- Bosses of levels that are not among these scenes ----
+	// Each is built under parent around (x, y), with the parts its code reads; the tests put them
+	// into a level that is being played.
+
+	private static Transform point(GameObject parent, string name, float x, float y)
+	{
+		return HostParts.Child(parent, name, x, y).transform;
+	}
+
+	private static GameObject inactive(GameObject go)
+	{
+		go.SetActive(false);
+		return go;
+	}
+
+	private static tk2dSpriteAnimator explosion(GameObject parent, string name = "Explosion")
+	{
+		return HostParts.Animator(parent, name, HostParts.Clip("Explosion", 8));
+	}
+
+	/// <summary>
+	/// The cake boss dives from the sky to hover over the spikes; a fat hero pressing the weak spot
+	/// under it opens its lid and lays bare its brain, whose every death costs the body a stage.
+	/// </summary>
+	internal static CakeBoss cakeBoss(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "CakeBossLevel", x, y);
+		CakeBoss boss = part<CakeBoss>(go, "CakeBoss", 0f, 12f);
+		boss.sky = point(go, "Sky", 0f, 12f);
+		boss.spikesHigh = point(go, "SpikesHigh", 0f, -0.5f);
+		boss.spikesHover = point(go, "SpikesHover", 0f, 0f);
+		boss.spikesLow = point(go, "SpikesLow", 0f, -1f);
+
+		GameObject body = HostParts.Child(boss.gameObject, "Body", 0f, 2.5f);
+		HostParts.Animator(body, HostParts.Clip("High", 1));
+		HostParts.Box(body, 2f, 1f);
+		boss.body = body.AddComponent<CakeBossBody>();
+		boss.body.explosion1 = explosion(body, "Explosion1");
+		boss.body.explosion2 = explosion(body, "Explosion2");
+		boss.body.explosion3 = explosion(body, "Explosion3");
+		boss.body.bigExplosion = explosion(body, "BigExplosion");
+
+		GameObject brain = HostParts.Child(boss.gameObject, "Brain", 0f, 5f);
+		boss.brain = health(brain, 2f, 1f);
+		boss.brainHit = HostParts.Sprite(brain, "Hit").gameObject;
+		boss.brainFire = HostParts.Child(brain, "Fire");
+		HostParts.Animator(boss.brainFire, "Flame", HostParts.Clip("Flame", 4));
+		boss.brainGlow = HostParts.Sprite(brain, "Glow");
+
+		// The weak spot sits low in front of the hovering boss (which faces left at scale -1).
+		GameObject weakness = HostParts.Child(boss.gameObject, "Weakness", 1.5f, 0.5f);
+		HostParts.Animator(weakness, HostParts.Clip("YellowOn", 1));
+		HostParts.Box(weakness, 1f, 1f);
+		boss.weakness = weakness.AddComponent<CakeBossWeakness>();
+		boss.weakness.layerMask = HostParts.heroMask;
+
+		boss.lid = HostParts.Sprite(boss.gameObject, "Lid").gameObject.AddComponent<CakeBossLid>();
+		boss.lid.body = boss.body;
+		boss.jets = HostParts.Sprite(boss.gameObject, "Jets").gameObject.AddComponent<CakeBossJets>();
+		boss.backpack = HostParts.Child(boss.gameObject, "Backpack").AddComponent<CakeBossBackpack>();
+		boss.backpack.body = boss.body;
+		boss.backpack.back = HostParts.Sprite(boss.backpack.gameObject, "Back");
+		boss.backpack.front = HostParts.Sprite(boss.backpack.gameObject, "Front");
+		boss.backpack.missiles = new CakeBossMissile[] { cakeBossMissile(boss.backpack.gameObject) };
+		return boss;
+	}
+
+	/// <summary>
+	/// A missile's launch clip raises "blast"; its blast, its drop to the ground and the drop's
+	/// explosion are found by their default clips.
+	/// </summary>
+	private static CakeBossMissile cakeBossMissile(GameObject parent)
+	{
+		GameObject go = HostParts.Child(parent, "Missile");
+		HostParts.Animator(go, HostParts.Clip("Launch", 8, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "blast", 4));
+		HostParts.Animator(go, "Blast", HostParts.Clip("Blastoff", 8));
+		GameObject drop = HostParts.Animator(go, "Drop", HostParts.Clip("Drop", 8)).gameObject;
+		GameObject spark = HostParts.Animator(drop, "Spark", HostParts.Clip("ExplosionSpark", 8)).gameObject;
+		HostParts.Box(spark, 2f, 2f, true);
+		spark.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;
+		CakeBossMissile missile = go.AddComponent<CakeBossMissile>();
+		missile.solidGround = HostParts.solidGroundMask;
+		return missile;
+	}
+
+	/// <summary>
+	/// The guts boss: a head with eight lives behind a shield, an axe it swings, the acid it drops,
+	/// and the points it moves between.
+	/// </summary>
+	internal static GutsBoss gutsBoss(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "GutsBossLevel", x, y);
+		GutsBoss boss = part<GutsBoss>(go, "GutsBoss", 0f, 10f);
+		boss.idlePosition = point(go, "Idle", 0f, 0f);
+		boss.upPosition = point(go, "Up", 0f, 6f);
+		boss.dropLeftPosition = point(go, "DropLeft", -8f, 4f);
+		boss.dropRightPosition = point(go, "DropRight", 8f, 4f);
+		boss.sweepLeftPosition = point(go, "SweepLeft", -8f, -3f);
+		boss.sweepRightPosition = point(go, "SweepRight", 8f, -3f);
+		boss.explosion = explosion(boss.gameObject);
+		inactive(boss.explosion.gameObject);
+
+		GameObject head = HostParts.Child(boss.gameObject, "Head");
+		HostParts.Sprite(head);
+		health(head, 2f, 2f);
+		GutsBossHead gutsHead = head.AddComponent<GutsBossHead>();
+		gutsHead.hit = HostParts.Sprite(head, "Hit").gameObject;
+		gutsHead.heart = HostParts.Animator(head, "Heart", HostParts.Clip("Beat", 8, 24f, tk2dSpriteAnimationClip.WrapMode.Loop));
+		gutsHead.explosion = explosion(head);
+		inactive(gutsHead.explosion.gameObject);
+		boss.head = gutsHead;
+
+		// The shield is larger than the head, so beams meet it first.
+		GameObject shield = HostParts.Child(boss.gameObject, "Shield");
+		HostParts.Sprite(shield);
+		health(shield, 3f, 3f);
+		shield.AddComponent<Blink>();
+		boss.shield = shield.AddComponent<GutsBossShield>();
+
+		boss.axe = danger(boss.gameObject, "Axe", 1f, 2f).gameObject;
+		HostParts.Sprite(boss.axe);
+		boss.axe.AddComponent<GutsBossAxe>();
+		boss.acidDropPrefab = EngineHost.CreatePrefab("AcidDrop", acid => {
+			HostParts.Sprite(acid);
+			HostParts.Box(acid, 0.5f, 0.5f, true);
+			acid.AddComponent<ColliderTrigger>().layerMask = HostParts.solidGroundMask | HostParts.heroMask;
+			AcidDrop drop = acid.AddComponent<AcidDrop>();
+			drop.acidPop = HostParts.Particles(acid, "Pop");
+		}).GetComponent<AcidDrop>();
+		return boss;
+	}
+
+	/// <summary>
+	/// The spaceship: a swinging body, three boosters to shoot down, the fire whose clip raises
+	/// "Warn" and "ShowBeam", the eye, the explosions and the shipettes it launches.
+	/// </summary>
+	internal static Ship ship(GameObject parent, float x, float y)
+	{
+		Ship ship = part<Ship>(parent, "Ship", x, y);
+		GameObject body = HostParts.Child(ship.gameObject, "Body");
+		HostParts.Box(body, 6f, 2f);
+		ship.shipBody = body.AddComponent<ShipBody>();
+		ship.goBlackSprites = new tk2dSprite[] { HostParts.Sprite(body) };
+		ship.boosters = new ShipBooster[3];
+		for (int i = 0; i < 3; i++) {
+			GameObject booster = HostParts.Child(ship.gameObject, "Booster" + i, i * 2f - 2f, -1.5f);
+			HostParts.Sprite(booster);
+			health(booster, 1f, 1f);
+			ship.boosters[i] = booster.AddComponent<ShipBooster>();
+			ship.boosters[i].explosion = inactive(explosion(booster).gameObject);
+		}
+
+		tk2dSpriteAnimationClip fireClip = HostParts.Clip("Fire", 20, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Warn", 2);
+		fireClip.frames[10].triggerEvent = true;
+		fireClip.frames[10].eventInfo = "ShowBeam";
+		GameObject fire = HostParts.Animator(ship.gameObject, "Fire", fireClip).gameObject;
+		ship.shipFire = fire.AddComponent<ShipFire>();
+		ship.shipFire.beam = HostParts.Animator(fire, "Beam", HostParts.Clip("Beam", 30)).gameObject;
+		ship.shipFire.flash = HostParts.Sprite(fire, "Flash").gameObject;
+		ship.shipFire.beamParticles = HostParts.Particles(fire, "BeamParticles");
+		ship.shipFire.danger = danger(fire, "Danger", 1f, 20f);
+		ship.shipFire.solidGround = HostParts.solidGroundMask;
+
+		ship.eye = HostParts.Animator(ship.gameObject, "Eye", HostParts.Clip("Eye", 8));
+		ship.eye.gameObject.AddComponent<ShipEye>();
+		ship.shipExplosions = part<ShipExplosions>(ship.gameObject, "Explosions");
+		explosions(ship.shipExplosions.gameObject, "Explosion", 3);
+		ship.bigExplosion = inactive(explosion(ship.gameObject, "BigExplosion").gameObject);
+		ship.shipetteSpawnPoint = point(ship.gameObject, "ShipetteSpawnPoint", 0f, -1f);
+		ship.shipettePrefab = EngineHost.CreatePrefab("Shipette", go => {
+			HostParts.Sprite(go);
+			HostParts.Box(go, 0.5f, 0.5f, true);
+			go.AddComponent<TrailRenderer>();
+			go.AddComponent<ColliderTrigger>().layerMask = HostParts.solidGroundMask;
+			Shipette shipette = go.AddComponent<Shipette>();
+			shipette.health = health(HostParts.Child(go, "Health"), 0.5f, 0.5f);
+			shipette.explosion = inactive(explosion(go).gameObject);
+		});
+		return ship;
 	}
 }

@@ -137,7 +137,8 @@ internal static class GuiPrefabs
 	}
 
 	/// <summary>
-	/// One hat option (a sprite showing the hat), which the menu copies into its grid.
+	/// One hat option (a sprite showing the hat), which the menu copies into its grid: ten by six,
+	/// room for every hat (1 to HatsManager.MAX_HAT_NUM).
 	/// </summary>
 	private static HatsMenu hatsMenu()
 	{
@@ -145,6 +146,8 @@ internal static class GuiPrefabs
 			HatMenuOption hat = option<HatMenuOption>(go, MenuOption.Action.ShowHatsMenu, "");
 			HostParts.Sprite(hat.gameObject, "Hat");
 			HatsMenu menu = go.AddComponent<HatsMenu>();
+			menu.menuOptionsWidth = 10;
+			menu.menuOptionsHeight = 6;
 			menu.backButton = option(go, MenuOption.Action.Back, "Back");
 		}).GetComponent<HatsMenu>();
 	}

@@ -113,14 +113,18 @@ internal static class ItemPrefabs
 		go.AddComponent<BreakableBlock>();
 	}
 
+	/// <summary>
+	/// A block heroes run into: its collider is a trigger (on a solid ground layer the heroes'
+	/// wall triggers would stop them short of touching it), and touching it turns the level.
+	/// </summary>
 	private static void rotatorBlock(GameObject go, Level.ScreenRotationDirection rotationDirection)
 	{
-		solid(go);
+		HostParts.Box(go, 1f, 1f, true);
 		HostParts.Animator(go, HostParts.Clip("Idle", 1), HostParts.Clip("Activate", 8));
 		go.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;
 		RotatorBlock block = go.AddComponent<RotatorBlock>();
 		block.screenRotationDirection = rotationDirection;
-		block.nonActivatedLayer = LayerMask.NameToLayer("SolidGround");
+		block.nonActivatedLayer = LayerMask.NameToLayer("Default");
 		block.activatedLayer = LayerMask.NameToLayer("Default");
 	}
 

@@ -108,6 +108,12 @@ internal static class LevelScenes
 		}
 
 		Level level = parts.level;
+		int world;
+		if (int.TryParse(sceneName.Substring(0, 2), out world) && world > 0) {
+			// The levels of a world share its theme, which fades in over the last one.
+			level.musicClip = worldMusic(world);
+			level.fadeMusic = true;
+		}
 		level.gameCam = parts.gameCam;
 		level.followCams = new FollowCam[] { parts.followCam };
 		level.terrainGenerators = new TerrainGenerator[] { parts.terrain };
@@ -120,6 +126,21 @@ internal static class LevelScenes
 		return parts;
 	}
 
+	private static readonly Dictionary<int, AudioClip> _worldMusic = new Dictionary<int, AudioClip>();
+
+	/// <summary>
+	/// One blank theme for each world (made again after an engine reset destroyed it).
+	/// </summary>
+	private static AudioClip worldMusic(int world)
+	{
+		AudioClip clip;
+		if (!_worldMusic.TryGetValue(world, out clip) || clip == null) {
+			clip = HostParts.Silence("World" + world + "Music");
+			_worldMusic[world] = clip;
+		}
+		return clip;
+	}
+
 	/// <summary>
 	/// Adds a script to the level's root after the level is complete (scripts that require Level
 	/// find it there).
@@ -130,18 +151,17 @@ internal static class LevelScenes
 	}
 
 	/// <summary>
-	/// A video quad in front of the level camera; the movie itself is art that is not here, so it
-	/// has no path. It plays in the level's view rather than full screen, so the menu button opens
-	/// the pause menu (a full-screen video would take the button to skip it, and this one never
-	/// ends).
+	/// A full-screen video quad in front of the level camera, playing
+	/// StreamingAssets/~/&lt;moviePath&gt;.ogv of the data folder (null: the level loads one itself).
+	/// The movies are art that is not here: without the file the player waits and shows nothing.
 	/// </summary>
-	private static VideoPlayer videoPlayer(Parts parts)
+	private static VideoPlayer videoPlayer(Parts parts, string moviePath = null)
 	{
 		GameObject go = HostParts.Child(parts.gameCam.gameObject, "VideoPlayer");
 		go.transform.localPosition = new Vector3(0f, 0f, 10f);
 		HostParts.Renderer(go);
 		VideoPlayer player = go.AddComponent<VideoPlayer>();
-		player.isFullscreen = false;
+		player.streamingMoviePath = moviePath;
 		return player;
 	}
 
@@ -156,8 +176,9 @@ internal static class LevelScenes
 	{
 		Parts parts = level(sceneName, null, FLOOR_ROWS, false);
 		parts.entrance.autoSpawnEnabled = false;
-		videoPlayer(parts);
+		videoPlayer(parts, "HubIntro");
 		HubIntro intro = script<HubIntro>(parts);
+		intro.videoAudio = HostParts.Silence("HubIntroAudio");
 		intro.outsideTrigger = HostParts.Trigger(parts.root, "OutsideTrigger", 1f, 4f, HostParts.heroMask, parts.width - 2f, FLOOR_ROWS + 2f);
 		return parts;
 	}
@@ -170,8 +191,9 @@ internal static class LevelScenes
 	{
 		Parts parts = level(sceneName);
 		parts.entrance.autoSpawnEnabled = false;
-		videoPlayer(parts);
+		videoPlayer(parts, "HubDisk2Intro");
 		HubDisk2Intro intro = script<HubDisk2Intro>(parts);
+		intro.videoAudio = HostParts.Silence("HubDisk2IntroAudio");
 		intro.outsideTrigger = HostParts.Trigger(parts.root, "OutsideTrigger", 1f, 4f, HostParts.heroMask, parts.width / 2f, FLOOR_ROWS + 2f);
 		return parts;
 	}
@@ -215,12 +237,15 @@ internal static class LevelScenes
 		userLevel.waterTerrainGenerator.isWater = true;
 		userLevel.terrainGeneratorAVisible = terrain(parts, "TerrainAVisible", 0);
 		userLevel.terrainGeneratorBVisible = terrain(parts, "TerrainBVisible", 0);
-		userLevel.terrainGenerators = new TerrainGenerator[] { userLevel.terrainGeneratorAVisible, userLevel.terrainGeneratorBVisible, userLevel.waterTerrainGenerator };
+		userLevel.terrainGenerators = new TerrainGenerator[] { userLevel.terrainGeneratorA, userLevel.terrainGeneratorB, userLevel.terrainGeneratorAVisible, userLevel.terrainGeneratorBVisible, userLevel.waterTerrainGenerator };
 		userLevel.safeAreaBounds = parts.safeArea.GetComponent<SafeAreaBounds>();
 		userLevel.heroPositioner = heroPositioner(parts, "HeroPositioner");
 		userLevel.exitPortalPositioner = heroPositioner(parts, "ExitPortalPositioner");
 		userLevel.entrancePoint = parts.entrance;
 		userLevel.exitPoint = parts.exit;
+		// A finished user level asks for a rating and goes to the hub (UserGeneratedLevel); a
+		// play-test's exit leads back to the editor instead.
+		parts.exit.levelToLoad = EntranceExitPoint.LevelToLoad.Nothing;
 		GameObject background = HostParts.Child(parts.root, "Background");
 		HostParts.Renderer(background);
 		HostParts.ZLayer(background, ZLayerGroup.ZLayerGroupName.Background);
@@ -269,6 +294,12 @@ internal static class LevelScenes
 		hub.house2Outside = HostParts.Sprite(parts.root, "House2Outside").gameObject;
 		hub.smashInMaterial1 = HostParts.BlankMaterial();
 		hub.smashInMaterial2 = HostParts.BlankMaterial();
+		hub.moviePath1 = "SmashIn1";
+		hub.moviePath2 = "SmashIn2";
+		hub.movieAudio1 = HostParts.Silence("SmashIn1Audio");
+		hub.movieAudio2 = HostParts.Silence("SmashIn2Audio");
+		hub.silenceMusic = HostParts.Silence("Silence");
+		hub.slowMainTheme = HostParts.Silence("SlowMainTheme");
 		hub.fullScreenQuadRenderer = HostParts.Renderer(HostParts.Child(parts.gameCam.gameObject, "FullScreenQuad"));
 
 		parts.camBounds.bounds = new Rect(0f, 0f, middle, parts.height);

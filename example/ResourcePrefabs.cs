@@ -283,6 +283,7 @@ internal static class ResourcePrefabs
 		HostParts.Renderer(beamObject);
 		HeroBeamAnimator beam = beamObject.AddComponent<HeroBeamAnimator>();
 		beam.beamTarget = go.GetComponent<HeroBeamTarget>();
+		beam.beamSound = HostParts.Silence("Beam");
 		beam.beamParticleSystem = HostParts.Particles(beamObject, "BeamParticles");
 		beam.beamPopParticleSystem = HostParts.Particles(beamObject, "BeamPop");
 		beam.radialGlow = HostParts.Renderer(HostParts.Child(beamObject, "RadialGlow"));
@@ -355,10 +356,12 @@ internal static class ResourcePrefabs
 	}
 
 	/// <summary>
-	/// A tile-sized trigger that notes the heroes passing it.
+	/// A tile-sized trigger that notes the heroes passing it; like the hero triggers it is on
+	/// Ignore Raycast, so it stops no beam.
 	/// </summary>
 	private static void safeSpot(GameObject go)
 	{
+		go.layer = HERO_TRIGGER_LAYER;
 		HostParts.Box(go, 1f, 1f, true);
 		go.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;
 		go.AddComponent<SafeSpot>();

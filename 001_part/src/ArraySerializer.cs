@@ -6,7 +6,9 @@ using System.Text;
 /// <summary>
 /// Turns float, int and string arrays into bytes (cloud files) or a string (PlayerPrefs) and back;
 /// each reader takes exactly what its writer made. A null array is written as an empty one, and
-/// empty data reads back as an empty array. Malformed data throws.
+/// empty data reads back as an empty array. The byte readers keep every whole value and drop a
+/// cut-short tail, since the cloud loads that call them have no error path; the string readers
+/// throw on malformed text, which the PlayerPrefs loads catch and retry.
 /// Bytes: floats and ints are 4 little-endian bytes each; each string is its UTF-8 byte count
 /// (4 bytes) followed by its UTF-8 bytes.
 /// Strings: numbers are comma-separated in invariant culture (floats round-trip); each string is
@@ -61,11 +63,6 @@ public static class ArraySerializer
 		{
 			return new int[0];
 		}
-		if (bytes.Length % 4 != 0)
-		{
-			throw new FormatException("ArraySerializer: " + bytes.Length + " bytes is not a whole number of 4-byte values");
-		}
-
 		int[] array = new int[bytes.Length / 4];
 		for (int i = 0; i < array.Length; i++)
 		{
@@ -101,13 +98,13 @@ public static class ArraySerializer
 			{
 				if (bytes.Length - position < 4)
 				{
-					throw new FormatException("ArraySerializer: string length cut short at byte " + position);
+					break;
 				}
 				int length = readInt(bytes, position);
 				position += 4;
 				if (length < 0 || length > bytes.Length - position)
 				{
-					throw new FormatException("ArraySerializer: string of " + length + " bytes does not fit at byte " + position);
+					break;
 				}
 				array.Add(Encoding.UTF8.GetString(bytes, position, length));
 				position += length;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -223,6 +224,8 @@ public class Controls : MonoBehaviour
 	// The slot the menu key (Escape, or Backspace for the arrows half) took when it went down,
 	// per keyboard half; it keeps that slot while held.
 	private int[] _menuKeySlot = new int[] { -1, -1, -1 };
+	// Enter or Escape held when a text field closed: they count again once let go.
+	private HashSet<KeyCode> _textInputKeys = new HashSet<KeyCode>();
 
 	private Player _player;
 	private Controller _controllerToCheck;
@@ -581,10 +584,13 @@ public class Controls : MonoBehaviour
 			if (Input.GetKey(KeyCode.Return) || Input.GetKey(KeyCode.KeypadEnter)) press(Button.SPACE, controller);
 			if (Input.GetKey(KeyCode.Escape)) press(Button.E, controller);
 			_menuKeySlot[side] = -1;
+			foreach (KeyCode key in new KeyCode[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Escape })
+				if (Input.GetKey(key)) _textInputKeys.Add(key);
 		}
 		else
 		{
 			Vector2 move = Vector2.zero;
+			_textInputKeys.RemoveWhere(key => !Input.GetKey(key));
 
 			if (leftHalf)
 			{
@@ -598,7 +604,7 @@ public class Controls : MonoBehaviour
 					press(Button.SPACE, controller);
 				}
 				if (Input.GetKey(KeyCode.W)) press(Button.Jump, controller);
-				readMenuKey(Input.GetKey(KeyCode.Escape), side, controller);
+				readMenuKey(keyHeld(KeyCode.Escape), side, controller);
 				if (Input.GetKey(KeyCode.X)) press(Button.MenuDelete, controller);
 				if (Input.GetKey(KeyCode.H)) press(Button.MenuInsert, controller);
 				if (Input.GetKey(KeyCode.LeftShift)) press(Button.Dance, controller);
@@ -626,7 +632,7 @@ public class Controls : MonoBehaviour
 				move += arrows;
 
 				if (Input.GetKey(KeyCode.UpArrow)) press(Button.Jump, controller);
-				if (Input.GetKey(KeyCode.Return) || Input.GetKey(KeyCode.KeypadEnter))
+				if (keyHeld(KeyCode.Return) || keyHeld(KeyCode.KeypadEnter))
 				{
 					press(Button.SignIn, controller);
 					press(Button.MenuOk, controller);
@@ -645,6 +651,11 @@ public class Controls : MonoBehaviour
 		}
 
 		if (leftHalf) readMouse(controller);
+	}
+
+	private bool keyHeld(KeyCode key)
+	{
+		return Input.GetKey(key) && !_textInputKeys.Contains(key);
 	}
 
 	private Vector2 readKeyDirections(KeyCode left, KeyCode right, KeyCode down, KeyCode up, Controller controller)

@@ -1095,6 +1095,7 @@ public class LevelCreator : MonoBehaviour {
 	
 	void setCanBeCompleted(bool canBeCompleted){
 		_canBeCompleted = canBeCompleted;
+		_level.levelData.canBeCompleted = _canBeCompleted;
 		if(_canBeCompleted){
 			menu.playItem.sprite.SetSprite("PlayTestOk");
 		}else{

@@ -449,8 +449,6 @@ public class Player
 		// The last joined player can leave only when forced.
 		if (_playerManager.joinedPlayers.Count > 1 || force)
 		{
-			Unpair();
-			
 			if (_isJoined)
 			{
 				if (user != null)
@@ -465,6 +463,10 @@ public class Player
 				}
 				
 				endSession();
+				
+				// Unpaired only now: unpairing turns the player into the guest, and the leaving
+				// user is the one saved above and reported as stopped.
+				Unpair();
 				
 				resetController();
 				

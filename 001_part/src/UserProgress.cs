@@ -189,8 +189,8 @@ public class UserProgress {
     }
 
     void handleLoadProgressComplete(UserProgressData progressData, bool success) {
-        // The handler is removed before any retry so that Load, when retried or re-entered, does
-        // not fire this handler twice.
+        // The handler is removed on each result and added back only for a retry, so each Load
+        // reports here once.
         progressData.onLoadCompleted -= handleLoadProgressComplete;
         if (success) {
             loadProgress();
@@ -198,6 +198,7 @@ public class UserProgress {
             Debug.LogWarning("Failed to load progress data for " + progressData.levelOrder.ToString() + ". Will retry...");
             // Retries share one counter across stats and all level orders, so five failures in
             // total end initialization.
+            progressData.onLoadCompleted += handleLoadProgressComplete;
             _callDelayer.DelayCall(progressData.Load, INITIALIZE_RETRY_DELAY);
             _initializeRetriesLeft--;
         } else {
@@ -284,6 +285,7 @@ public class UserProgress {
             saveProgress();
         } else if (_saveRetriesLeft > 0) {
             Debug.LogWarning("Failed to save progress data for " + progressData.levelOrder.ToString() + ". Will retry...");
+            progressData.onSaveCompleted += handleSaveProgressComplete;
             _callDelayer.DelayCall(progressData.Save, SAVE_RETRY_DELAY);
             _saveRetriesLeft--;
         } else {

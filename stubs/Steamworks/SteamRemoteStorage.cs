@@ -36,10 +36,18 @@ namespace Steamworks
 			{
 				return false;
 			}
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			using (FileStream stream = File.Open(path, FileMode.Create))
+			// A write the disk refuses fails as Steam's does: false, nothing thrown.
+			try
 			{
-				stream.Write(pvData, 0, cubData);
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				using (FileStream stream = File.Open(path, FileMode.Create))
+				{
+					stream.Write(pvData, 0, cubData);
+				}
+			}
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+			{
+				return false;
 			}
 			return true;
 		}

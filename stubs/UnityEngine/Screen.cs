@@ -1,4 +1,4 @@
-// Stand-in for Unity's Screen: a 1280x720 window whose size, full-screen flag and cursor settings keep what is set.
+// Stand-in for Unity's Screen: a 1280x720 window whose size, full-screen flag and cursor settings keep what is set; as Unity's player does, SetResolution keeps the size and full-screen flag in PlayerPrefs and a start reads them back.
 namespace UnityEngine
 {
 	public static class Screen
@@ -12,16 +12,26 @@ namespace UnityEngine
 		static bool _lockCursor;
 		static bool _showCursor = true;
 
+		const string WidthKey = "Screenmanager Resolution Width";
+		const string HeightKey = "Screenmanager Resolution Height";
+		const string FullScreenKey = "Screenmanager Is Fullscreen mode";
+
 		static Screen()
 		{
+			load();
 			EngineHost.onReset += () =>
 			{
-				_width = DefaultWidth;
-				_height = DefaultHeight;
-				_fullScreen = false;
+				load();
 				_lockCursor = false;
 				_showCursor = true;
 			};
+		}
+
+		static void load()
+		{
+			_width = PlayerPrefs.GetInt(WidthKey, DefaultWidth);
+			_height = PlayerPrefs.GetInt(HeightKey, DefaultHeight);
+			_fullScreen = PlayerPrefs.GetInt(FullScreenKey, 0) == 1;
 		}
 
 		public static int width { get { return _width; } }
@@ -50,6 +60,9 @@ namespace UnityEngine
 			_width = width;
 			_height = height;
 			_fullScreen = fullscreen;
+			PlayerPrefs.SetInt(WidthKey, width);
+			PlayerPrefs.SetInt(HeightKey, height);
+			PlayerPrefs.SetInt(FullScreenKey, fullscreen ? 1 : 0);
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)

@@ -1,0 +1,78 @@
+using UnityEngine;
+using Xunit;
+using Pads = tinyAPI.Controllers;
+
+/// <summary>
+/// Job 5: the hub's portals and the choice of the level an exit leads to.
+/// </summary>
+public class HubTests : GameTest
+{
+	private const string WORLD_3 = "03-010-World3Level1";
+
+	private static PortalBall portalBall(int world)
+	{
+		return (PortalBall)GameHost.currentLevel.GetComponent<HubLevel>().worldEntrancePoints[world - 1].portal;
+	}
+
+	private static Player bootInTheHubAndJoin()
+	{
+		GameHost.Boot(LevelOrderManager.LevelOrder.Story, GameHost.HUB_LEVEL);
+		Assert.True(GameHost.RunUntilLevelStarted());
+		Assert.False(portalBall(3).gameObject.activeSelf);
+		Player player = FlowHost.JoinWithPad();
+		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 300));
+		return player;
+	}
+
+	[Fact]
+	public void BreakingAPortalBallAndWalkingIntoItsPortalGoesToThatWorld()
+	{
+		bootInTheHubAndJoin();
+		PortalBall world3 = portalBall(3);
+		Assert.True(world3.gameObject.activeSelf);
+
+		world3.health.ApplyDamage(world3.health.maxAmount);
+		Assert.True(EngineHost.RunUntil(() => world3.portal.activeSelf, 60));
+		Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f);
+		LevelFlowTests.GoesTo(() => { }, WORLD_3, 2);
+	}
+
+	[Fact]
+	public void BallPortalsExistWhileUnlockedAndSayNewUntilTheirLevelIsCompleted()
+	{
+		Player player = bootInTheHubAndJoin();
+		PortalBall world3 = portalBall(3);
+		PortalBall world4 = portalBall(4);
+		Assert.True(world3.gameObject.activeSelf);
+		Assert.True(world3.newText.gameObject.activeSelf);
+		Assert.False(world4.gameObject.activeSelf);
+
+		player.user.progress.LevelCompleted(player, player.hero, WORLD_3, true, new UserAchievement.LevelAchievementData());
+		Assert.True(EngineHost.RunUntil(() => world4.gameObject.activeSelf && !world3.newText.gameObject.activeSelf, 120));
+		Assert.True(world4.newText.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnExitLeadsWhereItsChoiceSaysAndAPortalToNothingKeepsThePartyInTheLevel()
+	{
+		FlowHost.Boot(LevelOrderManager.LevelOrder.Story, GameHost.HUB_LEVEL, GameHost.STORY_LEVELS, "10-090-World10Level9", false, true);
+		Assert.True(GameHost.RunUntilLevelStarted());
+		Player player = FlowHost.JoinWithPad();
+		Level level = GameHost.currentLevel;
+		EntranceExitPoint exit = level.entranceExitPoints[1];
+		exit.customLevelNameToLoad = WORLD_3;
+
+		int[] expected = { 17, 15, 2, 1, 1026, 17 };
+		for (int i = 0; i < expected.Length; i++) {
+			exit.levelToLoad = (EntranceExitPoint.LevelToLoad)i;
+			Assert.Equal(expected[i], exit.levelIndexToLoad);
+		}
+
+		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 300));
+		Hero hero = player.hero;
+		Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f);
+		Assert.True(EngineHost.RunUntil(() => hero == null, 60 * 20));
+		EngineHost.RunSeconds(2f);
+		Assert.Same(level, GameHost.currentLevel);
+	}
+}
