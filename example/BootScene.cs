@@ -5,9 +5,10 @@ using UnityEngine;
 /// <summary>
 /// Scene 0 as the game's first scene holds it: the GameManager object with the managers it
 /// requires, the other managers that ObjectPool hands out, and the GameGUI with its camera, cursor
-/// and menu prefabs. Objects are made in the order their Awakes need each other: the pause manager
-/// after the Steam manager (it listens to the Steam overlay once Steam is started), the GUI before
-/// the user manager (which reads the GUI's system menu).
+/// and menu prefabs. Objects are made in the order their Awakes need each other (the GUI before the
+/// user manager, which reads the GUI's system menu); the pause manager updates first, so a resume
+/// asked for during a frame keeps the game paused for the rest of it, but wakes after the Steam
+/// manager, since it listens to the Steam overlay once Steam is started.
 /// </summary>
 internal static class BootScene
 {
@@ -16,8 +17,9 @@ internal static class BootScene
 	public static void Build(GameHost.LevelOrderSetup setup)
 	{
 		Camera guiCamera = GuiPrefabs.BuildCamera();
+		GameObject pauseManager = buildPauseManager(guiCamera);
 		buildGameManager(setup);
-		buildPauseManager(guiCamera);
+		pauseManager.SetActive(true);
 		buildControllerManager();
 		buildPlayerManager();
 		new GameObject("CarryOverLevelData").AddComponent<CarryOverLevelData>();
@@ -30,17 +32,20 @@ internal static class BootScene
 	}
 
 	/// <summary>
-	/// The pause manager fades a backdrop over the GUI camera's view while a pause asks for it.
+	/// The pause manager fades a backdrop over the GUI camera's view while a pause asks for it. It
+	/// is made inactive: activating it wakes it.
 	/// </summary>
-	private static void buildPauseManager(Camera guiCamera)
+	private static GameObject buildPauseManager(Camera guiCamera)
 	{
 		GameObject go = new GameObject("PauseManager");
+		go.SetActive(false);
 		GameObject backdrop = HostParts.Child(go, "Background");
 		backdrop.transform.position = guiCamera.transform.position + new Vector3(0f, 0f, 5f);
 		HostParts.Renderer(backdrop).sharedMaterial.color = new Color(1f, 1f, 1f, 0f);
 		FullScreenQuad background = backdrop.AddComponent<FullScreenQuad>();
 		background.camera = guiCamera;
 		go.AddComponent<PauseManager>().background = background;
+		return go;
 	}
 
 	/// <summary>

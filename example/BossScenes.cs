@@ -583,6 +583,7 @@ internal static class BossScenes
 		HostParts.Animator(go, "Blast", HostParts.Clip("Blastoff", 8));
 		GameObject drop = HostParts.Animator(go, "Drop", HostParts.Clip("Drop", 8)).gameObject;
 		GameObject spark = HostParts.Animator(drop, "Spark", HostParts.Clip("ExplosionSpark", 8)).gameObject;
+		spark.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
 		HostParts.Box(spark, 2f, 2f, true);
 		spark.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;
 		CakeBossMissile missile = go.AddComponent<CakeBossMissile>();
@@ -684,5 +685,335 @@ internal static class BossScenes
 			shipette.explosion = inactive(explosion(go).gameObject);
 		});
 		return ship;
+	}
+
+	/// <summary>
+	/// The weasel's cave: the points it rolls, jumps and drops rocks between, its belly and torch
+	/// (their Health), its danger, the eye that beams (a beam like a hero's, which a hero's beam
+	/// duels), the exit it leaves when dead, and the level's retry point it listens to.
+	/// </summary>
+	internal static Weasel weasel(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "WeaselLevel", x, y);
+		Weasel weasel = part<Weasel>(go, "Weasel", -12f, 2f);
+		HostParts.Animator(weasel.gameObject, HostParts.Clip("Idle", 1));
+		HostParts.Box(weasel.gameObject, 1f, 1f);
+		weasel.Ceiling = point(go, "Ceiling", 0f, 12f);
+		weasel.PitLeft = point(go, "PitLeft", -6f, -2f);
+		weasel.PitRight = point(go, "PitRight", 6f, -2f);
+		weasel.PlatformCenter = point(go, "PlatformCenter", 0f, 1f);
+		weasel.PlatformLeft = point(go, "PlatformLeft", -8f, 1f);
+		weasel.PlatformRight = point(go, "PlatformRight", 8f, 1f);
+		weasel.WallLeft = point(go, "WallLeft", -12f, 2f);
+		weasel.WallRight = point(go, "WallRight", 12f, 2f);
+
+		weasel.belly = HostParts.Sprite(weasel.gameObject, "Belly").gameObject;
+		health(weasel.belly, 2f, 1.5f);
+		weasel.torch = HostParts.Child(weasel.gameObject, "Torch");
+		weasel.torch.AddComponent<Health>();
+		weasel.danger = HostParts.Animator(weasel.gameObject, "Danger", HostParts.Clip("Idle", 1)).gameObject;
+		HostParts.Box(weasel.danger, 3f, 1f).center = new Vector2(0f, -1f);
+		weasel.danger.AddComponent<Danger>();
+		weasel.beamCollider = HostParts.Child(weasel.gameObject, "BeamCollider");
+		weasel.explosion = inactive(explosion(weasel.gameObject).gameObject);
+		weasel.rockRubble = HostParts.Particles(weasel.gameObject, "Rubble");
+		weasel.exit = inactive(HostParts.Trigger(go, "Exit", 2f, 2f, HostParts.heroMask, 0f, 1f).gameObject);
+
+		weasel.Eye1 = HostParts.Child(weasel.gameObject, "Eye1", -1f, 1f).transform;
+		HostParts.Box(weasel.Eye1.gameObject, 0.8f, 0.8f);
+		BossBeamTarget eyeTarget = weasel.Eye1.gameObject.AddComponent<BossBeamTarget>();
+		GameObject beamObject = HostParts.Child(weasel.Eye1.gameObject, "Beam");
+		WeaselEye eye = beamObject.AddComponent<WeaselEye>();
+		eye.weasel = weasel;
+		eye.beamAnimator = bossBeam(beamObject, eyeTarget, weasel.gameObject, weasel.Eye1.gameObject);
+		// Weaker than a hero's beam (1), so a hero holding its beam on the eye wins the duel.
+		eye.beamAnimator.beamDuelForce = 0.5f;
+		eyeTarget.boss = eye;
+		weasel.Eye2 = HostParts.Child(weasel.gameObject, "Eye2", -0.5f, 1f).transform;
+		HostParts.Sprite(weasel.Eye2.gameObject, "Glow");
+
+		weasel.weaselRockPrefab = EngineHost.CreatePrefab("WeaselRock", rock => {
+			HostParts.Sprite(rock);
+			HostParts.Box(rock, 1f, 1f, true);
+			rock.AddComponent<ColliderTrigger>().layerMask = HostParts.solidGroundMask;
+			WeaselRock weaselRock = rock.AddComponent<WeaselRock>();
+			weaselRock.health = health(HostParts.Child(rock, "Health"), 1f, 1f);
+			weaselRock.explosion = inactive(explosion(rock).gameObject);
+		}).GetComponent<WeaselRock>();
+
+		GameObject retry = HostParts.Animator(go, "RetryPoint", HostParts.Clip("Open", 8)).gameObject;
+		RetryPoint retryPoint = retry.AddComponent<RetryPoint>();
+		retryPoint.retryPointSpritePrefab = EngineHost.CreatePrefab("RetryPointSprite", sprite => {
+			HostParts.Sprite(sprite);
+			sprite.AddComponent<RetryPointSprite>();
+		}).GetComponent<RetryPointSprite>();
+		retryPoint.burstAnimator = HostParts.Animator(retry, "Burst", HostParts.Clip("Burst", 8));
+		retryPoint.burst2Animator = HostParts.Animator(retry, "Burst2", HostParts.Clip("Burst", 8));
+		return weasel;
+	}
+
+	/// <summary>
+	/// A boss's beam, made as a hero's beam is: it stops at solid ground and heroes, and ignores
+	/// the boss's own parts.
+	/// </summary>
+	private static HeroBeamAnimator bossBeam(GameObject go, BeamTarget beamTarget, params GameObject[] ignore)
+	{
+		HostParts.Renderer(go);
+		HeroBeamAnimator beam = go.AddComponent<HeroBeamAnimator>();
+		beam.beamTarget = beamTarget;
+		beam.beamParticleSystem = HostParts.Particles(go, "BeamParticles");
+		beam.radialGlow = HostParts.Renderer(HostParts.Child(go, "RadialGlow"));
+		beam.beamGunEndTransform = point(go, "GunEnd", 0.5f, 0f);
+		beam.beamLayerMask = HostParts.solidGroundMask | HostParts.heroMask;
+		beam.beamLayerMaskInclCamera = beam.beamLayerMask;
+		beam.texture1 = new Texture2D(1, 1);
+		beam.texture2 = new Texture2D(1, 1);
+		beam.gameObjectsToIgnore = ignore;
+		GameObject shield = HostParts.Child(go, "Shield");
+		shield.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
+		HostParts.Box(shield, 0.5f, 1f, true);
+		beam.shield = shield.AddComponent<HeroBeamShield>();
+		beam.shield.beamTarget = beamTarget;
+		return beam;
+	}
+
+	/// <summary>
+	/// The evil twin: a hero driven by AIControls, with its shield, on a map of two platforms it
+	/// jumps between; when it dies it walks to the right one and the next level follows.
+	/// </summary>
+	internal static EvilYouBoss evilYouBoss(GameObject parent, Level level, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "EvilYouLevel", x, y);
+		GameObject platforms = HostParts.Child(go, "Platforms");
+		EvilPlatform left = evilPlatform(platforms, "Left", -8f, 8);
+		EvilPlatform right = evilPlatform(platforms, "Right", 2f, 8);
+		evilPath(left, right, 7, 0);
+		evilPath(right, left, 0, 7);
+
+		GameObject heroObject = HostParts.Child(go, "EvilYou", 0f, 0f);
+		ResourcePrefabs.beamHero<EvilHero>(heroObject, typeof(AIControls));
+		EvilHero hero = heroObject.GetComponent<EvilHero>();
+		hero.level = level;
+		hero.beamAnimator = heroObject.GetComponent<RegularHeroAnimator>().beamAnimator;
+		EvilYouBoss boss = heroObject.AddComponent<EvilYouBoss>();
+		boss.evilPlatformsHolder = platforms;
+		boss.portalPlatform = right;
+		boss.solidGroundLayerMask = HostParts.solidGroundMask;
+
+		GameObject shieldObject = HostParts.Child(heroObject, "Shield");
+		EvilShield shield = shieldObject.AddComponent<EvilShield>();
+		shield.shieldAnimation = HostParts.Animator(shieldObject, HostParts.Clip("Shield", 1));
+		shield.hitOverlay = HostParts.Sprite(shieldObject, "HitOverlay").gameObject;
+		shield.health = shieldObject.AddComponent<Health>();
+		CircleCollider2D circle = shieldObject.AddComponent<CircleCollider2D>();
+		circle.radius = 1f;
+		circle.isTrigger = true;
+		shield.collider = circle;
+		shield.colliderTrigger = shieldObject.AddComponent<ColliderTrigger>();
+		shield.colliderTrigger.layerMask = HostParts.heroMask;
+		shield.beamTargetRef = shieldObject.AddComponent<BeamTargetRef>();
+		shield.beamTargetRef.beamTarget = heroObject.GetComponent<HeroBeamTarget>();
+		hero.beamAnimator.gameObjectsToIgnore = new GameObject[] { heroObject, shieldObject };
+		hero.evilShield = shield;
+		boss.evilShield = shield;
+		boss.evilShieldHealth = shield.health;
+		return boss;
+	}
+
+	private static EvilPlatform evilPlatform(GameObject parent, string name, float x, int width)
+	{
+		EvilPlatform platform = part<EvilPlatform>(parent, name, x, 0f);
+		platform.width = width;
+		return platform;
+	}
+
+	private static void evilPath(EvilPlatform from, EvilPlatform to, int fromIndex, int toIndex)
+	{
+		EvilPlatformPath path = from.gameObject.AddComponent<EvilPlatformPath>();
+		path.toPlatform = to;
+		path.fromIndex = fromIndex;
+		path.toIndex = toIndex;
+	}
+
+	/// <summary>
+	/// The future hero of the chase: a hero of the scene that lands, points and runs to the
+	/// heroes; the first one it reaches gets the exit portal, which it jumps into.
+	/// </summary>
+	internal static FutureHeroBoss futureHeroBoss(GameObject parent, Level level, EntranceExitPoint exitPoint, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "FutureHero", x, y);
+		ResourcePrefabs.beamHero<RegularHero>(go, typeof(AIControls));
+		Hero hero = go.GetComponent<Hero>();
+		hero.level = level;
+		FutureHeroBoss boss = go.AddComponent<FutureHeroBoss>();
+		boss.hero = hero;
+		boss.walkMover = go.GetComponent<WalkMover>();
+		boss.spriteAnimator = HostParts.Animator(go, "FutureGuy",
+			HostParts.Clip("FutureGuyJump", 4), HostParts.Clip("FutureGuyLand", 4), HostParts.Clip("FutureGuyPoint", 4),
+			HostParts.Clip("FutureGuyRunning", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop, "Step", 2));
+		boss.trigger = HostParts.Trigger(go, "Trigger", 1.5f, 1.5f, HostParts.heroMask);
+		boss.exitPoint = exitPoint;
+		return boss;
+	}
+
+	/// <summary>
+	/// The flyer that snatches the future hero off the jet hero's back.
+	/// </summary>
+	internal static Terrordactyl terrordactyl(GameObject parent, JetHero jetHero, float x, float y)
+	{
+		Terrordactyl terrordactyl = part<Terrordactyl>(parent, "Terrordactyl", x, y);
+		terrordactyl.animator = HostParts.Animator(terrordactyl.gameObject, HostParts.Clip("Snatch", 8));
+		terrordactyl.target = jetHero.gameObject;
+		terrordactyl.jetHero = jetHero;
+		terrordactyl.jetHeroBoss = jetHero.GetComponent<JetHeroBoss>();
+		terrordactyl.futureHero = jetHero.futureHero;
+		return terrordactyl;
+	}
+
+	// ---- Dinosaurs ----
+
+	/// <summary>
+	/// The blaster: its head clip raises an event where it blasts (the blast's danger on for a
+	/// moment), its health, the explosion left when it dies.
+	/// </summary>
+	internal static BrachioBlaster brachioBlaster(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "BrachioBlaster", x, y);
+		HostParts.Sprite(go);
+		BrachioBlaster boss = go.AddComponent<BrachioBlaster>();
+		boss.goalPos = new Vector2(x, y);
+		boss.level = parent.transform;
+		boss.headAnimator = HostParts.Animator(go, "Head", HostParts.Clip("Head", 20, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Blast", 10));
+		boss.headBlinkAnimator = HostParts.Animator(go, "HeadBlink", HostParts.Clip("Head", 20));
+		boss.headBlink = boss.headBlinkAnimator.gameObject.AddComponent<Blink>();
+		boss.blastAnimator = HostParts.Animator(go, "Blast", HostParts.Clip("Blast", 8));
+		boss.blastTransform = boss.blastAnimator.transform;
+		boss.blastDanger = danger(boss.blastAnimator.gameObject, "Danger", 6f, 1f);
+		boss.health = health(HostParts.Child(go, "Health"), 2f, 2f);
+		boss.explosion = inactive(explosion(go).gameObject);
+		return boss;
+	}
+
+	/// <summary>
+	/// The horned one: its head clip raises "Rocket1" to "Rocket3" (copies of the inactive
+	/// rockets) and ends, then the lasers sweep, their clips raising "StartDanger".
+	/// </summary>
+	internal static Megaceratops megaceratops(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "Megaceratops", x, y);
+		Megaceratops boss = go.AddComponent<Megaceratops>();
+		boss.level = parent.transform;
+		tk2dSpriteAnimationClip head = HostParts.Clip("Head", 30, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Rocket1", 5);
+		for (int i = 2; i <= 3; i++) {
+			head.frames[i * 5 + 5].triggerEvent = true;
+			head.frames[i * 5 + 5].eventInfo = "Rocket" + i;
+		}
+		boss.headAnimator = HostParts.Animator(go, "Head", head);
+		boss.headWhiteAnimator = HostParts.Animator(go, "HeadWhite", HostParts.Clip("Head", 30));
+		boss.health = health(HostParts.Child(go, "Health"), 3f, 2f);
+		boss.explosion = inactive(explosion(go).gameObject);
+		boss.laserGlowLeft = HostParts.Animator(go, "LaserGlowLeft", HostParts.Clip("Glow", 8));
+		boss.laserLeft = HostParts.Animator(go, "LaserLeft", laserClip());
+		boss.leftDanger = danger(boss.laserLeft.gameObject, "Danger", 1f, 10f);
+		boss.laserGlowRight = HostParts.Animator(go, "LaserGlowRight", HostParts.Clip("Glow", 8));
+		boss.laserRight = HostParts.Animator(go, "LaserRight", laserClip());
+		boss.rightDanger = danger(boss.laserRight.gameObject, "Danger", 1f, 10f);
+		boss.rocket1 = inactive(HostParts.Sprite(go, "Rocket1").gameObject);
+		boss.rocket2 = inactive(HostParts.Sprite(go, "Rocket2").gameObject);
+		boss.rocket3 = inactive(HostParts.Sprite(go, "Rocket3").gameObject);
+		return boss;
+	}
+
+	private static tk2dSpriteAnimationClip laserClip()
+	{
+		tk2dSpriteAnimationClip clip = HostParts.Clip("Laser", 40, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "StartDanger", 10);
+		clip.frames[35].triggerEvent = true;
+		clip.frames[35].eventInfo = "StopDanger";
+		return clip;
+	}
+
+	/// <summary>
+	/// The raptor with the bazooka, whose clip raises an event for each missile (copies of the
+	/// inactive one).
+	/// </summary>
+	internal static RaptorRex raptorRex(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "RaptorRex", x, y);
+		RaptorRex boss = go.AddComponent<RaptorRex>();
+		boss.level = parent.transform;
+		boss.bodyAnimator = HostParts.Animator(go, "Body", HostParts.Clip("RaptorRexRunning", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
+		boss.bazookaAnimator = HostParts.Animator(go, "Bazooka", HostParts.Clip("Bazooka", 20, 30f, tk2dSpriteAnimationClip.WrapMode.Loop, "Shoot", 10));
+		// Nothing in the code starts the bazooka: it plays from the start, as a scene animator set
+		// to play automatically does.
+		boss.bazookaAnimator.Play();
+		boss.missile = inactive(HostParts.Sprite(go, "Missile").gameObject);
+		boss.danger = danger(go, "Danger", 3f, 2f);
+		boss.health = health(HostParts.Child(go, "Health"), 3f, 2f);
+		boss.blink = HostParts.Sprite(go, "Blink").gameObject.AddComponent<Blink>();
+		return boss;
+	}
+
+	/// <summary>
+	/// The raptor's second form: bullet rings (copies of the inactive bullet), a swirl, and a
+	/// dying clip that raises "Die".
+	/// </summary>
+	internal static RaptorRexPhase2 raptorRexPhase2(GameObject parent, Level level, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "RaptorRexPhase2", x, y);
+		RaptorRexPhase2 boss = go.AddComponent<RaptorRexPhase2>();
+		boss.level = level;
+		boss.animator = HostParts.Animator(go, "Body", HostParts.Clip("RaptorRexPhase2Standing", 1),
+			HostParts.Clip("RaptorRexPhase2Dying", 20, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Die", 15));
+		boss.blinkAnimator = HostParts.Animator(go, "BodyWhite", HostParts.Clip("RaptorRexPhase2StandingWhite", 1));
+		boss.hit = HostParts.Sprite(go, "Hit").gameObject.AddComponent<Blink>();
+		boss.health = health(HostParts.Child(go, "Health"), 3f, 3f);
+		boss.danger = danger(go, "Danger", 3f, 3f);
+		GameObject bullet = HostParts.Sprite(go, "Bullet").gameObject;
+		bullet.AddComponent<BulletHellBullet>();
+		boss.bulletHellBullet = inactive(bullet);
+		boss.swirl = HostParts.Animator(go, "Swirl", HostParts.Clip("Swirl", 8));
+		HostParts.Box(boss.swirl.gameObject, 4f, 4f, true).enabled = false;
+		boss.explosions = new GameObject[9];
+		for (int i = 0; i < boss.explosions.Length; i++) {
+			boss.explosions[i] = inactive(explosion(go, "Explosion" + i).gameObject);
+		}
+		boss.bigExplosions = new GameObject[] { inactive(explosion(go, "BigExplosion").gameObject) };
+		return boss;
+	}
+
+	/// <summary>
+	/// The small biter chasing its target (it latches on when its trigger meets the target's
+	/// collider), trailing a tail.
+	/// </summary>
+	internal static TinyBitey tinyBitey(GameObject parent, Transform target, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "TinyBitey", x, y);
+		HostParts.Box(go, 0.5f, 0.5f, true);
+		TinyBitey bitey = go.AddComponent<TinyBitey>();
+		bitey.target = target;
+		bitey.colliderTrigger = go.AddComponent<ColliderTrigger>();
+		bitey.colliderTrigger.layerMask = HostParts.heroMask;
+		bitey.animator = HostParts.Animator(go, "Body", HostParts.Clip("Bite", 4));
+		bitey.blood = HostParts.Particles(go, "Blood");
+		bitey.danger = danger(go, "Danger", 0.5f, 0.5f);
+		bitey.danger.gameObject.SetActive(false);
+		bitey.health = health(HostParts.Child(go, "Health"), 0.5f, 0.5f);
+		bitey.trail = go.AddComponent<TrailRenderer>();
+		bitey.lineRenderer = HostParts.Child(go, "Tail").AddComponent<LineRenderer>();
+		bitey.lineRenderer.SetVertexCount(100);
+		bitey.explosion = inactive(explosion(go).gameObject);
+		return bitey;
+	}
+
+	internal static Croco croco(GameObject parent, float x, float y)
+	{
+		GameObject go = HostParts.Child(parent, "Croco", x, y);
+		HostParts.Sprite(go);
+		Croco croco = go.AddComponent<Croco>();
+		croco.rotateAroundPoint = go.AddComponent<RotateAroundPoint>();
+		croco.rotateAroundPoint.tweenSize = new Vector3(1f, 1f, 0f);
+		croco.health = health(HostParts.Child(go, "Health"), 1f, 1f);
+		croco.explosion = inactive(explosion(go).gameObject);
+		return croco;
 	}
 }

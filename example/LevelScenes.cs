@@ -168,15 +168,18 @@ internal static class LevelScenes
 	// ---- The scenes ----
 
 	/// <summary>
-	/// The game's intro in the hub: a video plays, the heroes appear when it is over (HubIntro spawns
-	/// them, so the entrance does not), and walking out of the house (the trigger at the right end)
-	/// goes on to the next level.
+	/// The game's intro in the hub: a video plays with its sound and the title over it, the heroes
+	/// appear 13.3 s in (HubIntro spawns them, so the entrance does not), and walking out of the
+	/// house (the trigger at the right end) goes on to the next level.
 	/// </summary>
 	private static Parts hubIntro(string sceneName)
 	{
 		Parts parts = level(sceneName, null, FLOOR_ROWS, false);
 		parts.entrance.autoSpawnEnabled = false;
 		videoPlayer(parts, "HubIntro");
+		GameObject title = HostParts.Sprite(parts.gameCam.gameObject, "Title").gameObject;
+		title.transform.localPosition = new Vector3(0f, 2f, 5f);
+		title.AddComponent<IntroTitle>();
 		HubIntro intro = script<HubIntro>(parts);
 		intro.videoAudio = HostParts.Silence("HubIntroAudio");
 		intro.outsideTrigger = HostParts.Trigger(parts.root, "OutsideTrigger", 1f, 4f, HostParts.heroMask, parts.width - 2f, FLOOR_ROWS + 2f);

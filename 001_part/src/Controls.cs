@@ -327,7 +327,7 @@ public class Controls : MonoBehaviour
 
 	/// <summary>
 	/// Fires the down, repeat and up events, in slot order. AnyButton (slot 0) is held while any
-	/// button but the four directions is held and goes down with each of their presses.
+	/// button is held and goes down with each of their presses.
 	/// </summary>
 	protected void _processButtons()
 	{
@@ -339,8 +339,6 @@ public class Controls : MonoBehaviour
 		Controller anyController = null;
 		for (int i = 1; i < NUM_BUTTONS; i++)
 		{
-			if (isDirection(i)) continue;
-
 			if (_isPressed[i]) anyPressed = true;
 			if (_buttonDown[i] && !anyDown)
 			{
@@ -403,11 +401,6 @@ public class Controls : MonoBehaviour
 		Array.Clear(_buttonDown, 0, NUM_BUTTONS);
 		Array.Clear(_downReported, 0, NUM_BUTTONS);
 		_hasMousePosition = false;
-	}
-
-	private static bool isDirection(int i)
-	{
-		return i == (int)Button.UP || i == (int)Button.DOWN || i == (int)Button.LEFT || i == (int)Button.RIGHT;
 	}
 
 	private static bool[] makeCheatSlots()

@@ -49,7 +49,9 @@ public class GameInterruptedOverlay : MonoBehaviour
         _pauseManager = ObjectPool.pauseManager;
         _controllerManager = ObjectPool.controllerManager;
         _gameGUI = ObjectPool.gameGUI;
-        _users = GetComponentsInChildren<GameInterruptedOverlayUser>();
+        // Inactive rows too: a row without a user switches itself off in its own Awake, which may
+        // come first.
+        _users = GetComponentsInChildren<GameInterruptedOverlayUser>(true);
         Reset();
     }
 

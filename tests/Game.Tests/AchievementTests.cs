@@ -101,6 +101,7 @@ public class AchievementTests : GameTest
 			Assert.False(unlocked("Steedrun"));
 		}
 	}
+
 	/// <summary>
 	/// "That was it." at every story level, "Hatsamingo" at half the hats, not before.
 	/// </summary>

@@ -20,11 +20,15 @@ public class BossTests : GameTest
 		return GameHost.currentLevel.heroes[0];
 	}
 
+	private static Vector3 _mousePosition;
+
+	/// <summary>
+	/// Moves the mouse a long way in direction: the hero aims where the mouse went.
+	/// </summary>
 	private static void aim(Vector2 direction)
 	{
-		EngineHost.SetMousePosition(new Vector3(500f, 500f, 0f));
-		EngineHost.RunFrame();
-		EngineHost.SetMousePosition(new Vector3(500f + direction.x * 1000f, 500f + direction.y * 1000f, 0f));
+		_mousePosition += (Vector3)(direction.normalized * 1000f);
+		EngineHost.SetMousePosition(_mousePosition);
 		EngineHost.RunFrame();
 	}
 
@@ -62,6 +66,148 @@ public class BossTests : GameTest
 	private static T find<T>() where T : UnityEngine.Object
 	{
 		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void HealthRunsOutOnceAndIgnoresDamageWhileDisabled()
+	{
+		Health health = new GameObject("Target").AddComponent<Health>();
+		int kills = 0;
+		float left = -1f;
+		health.onKilled += h => kills++;
+		health.onLosingHealth += (h, amount) => left = amount;
+		health.ApplyDamage(0.4f);
+		Assert.Equal(0.6f, left, 3);
+		Assert.Equal(0.6f, health.health, 3);
+
+		health.enabled = false;
+		health.ApplyDamage(1f);
+		Assert.Equal(0.6f, health.amount, 3);
+		health.enabled = true;
+		health.ApplyDamage(1f);
+		health.ApplyDamage(1f);
+		Assert.Equal(1, kills);
+		Assert.Equal(0f, health.amount);
+		health.Reset();
+		Assert.Equal(1f, health.amount);
+		health.ApplyDamage(1f);
+		Assert.Equal(2, kills);
+	}
+
+	[Fact]
+	public void ABlastHurtsTheHeroOnlyWhileItsDangerIsOn()
+	{
+		Hero hero = startLevel(PLAIN_LEVEL);
+		Assert.True(EngineHost.RunUntil(() => hero.isGrounded, 60));
+		BrachioBlaster brachio = spawn(p => BossScenes.brachioBlaster(p, hero.transform.position.x + 2.5f, hero.transform.position.y));
+		bool hit = false;
+		brachio.blastDanger.onHit += () => hit = true;
+		EngineHost.RunFrames(10);
+		Assert.False(brachio.blastDanger.collider2D.enabled);
+		Assert.False(hit);
+		Assert.False(hero.isDying);
+		Assert.True(EngineHost.RunUntil(() => hit, 60));
+		Assert.True(EngineHost.RunUntil(() => hero.isDying, 10));
+	}
+
+	[Fact]
+	public void EvilTwinLosesItsShieldBurnsAndWalksToThePortal()
+	{
+		Hero hero = startLevel(PLAIN_LEVEL);
+		Level level = GameHost.currentLevel;
+		EvilYouBoss boss = spawn(p => BossScenes.evilYouBoss(p, level, 20f, 2.5f));
+		bool exited = false;
+		boss.onExit += () => exited = true;
+		Assert.True(beam(hero, boss.transform, () => boss.evilShieldHealth.health <= 0f, 4f));
+		Assert.Equal(EvilYouBoss.Mode.Evade, boss._mode);
+		Assert.False(boss.evilShield.collider.enabled);
+		Assert.True(beam(hero, boss.transform, () => boss._isDead, 6f));
+		Assert.Equal(EvilYouBoss.Mode.ToPortal, boss._mode);
+		Assert.True(EngineHost.RunUntil(() => exited, 60 * 6));
+		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 6));
+		Assert.Equal("10-020-World10Level2", GameHost.currentLevelName);
+	}
+
+	[Fact]
+	public void FutureHeroRunsToTheHeroAndJumpsIntoThePortalItOpensThere()
+	{
+		Hero hero = startLevel(PLAIN_LEVEL);
+		Level level = GameHost.currentLevel;
+		EntranceExitPoint exit = level.entranceExitPoints[1];
+		FutureHeroBoss boss = spawn(p => BossScenes.futureHeroBoss(p, level, exit, 12f, 3f));
+		Assert.True(EngineHost.RunUntil(() => boss.hero.isEnteringPortal, 60 * 8));
+		Assert.True(Vector2.Distance(exit.portal.transform.position, hero.transform.position) < 2f);
+		Assert.True(boss.transform.position.x < 12f);
+	}
+
+	[Fact]
+	public void DinosaursAttackAndAreBeatenThroughTheirHealth()
+	{
+		Hero hero = startLevel(PLAIN_LEVEL);
+		Level level = GameHost.currentLevel;
+		BrachioBlaster brachio = spawn(p => BossScenes.brachioBlaster(p, 30f, 8f));
+		Megaceratops mega = spawn(p => BossScenes.megaceratops(p, 30f, 4f));
+		RaptorRex rex = spawn(p => BossScenes.raptorRex(p, 36f, 8f));
+		RaptorRexPhase2 rex2 = spawn(p => BossScenes.raptorRexPhase2(p, level, 34f, 12f));
+		TinyBitey bitey = spawn(p => BossScenes.tinyBitey(p, hero.transform, 12f, 6f));
+		Croco croco = spawn(p => BossScenes.croco(p, 10f, 8f));
+		Assert.True(EngineHost.RunUntil(() => brachio.blastDanger.collider2D.enabled, 60 * 2));
+		Assert.True(EngineHost.RunUntil(() => mega.leftDanger.gameObject.activeSelf, 60 * 3));
+		Assert.Equal(3, copies(mega.level, "Rocket"));
+		Assert.True(copies(rex.level, "Missile") > 0);
+		Assert.True(EngineHost.RunUntil(() => Vector2.Distance(bitey.transform.position, hero.transform.position) < 1.5f, 60 * 2));
+
+		foreach (Health health in new Health[] { brachio.health, mega.health, rex.health, rex2.health, bitey.health, croco.health }) {
+			health.ApplyDamage(1f);
+		}
+		Assert.False(brachio.gameObject.activeSelf);
+		Assert.True(brachio.explosion.activeSelf);
+		Assert.False(rex.health.gameObject.activeSelf);
+		Assert.False(rex.danger.gameObject.activeSelf);
+		Assert.False(bitey.gameObject.activeSelf);
+		Assert.True(bitey.explosion.activeSelf);
+		Assert.False(croco.gameObject.activeSelf);
+		Assert.True(croco.explosion.activeSelf);
+		Assert.True(EngineHost.RunUntil(() => !rex2.gameObject.activeSelf, 60));
+		Assert.True(rex2.bigExplosions[0].activeSelf);
+		Assert.True(EngineHost.RunUntil(() => mega.explosion.activeSelf, 60 * 2));
+		Assert.False(mega.headAnimator.gameObject.activeSelf);
+	}
+
+	private static int copies(Transform parent, string name)
+	{
+		int count = 0;
+		foreach (Transform child in parent) {
+			if (child.name.StartsWith(name, StringComparison.Ordinal) && child.gameObject.activeSelf) count++;
+		}
+		return count;
+	}
+
+	[Fact]
+	public void WeaselLosesTwoBeamDuelsAfterItsBellyBreaksAndLeavesTheExit()
+	{
+		Hero hero = startLevel(PLAIN_LEVEL);
+		Weasel weasel = spawn(p => BossScenes.weasel(p, 24f, 1.5f));
+		WeaselEye eye = weasel.Eye1.GetComponentInChildren<WeaselEye>();
+		Health belly = weasel.belly.GetComponent<Health>();
+		bool killed = false, lava = false;
+		weasel.onKilled += () => killed = true;
+		weasel.onLava += () => lava = true;
+		EngineHost.RunSeconds(5.5f);
+		belly.ApplyDamage(1f);
+		Assert.True(EngineHost.RunUntil(() => eye.beamAnimator.isFiring, 60 * 4));
+		Assert.True(beam(hero, weasel.Eye1, () => !eye.beamAnimator.isFiring, 8f));
+		Assert.True(lava);
+		Assert.False(killed);
+		Assert.True(hero.gameObject.activeSelf);
+
+		Assert.True(EngineHost.RunUntil(() => weasel.belly.activeSelf, 60));
+		belly.ApplyDamage(1f);
+		Assert.True(EngineHost.RunUntil(() => eye.beamAnimator.isFiring, 60 * 4));
+		weasel.torchOnKilled();
+		Assert.True(killed);
+		Assert.True(EngineHost.RunUntil(() => weasel.exit.activeSelf, 60 * 4));
+		Assert.True(weasel.explosion.activeSelf);
 	}
 
 	[Fact]
@@ -141,9 +287,7 @@ public class BossTests : GameTest
 	[Fact]
 	public void RunnerBossIsHitByABombAndItsDeathLeadsOn()
 	{
-		var sw = System.Diagnostics.Stopwatch.StartNew();
 		startLevel("14-010-World14Level1");
-		Console.WriteLine("start " + sw.ElapsedMilliseconds + " frames " + Time.frameCount);
 		Level level = GameHost.currentLevel;
 		World14Level1 script = find<World14Level1>();
 		RunnerBoss boss = find<RunnerBoss>();
@@ -157,11 +301,8 @@ public class BossTests : GameTest
 		Assert.True(script.speed < speed);
 		Assert.False(platform.collider2D.enabled);
 
-		Console.WriteLine("hit " + sw.ElapsedMilliseconds + " frames " + Time.frameCount);
 		boss.health.ApplyDamage(40f);
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 15));
-		Console.WriteLine("end " + sw.ElapsedMilliseconds + " frames " + Time.frameCount);
-		Console.WriteLine(GameHost.currentLevelName);
 	}
 
 	[Fact]
@@ -227,12 +368,16 @@ public class BossTests : GameTest
 		Assert.True(boss.shield.isActive);
 		panels[1].ApplyDamage(1f);
 		Assert.False(boss.shield.isActive);
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < 30; i++) {
 			boss.core.ApplyDamage(1f);
 		}
 		Assert.True(EngineHost.RunUntil(() => killed, 60));
-		Assert.True(EngineHost.RunUntil(() => ((JetHero)script.jetHero).normalHeroesOnBack.Contains(hero), 60 * 8));
+		JetHero jetHero = (JetHero)script.jetHero;
+		Assert.True(EngineHost.RunUntil(() => jetHero.normalHeroesOnBack.Contains(hero), 60 * 8));
 		Assert.True(script.futureHero.gameObject.activeSelf);
+		spawn(p => BossScenes.terrordactyl(p, jetHero, jetHero.transform.position.x - 10f, 10f));
+		Assert.True(EngineHost.RunUntil(() => !script.futureHero.gameObject.activeSelf, 60));
+		Assert.DoesNotContain(script.futureHero, jetHero.normalHeroesOnBack);
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 20));
 		Assert.Equal("05-140-World5Level14", GameHost.currentLevelName);
 	}

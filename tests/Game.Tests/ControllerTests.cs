@@ -49,6 +49,8 @@ public class ControllerTests : GameTest
 		Assert.True(second.user.isGuest);
 		Assert.True(EngineHost.RunUntil(() => second.hero != null, 60));
 
+		// Without the split keyboard, keyboard 1 has all the keys: Enter joins on it, and there is
+		// no second keyboard player.
 		PlayerPrefs.SetInt("UseSplitKeyboard", 0);
 		PlayerPrefs.Save();
 		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
@@ -162,6 +164,12 @@ public class ControllerTests : GameTest
 		Assert.True(EngineHost.RunUntil(() => overlay.isShowing, 120));
 		Assert.False(padPlayer.isJoined);
 		Assert.True(GameHost.pauseManager.isPaused(PauseManager.PauseType.Level));
+		// It lists the users who played the level, checked while they are in the game.
+		string rows = "";
+		foreach (GameInterruptedOverlayUser row in overlay.GetComponentsInChildren<GameInterruptedOverlayUser>()) {
+			rows += row.GetComponentInChildren<tk2dTextMesh>().text + ":" + row.GetComponentInChildren<tk2dSprite>().CurrentSprite.name + " ";
+		}
+		Assert.Equal(PAD_USER + ":checkmark_off Guest:checkmark_on ", rows);
 		EngineHost.RunSeconds(0.6f);
 		Assert.Equal(0f, Time.timeScale);
 

@@ -44,7 +44,7 @@ public class DebugOverlayTests : GameTest
 	}
 
 	/// <summary>
-	/// Holds the buttons, then presses the last button (or d-pad direction) with them.
+	/// Holds the buttons, then presses one more button (or a d-pad direction) with them.
 	/// </summary>
 	private static void combo(int pad, Pads.XboxButton[] held, Pads.XboxButton button)
 	{

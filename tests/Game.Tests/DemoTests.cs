@@ -62,20 +62,21 @@ public class DemoTests : GameTest
 		Player busy = GameHost.playerManager.joinedPlayers[1];
 		Assert.True(EngineHost.RunUntil(() => busy.hero != null && busy.hero.gameObject.activeInHierarchy, 300));
 		GameHost.Tap(KeyCode.W);
-		EngineHost.frameTime = 0.05f;
+		// The idle limits are long: frames of a tenth of a second.
+		EngineHost.frameTime = 0.1f;
 
+		// A level's end removes a player whose hero never moved and idled over 5 s.
 		EngineHost.RunSeconds(6f);
 		level.HeroCompletedLevel(busy.hero);
 		Assert.Equal(new Player[] { busy }, GameHost.playerManager.joinedPlayers);
 
+		// 45 s without a button press: one of two players leaves; the last one starts the demo over.
+		EngineHost.RunSeconds(2.5f);
 		idle = FlowHost.JoinWithPad();
-		string dbg = "";
 		for (int i = 0; i < 10 && idle.isJoined; i++) {
 			GameHost.Tap(KeyCode.W, 2);
 			EngineHost.RunSeconds(5f);
-			dbg += i + ": busy " + (busy.hero == null ? "-" : busy.hero.idleTime.ToString()) + " idle " + (idle.hero == null ? "-" : idle.hero.idleTime.ToString()) + " joined " + GameHost.playerManager.joinedPlayers.Count + " lvl " + GameHost.currentLevelName + "\n";
 		}
-		Assert.True(false, dbg);
 		Assert.False(idle.isJoined);
 		Assert.Same(level, GameHost.currentLevel);
 
@@ -84,6 +85,9 @@ public class DemoTests : GameTest
 		Assert.Empty(GameHost.playerManager.joinedPlayers);
 	}
 
+	/// <summary>
+	/// The hero of World5Level14 is driven by AIControls and has no player.
+	/// </summary>
 	[Fact]
 	public void AnAIHeroWithoutAPlayerPlaysInDemoMode()
 	{

@@ -39,6 +39,7 @@ public class HatsTests : GameTest
 		Assert.Equal(Vector3.one, overlay.popup.transform.localScale);
 		Assert.Equal(HAT, overlay.hatIcon.spriteId);
 	}
+
 	/// <summary>
 	/// Escape opens the pause menu (on Resume), W goes up to the player's row, H opens the hats
 	/// there, A/D/W/S move over the grid of ten a row, Space chooses.
@@ -80,6 +81,7 @@ public class HatsTests : GameTest
 		Assert.Equal(1, player.currentHat);
 		Assert.Equal(1, worn);
 	}
+
 	[Fact]
 	public void AnOwnedHatStaysHiddenAndHatsCollectedTogetherShowOneAfterTheOther()
 	{

@@ -33,8 +33,13 @@ public class HubTests : GameTest
 
 		world3.health.ApplyDamage(world3.health.maxAmount);
 		Assert.True(EngineHost.RunUntil(() => world3.portal.activeSelf, 60));
-		Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f);
-		LevelFlowTests.GoesTo(() => { }, WORLD_3, 2);
+		LevelFlowTests.GoesTo(() => Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f), WORLD_3, 2);
+
+		// Back in the hub, the heroes come out below the portal of the world they played.
+		Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 0f);
+		LevelFlowTests.GoesTo(() => GameHost.sceneManager.GoToLevelSelect(SceneManager.TransitionEffect.HardCut), GameHost.HUB_LEVEL, 1024);
+		HubLevel hub = GameHost.currentLevel.GetComponent<HubLevel>();
+		Assert.Equal(hub.worldEntrancePoints[2].transform.position.x, hub.outside1EntrancePoint.transform.position.x);
 	}
 
 	[Fact]

@@ -6,8 +6,9 @@ using Pads = tinyAPI.Controllers;
 
 /// <summary>
 /// Boots the game as GameHost.Boot does, with a level order of the test's choosing (the same list
-/// in every LevelOrder), as a debug build or not, and lets a test set a plain level's inspector
-/// values before its Awake.
+/// in every LevelOrder), as a debug build or not, with every level open (none completable) or not.
+/// With shape, the levels of the order are plain levels (LevelScenes.level) whose inspector values
+/// shape sets before their Awake.
 /// </summary>
 internal static class FlowHost
 {
@@ -35,7 +36,8 @@ internal static class FlowHost
 			if (name == LevelOrderManager.LEVEL_NAME_NONE || setup.sceneNames.Contains(name)) continue;
 			setup.sceneNames.Add(name);
 			setup.sceneCompletable.Add(!allOpen && !name.StartsWith("00-", StringComparison.Ordinal));
-			EngineHost.RegisterScene(name, () => build(name, shape));
+			Action<Level> levelShape = Array.IndexOf(levels, name) >= 0 ? shape : null;
+			EngineHost.RegisterScene(name, () => build(name, levelShape));
 		}
 		ResourcePrefabs.Register();
 		EngineHost.LoadFirstScene();
@@ -43,7 +45,7 @@ internal static class FlowHost
 
 	private static void build(string sceneName, Action<Level> shape)
 	{
-		if (shape == null || !sceneName.Contains("World10")) {
+		if (shape == null) {
 			LevelScenes.Build(sceneName);
 			return;
 		}
@@ -68,7 +70,7 @@ internal static class FlowHost
 	}
 
 	/// <summary>
-	/// Holds X and Y on pad 1 (the cheat combo) and taps the d-pad direction.
+	/// Holds X and Y on pad 1 (the cheat combo; with B the rotate combo) and taps the d-pad direction.
 	/// </summary>
 	public static void CheatDPad(Pads.XboxDPad dpad, bool withB = false)
 	{
@@ -170,7 +172,7 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
-	public void ANeighbourIsBuiltBeforeTheLevelThatPreInitializesItAndActivatedWithoutReloading()
+	public void ANeighbourIsBuiltBeforeTheLevelThatPreInitializesItAndWithoutAHubTheOrderWraps()
 	{
 		FlowHost.Boot(LevelOrderManager.LevelOrder.TestScene, LevelOrderManager.LEVEL_NAME_NONE, THREE_LEVELS, null, false, true, level => {
 			if (level.sceneName == THREE_LEVELS[0]) level.preInitializeNumNextLevels = 1;
@@ -242,5 +244,6 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(Level.ScreenRotation.Rotate270, level.screenRotation);
 		EngineHost.RunSeconds(0.5f);
 		Assert.Equal(270f, level.gameCam.transform.localEulerAngles.z, 1);
+		Assert.Equal(270f, hero.transform.localEulerAngles.z, 1);
 	}
 }

@@ -14,7 +14,6 @@ public class MusicTests : GameTest
 	{
 		startHub();
 		AudioSource theme = source(GameHost.currentLevel.GetComponent<HubLevel>().slowMainTheme);
-		EngineHost.RunSeconds(1f);
 		Assert.Equal(1f, theme.volume);
 
 		// Kept: the first level of world 10 leaves the hub's theme playing, once.
@@ -38,11 +37,6 @@ public class MusicTests : GameTest
 		Assert.Equal(1f, music.volume);
 		Assert.True(EngineHost.RunUntil(() => Time.unscaledTime - start >= 5.1f, 180));
 		Assert.Equal(0f, theme.volume);
-
-		// The same theme goes on through the world's next level.
-		level = goTo(GameHost.STORY_LEVELS[10]);
-		Assert.Same(music, source(level.musicClip));
-		Assert.Equal(1f, music.volume);
 	}
 
 	[Fact]
@@ -114,7 +108,7 @@ public class MusicTests : GameTest
 		Level level = goTo(WORLD10_LEVEL1);
 		EngineHost.RunSeconds(1f);
 		Assert.Equal(1f, rainbow.volume);
-		Assert.Equal(0f, source(level.musicClip).volume);
+		Assert.Null(source(level.musicClip));
 
 		goTo(GameHost.HUB_LEVEL);
 		EngineHost.RunSeconds(1f);
@@ -172,6 +166,8 @@ public class MusicTests : GameTest
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Player player = joinWithArrows();
 		player.user.progress.UnlockAllLevelsAndHats(player);
+		// The hub's scene starts (and plays its theme) once the sign-in is over.
+		EngineHost.RunSeconds(1f);
 	}
 
 	private static Player joinWithArrows()

@@ -96,7 +96,13 @@ public class OptionsTests : GameTest
 		GameHost.Tap(KeyCode.A);
 		Assert.Equal(0f, ObjectPool.musicManager.volume, 3);
 
-		change(MenuOption.Action.MouseSensitivity, KeyCode.D, KeyCode.D, KeyCode.D, KeyCode.D, KeyCode.D);
+		// A held key repeats.
+		MenuKeys.Select(option(MenuOption.Action.MouseSensitivity));
+		EngineHost.SetKey(KeyCode.D, true);
+		EngineHost.RunSeconds(0.3f);
+		Assert.Equal(0.6f, Controls.MouseSensitivity, 3);
+		EngineHost.RunSeconds(0.7f);
+		EngineHost.SetKey(KeyCode.D, false);
 		Assert.Equal(0.9f, Controls.MouseSensitivity, 3);
 		GameHost.Tap(KeyCode.Space);
 		Assert.Equal(0.1f, Controls.MouseSensitivity, 3);

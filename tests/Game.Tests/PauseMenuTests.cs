@@ -38,18 +38,21 @@ public class PauseMenuTests : GameTest
 		EngineHost.RunSeconds(0.5f);
 		Assert.Equal(0f, Time.timeScale);
 
-		// The menu opens on Resume.
+		// The menu opens on Resume. The Space that picks it does not reach the hero afterwards.
 		MenuOption resume = MenuKeys.Option(pauseMenu.menuOptions, MenuOption.Action.Resume);
 		EngineHost.RunSeconds(1f);
 		Assert.True(MenuKeys.IsSelected(resume));
+		Hero hero = GameHost.playerManager.joinedPlayers[0].hero;
+		Assert.True(hero.isGrounded);
 		GameHost.Tap(KeyCode.Space);
 		Assert.False(pauseMenu.isActive);
-		EngineHost.RunSeconds(0.6f);
+		Assert.False(EngineHost.RunUntil(() => !hero.isGrounded, 60));
 		Assert.False(GameHost.pauseManager.isPaused());
 		Assert.Equal(1f, Time.timeScale);
 
 		// Escape closes the menu it opened.
 		GameHost.Tap(KeyCode.Escape);
+		Assert.True(pauseMenu.isActive);
 		GameHost.Tap(KeyCode.Escape);
 		Assert.False(pauseMenu.isActive);
 	}
@@ -97,6 +100,19 @@ public class PauseMenuTests : GameTest
 			GameHost.Tap(KeyCode.Escape);
 			Assert.False(pauseMenu.isActive);
 		}
+
+		// The mouse picks options too: pointing at one selects it, a click opens it.
+		GameHost.Tap(KeyCode.Escape);
+		EngineHost.RunSeconds(1f);
+		MenuOption options = MenuKeys.Option(pauseMenu.menuOptions, MenuOption.Action.ShowOptionsMenu);
+		EngineHost.SetMousePosition(gui.camera.WorldToScreenPoint(options.transform.position));
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(MenuKeys.IsSelected(options));
+		EngineHost.SetMouseButton(0, true);
+		EngineHost.RunFrames(3);
+		EngineHost.SetMouseButton(0, false);
+		EngineHost.RunFrames(3);
+		Assert.True(gui.optionsMenu.isActive);
 	}
 
 	[Fact]

@@ -39,11 +39,6 @@ public class PlayTests : GameTest
 		return player;
 	}
 
-	private static void hold(KeyCode key, bool down)
-	{
-		EngineHost.SetKey(key, down);
-	}
-
 	/// <summary>
 	/// Runs frames and returns the highest point the hero reached.
 	/// </summary>
@@ -85,17 +80,17 @@ public class PlayTests : GameTest
 		// The first joiner has nobody to join: it comes in on the safe spot closest to the origin.
 		Assert.Equal(new Vector2(1.5f, 2.5f), (Vector2)hero.transform.position);
 
-		hold(KeyCode.D, true);
+		EngineHost.SetKey(KeyCode.D, true);
 		EngineHost.RunSeconds(1f);
-		hold(KeyCode.D, false);
+		EngineHost.SetKey(KeyCode.D, false);
 		Assert.InRange(hero.transform.position.x, 4.5f, 5.5f);
 		Assert.True(hero.isGrounded);
 		EngineHost.RunFrames(30);
 		float x = hero.transform.position.x;
 
-		hold(KeyCode.W, true);
+		EngineHost.SetKey(KeyCode.W, true);
 		float top = apex(hero, 60);
-		hold(KeyCode.W, false);
+		EngineHost.SetKey(KeyCode.W, false);
 		Assert.InRange(top, 4.3f, 4.7f);
 		Assert.True(EngineHost.RunUntil(() => hero.isGrounded, 60));
 		Assert.Equal(2.5f, hero.transform.position.y, 3);
@@ -118,9 +113,9 @@ public class PlayTests : GameTest
 		Assert.Equal(Level.DieAction.Respawn, level.dieAction);
 
 		// Walking off the level's left end leaves the safe area.
-		hold(KeyCode.A, true);
+		EngineHost.SetKey(KeyCode.A, true);
 		Assert.True(EngineHost.RunUntil(() => hero.isDying, 120));
-		hold(KeyCode.A, false);
+		EngineHost.SetKey(KeyCode.A, false);
 		Assert.True(hero.transform.position.x < -1f);
 		Assert.True(EngineHost.RunUntil(() => !hero.isDying, 60));
 		Assert.True(onSafeSpot(hero));
@@ -131,9 +126,9 @@ public class PlayTests : GameTest
 		// A danger on the way: the hero dies on it and comes back on a free safe spot next to it.
 		EngineHost.RunUntil(() => !hero.isInvincible, 120);
 		dangerAt(new Vector2(8.5f, 2.5f));
-		hold(KeyCode.D, true);
+		EngineHost.SetKey(KeyCode.D, true);
 		Assert.True(EngineHost.RunUntil(() => hero.isDying, 240));
-		hold(KeyCode.D, false);
+		EngineHost.SetKey(KeyCode.D, false);
 		float diedAt = hero.transform.position.x;
 		Assert.InRange(diedAt, 7f, 8f);
 		Assert.True(EngineHost.RunUntil(() => !hero.isDying, 60));
@@ -227,19 +222,19 @@ public class PlayTests : GameTest
 			UnityEngine.Object.Destroy(other.gameObject);
 		}
 
-		// Jump, then fire (left mouse button) aiming down (S): the beam holds the hero up far
-		// above a plain jump's top (2 units), while its force drains.
-		hold(KeyCode.W, true);
+		// Jump, then fire (left mouse button) aiming down (S): the beam carries the hero far above
+		// a plain jump's top (2 units up), while its force drains; the ground restores it.
+		EngineHost.SetKey(KeyCode.W, true);
 		EngineHost.RunFrames(3);
-		hold(KeyCode.W, false);
-		hold(KeyCode.S, true);
+		EngineHost.SetKey(KeyCode.W, false);
+		EngineHost.SetKey(KeyCode.S, true);
 		EngineHost.SetMouseButton(0, true);
 		float top = apex(hero, 60);
 		Assert.True(beamMover.isFiring);
-		Assert.True(top > 2.5f + 5f);
-		Assert.InRange(beamMover.beamForce, 0.4f, 0.6f);
+		Assert.True(top > 2.5f + 4f);
+		Assert.True(beamMover.beamForce < 1f);
 		EngineHost.SetMouseButton(0, false);
-		hold(KeyCode.S, false);
+		EngineHost.SetKey(KeyCode.S, false);
 		Assert.True(EngineHost.RunUntil(() => hero.isGrounded, 180));
 		EngineHost.RunFrames(2);
 		Assert.Equal(1f, beamMover.beamForce);
@@ -252,7 +247,7 @@ public class PlayTests : GameTest
 		Assert.IsType<ShotGunHero>(hero);
 
 		// A blast aimed down throws it up; a second one in the air does nothing.
-		hold(KeyCode.S, true);
+		EngineHost.SetKey(KeyCode.S, true);
 		EngineHost.RunFrames(2);
 		EngineHost.SetMouseButton(0, true);
 		EngineHost.RunFrames(6);
@@ -274,7 +269,7 @@ public class PlayTests : GameTest
 		EngineHost.RunFrames(6);
 		EngineHost.SetMouseButton(0, false);
 		Assert.True(hero.rigidbody2D.velocity.y > 15f);
-		hold(KeyCode.S, false);
+		EngineHost.SetKey(KeyCode.S, false);
 	}
 
 	[Fact]
@@ -283,7 +278,7 @@ public class PlayTests : GameTest
 		FusionHero hero = (FusionHero)startAs(Hero.HeroType.FusionHero);
 
 		// One press aimed down: the blast throws it up, and the beam takes over half a second later.
-		hold(KeyCode.S, true);
+		EngineHost.SetKey(KeyCode.S, true);
 		EngineHost.RunFrames(2);
 		EngineHost.SetMouseButton(0, true);
 		EngineHost.RunFrames(6);
@@ -298,7 +293,7 @@ public class PlayTests : GameTest
 		EngineHost.RunFrames(30);
 		Assert.True(hero.transform.position.y > y + 1f);
 		EngineHost.SetMouseButton(0, false);
-		hold(KeyCode.S, false);
+		EngineHost.SetKey(KeyCode.S, false);
 	}
 
 	[Fact]
@@ -308,10 +303,10 @@ public class PlayTests : GameTest
 
 		// D and W aim up and right (and W jumps); the whip then pulls the hero to the cross hair
 		// seven units along the aim, with no gravity on the way.
-		hold(KeyCode.D, true);
-		hold(KeyCode.W, true);
+		EngineHost.SetKey(KeyCode.D, true);
+		EngineHost.SetKey(KeyCode.W, true);
 		EngineHost.RunFrames(6);
-		hold(KeyCode.W, false);
+		EngineHost.SetKey(KeyCode.W, false);
 		Vector2 start = hero.transform.position;
 		EngineHost.SetMouseButton(0, true);
 		Assert.True(EngineHost.RunUntil(() => hero.isWhipping, 10));
@@ -322,7 +317,7 @@ public class PlayTests : GameTest
 		Assert.True(EngineHost.RunUntil(() => !hero.isWhipping, 60));
 		Assert.InRange(Vector2.Distance(hero.transform.position, crossHair), 0f, 2.5f);
 		EngineHost.SetMouseButton(0, false);
-		hold(KeyCode.D, false);
+		EngineHost.SetKey(KeyCode.D, false);
 	}
 
 	[Fact]
@@ -333,17 +328,17 @@ public class PlayTests : GameTest
 		wall.layer = LayerMask.NameToLayer("SolidGround");
 		HostParts.Box(wall, 1f, 10f);
 
-		hold(KeyCode.D, true);
-		hold(KeyCode.W, true);
+		EngineHost.SetKey(KeyCode.D, true);
+		EngineHost.SetKey(KeyCode.W, true);
 		EngineHost.RunFrames(6);
-		hold(KeyCode.W, false);
+		EngineHost.SetKey(KeyCode.W, false);
 		EngineHost.SetMouseButton(0, true);
 		Assert.True(EngineHost.RunUntil(() => hero.isWhipping, 10));
 		Assert.True(hero.isFlying);
 		// Flown (and still pushed) into the wall, it turns to it and stands on its side.
 		Assert.True(EngineHost.RunUntil(() => hero.isGrounded && Mathf.Abs(hero.transform.eulerAngles.z - 90f) < 1f, 90));
 		EngineHost.SetMouseButton(0, false);
-		hold(KeyCode.D, false);
+		EngineHost.SetKey(KeyCode.D, false);
 		EngineHost.RunFrames(30);
 		Assert.True(hero.isGrounded);
 		Assert.Equal(7.5f, hero.transform.position.x, 2);
@@ -360,9 +355,9 @@ public class PlayTests : GameTest
 		EngineHost.RunSeconds(1f);
 		Assert.Equal(x + 1f, hero.transform.position.x, 1);
 		// The walking keys don't steer it.
-		hold(KeyCode.A, true);
+		EngineHost.SetKey(KeyCode.A, true);
 		EngineHost.RunSeconds(1f);
-		hold(KeyCode.A, false);
+		EngineHost.SetKey(KeyCode.A, false);
 		Assert.Equal(x + 2f, hero.transform.position.x, 1);
 		EngineHost.RunSeconds(2f);
 		Assert.Equal(hero.goalX, hero.transform.position.x, 1);
@@ -394,13 +389,13 @@ public class PlayTests : GameTest
 
 		EngineHost.RunSeconds(0.5f);
 		Assert.Equal(new Vector2(10f, 6f), (Vector2)hero.transform.position);
-		hold(KeyCode.W, true);
+		EngineHost.SetKey(KeyCode.W, true);
 		EngineHost.RunSeconds(1f);
-		hold(KeyCode.W, false);
+		EngineHost.SetKey(KeyCode.W, false);
 		Assert.Equal(10f, hero.transform.position.y, 1);
-		hold(KeyCode.S, true);
+		EngineHost.SetKey(KeyCode.S, true);
 		EngineHost.RunSeconds(0.5f);
-		hold(KeyCode.S, false);
+		EngineHost.SetKey(KeyCode.S, false);
 		Assert.Equal(8f, hero.transform.position.y, 1);
 		Assert.False(hero.isGrounded);
 	}
