@@ -330,7 +330,7 @@ internal static class BossScenes
 		ResourcePrefabs.beamHero<RegularHero>(heroObject, typeof(AIControls));
 		heroObject.GetComponent<Hero>().level = parts.level;
 		script.hero = heroObject.AddComponent<World5Hero>();
-		script.crab = crab(parts);
+		script.crab = crab(parts.root, 30f, 4f);
 		script.hero.target = script.crab.gameObject;
 		return parts;
 	}
@@ -339,18 +339,22 @@ internal static class BossScenes
 	/// The crab: its body (walking on leg walkers, wobbling), its health with the spikes on its
 	/// back, the claw it attacks with, the right claw it swings, and the fire balls it throws.
 	/// </summary>
-	private static Crab crab(LevelScenes.Parts parts)
+	internal static Crab crab(GameObject parent, float x, float y)
 	{
-		Crab crab = part<Crab>(parts.root, "Crab", 30f, 4f);
+		Crab crab = part<Crab>(parent, "Crab", x, y);
 		crab.rightClaw = HostParts.Sprite(crab.gameObject, "RightClaw").transform;
 		crab.bottomProtection = HostParts.Child(crab.gameObject, "BottomProtection", 0f, -1f);
 		HostParts.Box(crab.bottomProtection, 3f, 0.5f);
 		crab.fireBallSpawnPoint = HostParts.Child(crab.gameObject, "FireBallSpawnPoint", 0f, 2f).transform;
+		// A fire ball is thrown (its rigidbody) and arms its collider and danger after a moment.
 		crab.fireBallPrefab = EngineHost.CreatePrefab("FireBall", go => {
 			HostParts.Sprite(go);
+			go.AddComponent<ParticleSystem>();
+			go.AddComponent<Rigidbody2D>();
+			go.AddComponent<CircleCollider2D>().enabled = false;
 			FireBall fireBall = go.AddComponent<FireBall>();
 			fireBall.danger = danger(go, "Danger");
-			fireBall.explosion = HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject;
+			fireBall.explosion = inactive(HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject);
 		}).GetComponent<FireBall>();
 
 		// The body walks; its sprite (the Health object) moves with it and is larger than its
@@ -392,7 +396,8 @@ internal static class BossScenes
 
 		GameObject clawObject = HostParts.Child(crab.gameObject, "AttackClaw", -2f, 0f);
 		HostParts.Box(clawObject, 1f, 1f, true);
-		HostParts.Animator(clawObject, "Claw", HostParts.Clip("Attack", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Once, "Chop", 4));
+		HostParts.Animator(clawObject, "Claw", HostParts.Clip("AttackClawSnap", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Once, "Chop", 4),
+			HostParts.Clip("AttackClawSnapDouble", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Once, "Chop", 2));
 		crab.attackClaw = clawObject.AddComponent<AttackClaw>();
 		crab.attackClaw.danger = danger(clawObject, "Danger");
 		return crab;

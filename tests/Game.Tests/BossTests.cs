@@ -98,7 +98,7 @@ public class BossTests : GameTest
 	public void ABlastHurtsTheHeroOnlyWhileItsDangerIsOn()
 	{
 		Hero hero = startLevel(PLAIN_LEVEL);
-		Assert.True(EngineHost.RunUntil(() => hero.isGrounded, 60));
+		Assert.True(EngineHost.RunUntil(() => hero.transform.position.y < 2.6f, 60));
 		BrachioBlaster brachio = spawn(p => BossScenes.brachioBlaster(p, hero.transform.position.x + 2.5f, hero.transform.position.y));
 		bool hit = false;
 		brachio.blastDanger.onHit += () => hit = true;
@@ -184,7 +184,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void WeaselLosesTwoBeamDuelsAfterItsBellyBreaksAndLeavesTheExit()
+	public void WeaselLosesABeamDuelOnceItsBellyBreaksAndDiesInTheSecondLeavingTheExit()
 	{
 		Hero hero = startLevel(PLAIN_LEVEL);
 		Weasel weasel = spawn(p => BossScenes.weasel(p, 24f, 1.5f));
@@ -306,17 +306,20 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void CrabTakesTheBeamThroughItsStagesAndFallsWhenKilled()
+	public void CrabClawsAndThrowsFireOnceDamagedThenDiesInItsLastStage()
 	{
-		Hero hero = startLevel("05-140-World5Level14");
-		Crab crab = find<Crab>();
+		Hero hero = startLevel(PLAIN_LEVEL);
+		Crab crab = spawn(p => BossScenes.crab(p, 24f, 4f));
 		CrabHealth crabHealth = crab.crabHealth;
 		Health health = crabHealth.GetComponent<Health>();
 		bool killed = false;
 		crab.onKilled += () => killed = true;
+		crab.StartAttacking();
 		Assert.True(beam(hero, health.transform, () => crabHealth.crabState == CrabHealth.CrabState.Damaged, 6f));
 		Assert.InRange(health.amount, 10f, 11.25f);
 		Assert.True(crabHealth.spikesColliderTrigger.gameObject.activeSelf);
+		Assert.True(EngineHost.RunUntil(() => crab.attackClaw.danger.gameObject.activeSelf, 60 * 6));
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<FireBall>().Length == 11, 60 * 5));
 
 		// One loss moves the crab one stage at most, however large.
 		health.ApplyDamage(health.amount - 1f);
@@ -332,6 +335,9 @@ public class BossTests : GameTest
 		Assert.True(killed);
 		Assert.False(crab.crabBody.collider2D.enabled);
 		Assert.True(crabHealth.bigExplosion.renderer.enabled);
+		float y = crab.crabBody.transform.position.y;
+		EngineHost.RunSeconds(1f);
+		Assert.True(crab.crabBody.transform.position.y < y - 0.5f);
 	}
 
 	[Fact]
@@ -368,7 +374,7 @@ public class BossTests : GameTest
 		Assert.True(boss.shield.isActive);
 		panels[1].ApplyDamage(1f);
 		Assert.False(boss.shield.isActive);
-		for (int i = 0; i < 30; i++) {
+		for (int i = 0; i < 6; i++) {
 			boss.core.ApplyDamage(1f);
 		}
 		Assert.True(EngineHost.RunUntil(() => killed, 60));
