@@ -36,7 +36,7 @@ namespace UnityEngine
 				t.rotation = placed ? rotation : source._transform.rotation;
 				t._localScale = source._transform._localScale;
 			} finally {
-				EngineHost.EndDeferAwake();
+				EngineHost.EndDefer();
 			}
 			return original is GameObject ? copy : map[original];
 		}
@@ -108,7 +108,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && !IsCoreType(t); t = t.BaseType) levels.Insert(0, t);
 			foreach (Type t in levels) {
 				foreach (FieldInfo f in t.GetFields(Declared)) {
-					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					if (!IsSerializable(f.FieldType)) continue;
 					list.Add(f);

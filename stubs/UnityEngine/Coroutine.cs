@@ -48,7 +48,6 @@ namespace UnityEngine
 			(owner._coroutines ??= new List<Coroutine>()).Add(c);
 			Step(c);
 			if (!c._done) _running.Add(c);
-			else owner._coroutines.Remove(c);
 			return c;
 		}
 
@@ -142,45 +141,29 @@ namespace UnityEngine
 		}
 
 		// Resumes, after Update, every coroutine whose wait is over (those started during this pass wait for the next frame).
-		internal static void RunUpdatePass()
-		{
-			int count = _running.Count;
-			for (int i = 0; i < count; i++) {
-				Coroutine c = _running[i];
-				if (c._done || c._wait == Coroutine.Wait.EndOfFrame) continue;
-				if (!OwnerAlive(c)) {
-					Finish(c);
-					continue;
-				}
-				if (Ready(c)) Step(c);
-			}
-			Compact();
-		}
+		internal static void RunUpdatePass() { RunPass(false); }
 
-		internal static void RunEndOfFramePass()
+		internal static void RunEndOfFramePass() { RunPass(true); }
+
+		static void RunPass(bool endOfFrame)
 		{
 			int count = _running.Count;
 			for (int i = 0; i < count; i++) {
 				Coroutine c = _running[i];
-				if (c._done || c._wait != Coroutine.Wait.EndOfFrame) continue;
+				if (c._done || (c._wait == Coroutine.Wait.EndOfFrame) != endOfFrame) continue;
 				if (!OwnerAlive(c)) {
 					Finish(c);
 					continue;
 				}
-				Step(c);
+				if (endOfFrame || Ready(c)) Step(c);
 			}
-			Compact();
+			_running.RemoveAll(c => c._done);
 		}
 
 		static bool OwnerAlive(Coroutine c)
 		{
 			MonoBehaviour o = c._owner;
 			return !o._destroyed && o._gameObject != null && !o._gameObject._destroyed && o._gameObject.activeInHierarchy;
-		}
-
-		static void Compact()
-		{
-			_running.RemoveAll(c => c._done);
 		}
 	}
 }

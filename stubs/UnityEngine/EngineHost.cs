@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -354,12 +355,7 @@ namespace UnityEngine
 			for (int i = 0; i < count; i++) {
 				MonoBehaviour mb = list[i];
 				if (mb._destroyed || !mb._started || !mb._isOnEnabled) continue;
-				Action action = kind == 0 ? mb._update : kind == 1 ? mb._fixedUpdate : kind == 2 ? mb._lateUpdate : mb._onGUI;
-				try {
-					action();
-				} catch (Exception e) {
-					Messages.LogException(e);
-				}
+				Messages.Run(kind == 0 ? mb._update : kind == 1 ? mb._fixedUpdate : kind == 2 ? mb._lateUpdate : mb._onGUI);
 			}
 		}
 
@@ -404,22 +400,18 @@ namespace UnityEngine
 		{
 			Messages m = mb._messages;
 			_behaviours.Add(mb);
-			if (m.update != null) {
-				mb._update = Messages.Bind(mb, m.update);
-				_updaters.Add(mb);
-			}
-			if (m.fixedUpdate != null) {
-				mb._fixedUpdate = Messages.Bind(mb, m.fixedUpdate);
-				_fixedUpdaters.Add(mb);
-			}
-			if (m.lateUpdate != null) {
-				mb._lateUpdate = Messages.Bind(mb, m.lateUpdate);
-				_lateUpdaters.Add(mb);
-			}
-			if (m.onGUI != null) {
-				mb._onGUI = Messages.Bind(mb, m.onGUI);
-				_guiUsers.Add(mb);
-			}
+			mb._update = Bind(mb, m.update, _updaters);
+			mb._fixedUpdate = Bind(mb, m.fixedUpdate, _fixedUpdaters);
+			mb._lateUpdate = Bind(mb, m.lateUpdate, _lateUpdaters);
+			mb._onGUI = Bind(mb, m.onGUI, _guiUsers);
+		}
+
+		// A script that has the message joins the list that runs it each frame.
+		static Action Bind(MonoBehaviour mb, MethodInfo method, List<MonoBehaviour> runners)
+		{
+			if (method == null) return null;
+			runners.Add(mb);
+			return Messages.Bind(mb, method);
 		}
 
 		internal static void OnActiveInHierarchyChanged(GameObject go, bool nowActive)
@@ -456,7 +448,7 @@ namespace UnityEngine
 			ActivateComponents(go);
 		}
 
-		static void EndDefer()
+		internal static void EndDefer()
 		{
 			if (--_deferDepth > 0) return;
 			while (_pendingActivation.Count > 0) {
@@ -479,7 +471,6 @@ namespace UnityEngine
 		}
 
 		internal static void BeginDefer() { _deferDepth++; }
-		internal static void EndDeferAwake() { EndDefer(); }
 
 		// Awake (once), then OnEnable, for each script of an object that is active in the hierarchy.
 		static void ActivateComponents(GameObject go)
