@@ -232,6 +232,7 @@ public class Controls : MonoBehaviour
 	private ControlSettings _controlSettings;
 
 	private static readonly bool[] _cheatSlot = makeCheatSlots();
+	private static readonly KeyCode[] _textInputEndKeys = new KeyCode[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Escape };
 
 	// Public methods
 
@@ -529,9 +530,7 @@ public class Controls : MonoBehaviour
 			}
 			else
 			{
-				readKeyboard(KEYBOARD_WHOLE, null);
-				for (int i = 1; i <= tinyAPI.Controllers.maxControllers; i++)
-					readPad(i, null);
+				readEveryDevice(null);
 			}
 		}
 	}
@@ -541,9 +540,7 @@ public class Controls : MonoBehaviour
 		switch (controller.controllerType)
 		{
 			case Controller.ControllerType.All:
-				readKeyboard(KEYBOARD_WHOLE, controller);
-				for (int i = 1; i <= tinyAPI.Controllers.maxControllers; i++)
-					readPad(i, controller);
+				readEveryDevice(controller);
 				break;
 
 			case Controller.ControllerType.KeyboardAndMouse:
@@ -555,6 +552,16 @@ public class Controls : MonoBehaviour
 				readPad(controller.controllerNumber, controller);
 				break;
 		}
+	}
+
+	/// <summary>
+	/// The whole keyboard, the mouse and every pad.
+	/// </summary>
+	private void readEveryDevice(Controller controller)
+	{
+		readKeyboard(KEYBOARD_WHOLE, controller);
+		for (int i = 1; i <= tinyAPI.Controllers.maxControllers; i++)
+			readPad(i, controller);
 	}
 
 	/// <summary>
@@ -577,7 +584,7 @@ public class Controls : MonoBehaviour
 			if (Input.GetKey(KeyCode.Return) || Input.GetKey(KeyCode.KeypadEnter)) press(Button.SPACE, controller);
 			if (Input.GetKey(KeyCode.Escape)) press(Button.E, controller);
 			_menuKeySlot[side] = -1;
-			foreach (KeyCode key in new KeyCode[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Escape })
+			foreach (KeyCode key in _textInputEndKeys)
 				if (Input.GetKey(key)) _textInputKeys.Add(key);
 		}
 		else

@@ -32,6 +32,23 @@ public abstract class UserAchievement
 		public bool withRequiredHat = true;
 	}
 
+	/// <summary>
+	/// The ten levels of world 10, which the run achievements require.
+	/// </summary>
+	protected static readonly string[] WORLD10_LEVELS = new string[]
+	{
+		"10-010-World10Level1",
+		"10-020-World10Level2",
+		"10-030-World10Level3",
+		"10-040-World10Level4",
+		"10-050-World10Level5",
+		"10-060-World10Level6",
+		"10-070-World10Level7",
+		"10-080-World10Level8",
+		"10-090-World10Level9",
+		"10-100-World10Level10"
+	};
+
 	protected string _name;
 	protected string _steamName;
 	protected List<string> _requiredLevels;
