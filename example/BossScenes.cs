@@ -28,11 +28,22 @@ internal static class BossScenes
 		return go.AddComponent<Health>();
 	}
 
+	private static GameObject inactive(GameObject go)
+	{
+		go.SetActive(false);
+		return go;
+	}
+
+	private static tk2dSpriteAnimator explosion(GameObject parent, string name = "Explosion")
+	{
+		return HostParts.Animator(parent, name, HostParts.Clip("Explosion", 8));
+	}
+
 	private static tk2dSpriteAnimator[] explosions(GameObject parent, string name, int count)
 	{
 		tk2dSpriteAnimator[] result = new tk2dSpriteAnimator[count];
 		for (int i = 0; i < count; i++) {
-			result[i] = HostParts.Animator(parent, name + (i + 1), HostParts.Clip("Explosion", 8));
+			result[i] = explosion(parent, name + (i + 1));
 		}
 		return result;
 	}
@@ -125,10 +136,7 @@ internal static class BossScenes
 		shark.blink = HostParts.Sprite(shark.gameObject, "Blink").gameObject.AddComponent<Blink>();
 		shark.danger = danger(shark.gameObject, "Danger", 3f, 2f);
 		shark.bubbles = HostParts.Child(parts.root, "Bubbles", 0f, 1f).transform;
-		shark.bubblePrefab = EngineHost.CreatePrefab("Bubble", go => {
-			HostParts.Sprite(go);
-			go.AddComponent<Bubble>();
-		}).GetComponent<Bubble>();
+		shark.bubblePrefab = ResourcePrefabs.bubblePrefab();
 		return shark;
 	}
 
@@ -147,7 +155,7 @@ internal static class BossScenes
 	private static SharkMissileExplosion missileExplosion(GameObject parent)
 	{
 		SharkMissileExplosion explosion = part<SharkMissileExplosion>(parent, "MissileExplosion", 0f, 15f);
-		explosion.bigExplosion = HostParts.Animator(explosion.gameObject, "Big", HostParts.Clip("Explosion", 8));
+		explosion.bigExplosion = BossScenes.explosion(explosion.gameObject, "Big");
 		explosion.smallExplosion1 = explosions(explosion.gameObject, "Small1_", 2);
 		explosion.smallExplosion2 = explosions(explosion.gameObject, "Small2_", 2);
 		explosion.smallExplosion3 = explosions(explosion.gameObject, "Small3_", 2);
@@ -277,7 +285,7 @@ internal static class BossScenes
 	private static InnershipBossShield innershipShield(GameObject parent)
 	{
 		InnershipBossShield shield = part<InnershipBossShield>(parent, "Shield");
-		shield.explosion = HostParts.Animator(shield.gameObject, "Explosion", HostParts.Clip("Explosion", 8));
+		shield.explosion = explosion(shield.gameObject);
 		GameObject ring = HostParts.Child(shield.gameObject, "Ring");
 		for (int r = 0; r < 2; r++) {
 			GameObject row = HostParts.Child(ring, "Row" + r, 0f, r == 0 ? 2f : -2f);
@@ -300,7 +308,7 @@ internal static class BossScenes
 			health(go, 1f, 1f);
 			HostParts.Particles(go, "Smoke");
 			InnershipPiece piece = go.AddComponent<InnershipPiece>();
-			piece.explosion = HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject;
+			piece.explosion = explosion(go).gameObject;
 			piece.danger = danger(go, "Danger").gameObject;
 			piece.pieceCollider = HostParts.Trigger(go, "PieceCollider", 1f, 1f, HostParts.solidGroundMask).gameObject;
 			piece.smoke = go.transform.Find("Smoke").gameObject;
@@ -322,8 +330,7 @@ internal static class BossScenes
 		script.ship.transform.localPosition = new Vector3(20f, 20f, 0f);
 		script.shipExplosions = part<ShipExplosions>(script.ship, "Explosions");
 		explosions(script.shipExplosions.gameObject, "Explosion", 4);
-		script.shipBigExplosion = HostParts.Animator(script.ship, "BigExplosion", HostParts.Clip("Explosion", 8)).gameObject;
-		script.shipBigExplosion.SetActive(false);
+		script.shipBigExplosion = inactive(explosion(script.ship, "BigExplosion").gameObject);
 		script.silenceClip = HostParts.Silence("Silence");
 
 		GameObject heroObject = HostParts.Child(parts.root, "World5Hero", 36f, 3f);
@@ -354,7 +361,7 @@ internal static class BossScenes
 			go.AddComponent<CircleCollider2D>().enabled = false;
 			FireBall fireBall = go.AddComponent<FireBall>();
 			fireBall.danger = danger(go, "Danger");
-			fireBall.explosion = inactive(HostParts.Animator(go, "Explosion", HostParts.Clip("Explosion", 8)).gameObject);
+			fireBall.explosion = inactive(explosion(go).gameObject);
 		}).GetComponent<FireBall>();
 
 		// The body walks; its sprite (the Health object) moves with it and is larger than its
@@ -381,7 +388,7 @@ internal static class BossScenes
 		crabHealth.warningLight = HostParts.Animator(healthObject, "WarningLight", HostParts.Clip("Warning", 4, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
 		crabHealth.fire = HostParts.Animator(healthObject, "Fire", HostParts.Clip("Fire", 4, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
 		crabHealth.smokeParticles = new ParticleSystem[] { HostParts.Particles(healthObject, "Smoke") };
-		crabHealth.bigExplosion = HostParts.Animator(healthObject, "BigExplosion", HostParts.Clip("Explosion", 8));
+		crabHealth.bigExplosion = explosion(healthObject, "BigExplosion");
 		crabHealth.spikesColliderTrigger = HostParts.Trigger(healthObject, "SpikesTrigger", 3f, 1f, HostParts.heroMask, 0f, 1.5f);
 		GameObject bottom = HostParts.Child(healthObject, "Bottom", 0f, -1f);
 		crabHealth.bottomCollider = HostParts.Box(bottom, 3f, 0.5f);
@@ -448,8 +455,8 @@ internal static class BossScenes
 		boss.grassParticles = HostParts.Particles(boss.gameObject, "Grass");
 		boss.rocksParticles = HostParts.Particles(boss.gameObject, "Rocks");
 		boss.cloudParticles = HostParts.Particles(boss.gameObject, "Clouds");
-		boss.explosion = HostParts.Animator(boss.gameObject, "Explosion", HostParts.Clip("Explosion", 8));
-		boss.explosion.gameObject.SetActive(false);
+		boss.explosion = explosion(boss.gameObject);
+		inactive(boss.explosion.gameObject);
 		return boss;
 	}
 
@@ -470,7 +477,7 @@ internal static class BossScenes
 		HostParts.Box(bomb, 1f, 1f, true);
 		platform.bomb = bomb.AddComponent<RunnerBomb>();
 		platform.bomb.runnerPlatform = platform;
-		platform.bomb.explosion = HostParts.Animator(bomb, "Explosion", HostParts.Clip("Explosion", 8)).gameObject.AddComponent<RunnerBombExplosion>();
+		platform.bomb.explosion = explosion(bomb).gameObject.AddComponent<RunnerBombExplosion>();
 		platform.bomb.explosion.gameObject.SetActive(false);
 	}
 
@@ -505,8 +512,7 @@ internal static class BossScenes
 	private static tk2dSpriteAnimator castleLeg(GameObject parent, string name)
 	{
 		tk2dSpriteAnimationClip walk = HostParts.Clip("Walk", 200, 30f, tk2dSpriteAnimationClip.WrapMode.Loop, "Shake", 40);
-		walk.frames[140].triggerEvent = true;
-		walk.frames[140].eventInfo = "Shake";
+		HostParts.AddEvent(walk, 140, "Shake");
 		return HostParts.Animator(parent, name, walk);
 	}
 
@@ -517,17 +523,6 @@ internal static class BossScenes
 	private static Transform point(GameObject parent, string name, float x, float y)
 	{
 		return HostParts.Child(parent, name, x, y).transform;
-	}
-
-	private static GameObject inactive(GameObject go)
-	{
-		go.SetActive(false);
-		return go;
-	}
-
-	private static tk2dSpriteAnimator explosion(GameObject parent, string name = "Explosion")
-	{
-		return HostParts.Animator(parent, name, HostParts.Clip("Explosion", 8));
 	}
 
 	/// <summary>
@@ -664,8 +659,7 @@ internal static class BossScenes
 		}
 
 		tk2dSpriteAnimationClip fireClip = HostParts.Clip("Fire", 20, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Warn", 2);
-		fireClip.frames[10].triggerEvent = true;
-		fireClip.frames[10].eventInfo = "ShowBeam";
+		HostParts.AddEvent(fireClip, 10, "ShowBeam");
 		GameObject fire = HostParts.Animator(ship.gameObject, "Fire", fireClip).gameObject;
 		ship.shipFire = fire.AddComponent<ShipFire>();
 		ship.shipFire.beam = HostParts.Animator(fire, "Beam", HostParts.Clip("Beam", 30)).gameObject;
@@ -730,7 +724,7 @@ internal static class BossScenes
 		GameObject beamObject = HostParts.Child(weasel.Eye1.gameObject, "Beam");
 		WeaselEye eye = beamObject.AddComponent<WeaselEye>();
 		eye.weasel = weasel;
-		eye.beamAnimator = bossBeam(beamObject, eyeTarget, weasel.gameObject, weasel.Eye1.gameObject);
+		eye.beamAnimator = ResourcePrefabs.beam(beamObject, eyeTarget, 0, weasel.gameObject, weasel.Eye1.gameObject);
 		// Weaker than a hero's beam (1), so a hero holding its beam on the eye wins the duel.
 		eye.beamAnimator.beamDuelForce = 0.5f;
 		eyeTarget.boss = eye;
@@ -746,40 +740,27 @@ internal static class BossScenes
 			weaselRock.explosion = inactive(explosion(rock).gameObject);
 		}).GetComponent<WeaselRock>();
 
-		GameObject retry = HostParts.Animator(go, "RetryPoint", HostParts.Clip("Open", 8)).gameObject;
-		RetryPoint retryPoint = retry.AddComponent<RetryPoint>();
-		retryPoint.retryPointSpritePrefab = EngineHost.CreatePrefab("RetryPointSprite", sprite => {
-			HostParts.Sprite(sprite);
-			sprite.AddComponent<RetryPointSprite>();
-		}).GetComponent<RetryPointSprite>();
-		retryPoint.burstAnimator = HostParts.Animator(retry, "Burst", HostParts.Clip("Burst", 8));
-		retryPoint.burst2Animator = HostParts.Animator(retry, "Burst2", HostParts.Clip("Burst", 8));
+		retryPoint(go, 0f, 0f);
 		return weasel;
 	}
 
 	/// <summary>
-	/// A boss's beam, made as a hero's beam is: it stops at solid ground and heroes, and ignores
-	/// the boss's own parts.
+	/// A retry point as a level holds one: its animator, the orbiting sprites (one a retry) and the
+	/// bursts the hero comes back through.
 	/// </summary>
-	private static HeroBeamAnimator bossBeam(GameObject go, BeamTarget beamTarget, params GameObject[] ignore)
+	internal static RetryPoint retryPoint(GameObject parent, float x, float y)
 	{
-		HostParts.Renderer(go);
-		HeroBeamAnimator beam = go.AddComponent<HeroBeamAnimator>();
-		beam.beamTarget = beamTarget;
-		beam.beamParticleSystem = HostParts.Particles(go, "BeamParticles");
-		beam.radialGlow = HostParts.Renderer(HostParts.Child(go, "RadialGlow"));
-		beam.beamGunEndTransform = point(go, "GunEnd", 0.5f, 0f);
-		beam.beamLayerMask = HostParts.solidGroundMask | HostParts.heroMask;
-		beam.beamLayerMaskInclCamera = beam.beamLayerMask;
-		beam.texture1 = new Texture2D(1, 1);
-		beam.texture2 = new Texture2D(1, 1);
-		beam.gameObjectsToIgnore = ignore;
-		GameObject shield = HostParts.Child(go, "Shield");
-		shield.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
-		HostParts.Box(shield, 0.5f, 1f, true);
-		beam.shield = shield.AddComponent<HeroBeamShield>();
-		beam.shield.beamTarget = beamTarget;
-		return beam;
+		GameObject go = HostParts.Animator(parent, "RetryPoint", HostParts.Clip("Open", 8)).gameObject;
+		go.transform.localPosition = new Vector3(x, y, 0f);
+		RetryPoint retryPoint = go.AddComponent<RetryPoint>();
+		retryPoint.retryPointSpritePrefab = EngineHost.CreatePrefab("RetryPointSprite", sprite => {
+			HostParts.Sprite(sprite);
+			sprite.AddComponent<RetryPointSprite>();
+		}).GetComponent<RetryPointSprite>();
+		retryPoint.burstAnimator = HostParts.Animator(go, "Burst", HostParts.Clip("Burst", 8));
+		retryPoint.burst2Animator = HostParts.Animator(go, "Burst2", HostParts.Clip("Burst", 8));
+		retryPoint.burstSound = HostParts.Silence("Burst");
+		return retryPoint;
 	}
 
 	/// <summary>
@@ -910,8 +891,7 @@ internal static class BossScenes
 		boss.level = parent.transform;
 		tk2dSpriteAnimationClip head = HostParts.Clip("Head", 30, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "Rocket1", 5);
 		for (int i = 2; i <= 3; i++) {
-			head.frames[i * 5 + 5].triggerEvent = true;
-			head.frames[i * 5 + 5].eventInfo = "Rocket" + i;
+			HostParts.AddEvent(head, i * 5 + 5, "Rocket" + i);
 		}
 		boss.headAnimator = HostParts.Animator(go, "Head", head);
 		boss.headWhiteAnimator = HostParts.Animator(go, "HeadWhite", HostParts.Clip("Head", 30));
@@ -932,8 +912,7 @@ internal static class BossScenes
 	private static tk2dSpriteAnimationClip laserClip()
 	{
 		tk2dSpriteAnimationClip clip = HostParts.Clip("Laser", 40, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "StartDanger", 10);
-		clip.frames[35].triggerEvent = true;
-		clip.frames[35].eventInfo = "StopDanger";
+		HostParts.AddEvent(clip, 35, "StopDanger");
 		return clip;
 	}
 

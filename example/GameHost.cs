@@ -74,27 +74,39 @@ public static class GameHost
 	public static void Boot(LevelOrderManager.LevelOrder levelOrder = LevelOrderManager.LevelOrder.Story, string startLevelName = null)
 	{
 		EngineHost.Reset();
+		Boot(levelOrderSetup(levelOrder, startLevelName, new LevelOrderManager.OrderedLevel[] {
+			orderedLevel(LevelOrderManager.LevelOrder.Story, HUB_LEVEL, STORY_LEVELS),
+			orderedLevel(LevelOrderManager.LevelOrder.TestScene, LevelOrderManager.LEVEL_NAME_NONE, TEST_SCENE_LEVELS),
+			orderedLevel(LevelOrderManager.LevelOrder.Demo, LevelOrderManager.LEVEL_NAME_NONE, DEMO_LEVELS)
+		}), LevelScenes.Build);
+	}
 
-		LevelOrderSetup setup = levelOrderSetup(levelOrder);
-		setup.startLevelName = startLevelName;
-
+	/// <summary>
+	/// After EngineHost.Reset: registers the boot scene of setup and the level scenes it lists (each
+	/// built by buildScene) and the Resources prefabs, and loads scene 0.
+	/// </summary>
+	internal static void Boot(LevelOrderSetup setup, Action<string> buildScene)
+	{
 		EngineHost.RegisterScene(BootScene.NAME, () => BootScene.Build(setup));
 		for (int i = 1; i < setup.sceneNames.Count; i++) {
 			string sceneName = setup.sceneNames[i];
-			EngineHost.RegisterScene(sceneName, () => LevelScenes.Build(sceneName));
+			EngineHost.RegisterScene(sceneName, () => buildScene(sceneName));
 		}
 		ResourcePrefabs.Register();
 
 		EngineHost.LoadFirstScene();
 	}
 
-	private static LevelOrderSetup levelOrderSetup(LevelOrderManager.LevelOrder levelOrder)
+	/// <summary>
+	/// The scene list of the level orders: the boot scene, then each level, hub, user level and
+	/// level creator that they name, once.
+	/// </summary>
+	internal static LevelOrderSetup levelOrderSetup(LevelOrderManager.LevelOrder levelOrder, string startLevelName, IEnumerable<LevelOrderManager.OrderedLevel> orderedLevels)
 	{
 		LevelOrderSetup setup = new LevelOrderSetup();
 		setup.levelOrder = levelOrder;
-		setup.orderedLevels.Add(orderedLevel(LevelOrderManager.LevelOrder.Story, HUB_LEVEL, STORY_LEVELS));
-		setup.orderedLevels.Add(orderedLevel(LevelOrderManager.LevelOrder.TestScene, LevelOrderManager.LEVEL_NAME_NONE, TEST_SCENE_LEVELS));
-		setup.orderedLevels.Add(orderedLevel(LevelOrderManager.LevelOrder.Demo, LevelOrderManager.LEVEL_NAME_NONE, DEMO_LEVELS));
+		setup.startLevelName = startLevelName;
+		setup.orderedLevels.AddRange(orderedLevels);
 
 		setup.sceneNames.Add(BootScene.NAME);
 		setup.sceneCompletable.Add(false);
@@ -114,7 +126,7 @@ public static class GameHost
 		return setup;
 	}
 
-	private static LevelOrderManager.OrderedLevel orderedLevel(LevelOrderManager.LevelOrder levelOrder, string hubLevel, string[] levels)
+	internal static LevelOrderManager.OrderedLevel orderedLevel(LevelOrderManager.LevelOrder levelOrder, string hubLevel, string[] levels)
 	{
 		LevelOrderManager.OrderedLevel orderedLevel = new LevelOrderManager.OrderedLevel();
 		orderedLevel.levelOrder = levelOrder;
@@ -192,13 +204,24 @@ public static class GameHost
 	}
 
 	/// <summary>
-	/// Joins a player from the keyboard (Space, on the keyboard's left half) and runs frames until
-	/// the player has joined. False when nobody joined within maxFrames.
+	/// Presses the left mouse button for the given frames, then lets it go for as many.
 	/// </summary>
-	public static bool JoinWithKeyboard(int maxFrames = 60)
+	public static void Click(int frames = 6)
+	{
+		EngineHost.SetMouseButton(0, true);
+		EngineHost.RunFrames(frames);
+		EngineHost.SetMouseButton(0, false);
+		EngineHost.RunFrames(frames);
+	}
+
+	/// <summary>
+	/// Joins a player from the keyboard (Space on its left half, Return on its right half) and runs
+	/// frames until the player has joined. False when nobody joined within maxFrames.
+	/// </summary>
+	public static bool JoinWithKeyboard(KeyCode key = KeyCode.Space, int maxFrames = 60)
 	{
 		int joined = playerManager.joinedPlayers.Count;
-		Tap(KeyCode.Space);
+		Tap(key);
 		return EngineHost.RunUntil(() => playerManager.joinedPlayers.Count > joined, maxFrames);
 	}
 }

@@ -81,11 +81,17 @@ internal static class HostParts
 			clip.frames[i] = new tk2dSpriteAnimationFrame();
 			clip.frames[i].spriteId = i;
 		}
-		if (eventInfo != null) {
-			clip.frames[eventFrame].triggerEvent = true;
-			clip.frames[eventFrame].eventInfo = eventInfo;
-		}
+		if (eventInfo != null) AddEvent(clip, eventFrame, eventInfo);
 		return clip;
+	}
+
+	/// <summary>
+	/// Raises eventInfo on the clip's frame too.
+	/// </summary>
+	public static void AddEvent(tk2dSpriteAnimationClip clip, int frame, string eventInfo)
+	{
+		clip.frames[frame].triggerEvent = true;
+		clip.frames[frame].eventInfo = eventInfo;
 	}
 
 	/// <summary>

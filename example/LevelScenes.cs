@@ -68,7 +68,7 @@ internal static class LevelScenes
 	/// Hands the level's Z layers to its positioner, numbered one after the other within each group
 	/// (as the editor numbers them).
 	/// </summary>
-	private static void finish(Parts parts)
+	internal static void finish(Parts parts)
 	{
 		ZLayer[] zLayers = parts.root.GetComponentsInChildren<ZLayer>(true);
 		Dictionary<string, int> next = new Dictionary<string, int>();

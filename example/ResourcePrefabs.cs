@@ -64,7 +64,7 @@ internal static class ResourcePrefabs
 		animator.headAnimator = heroHead(animator.animatorGameObject);
 		animator.bodyAnimator = heroBodyAnimator(animator.animatorGameObject, animator.headAnimator);
 		animator.armsAnimator = heroArms(animator.animatorGameObject);
-		animator.beamAnimator = heroBeam(go, hero);
+		animator.beamAnimator = heroBeam(go);
 		animator.getUpSounds = new AudioClip[0];
 
 		RegularHero regularHero = hero as RegularHero;
@@ -141,7 +141,7 @@ internal static class ResourcePrefabs
 		animator.bodyAnimator = heroBodyAnimator(animator.animatorGameObject, animator.headAnimator);
 		animator.armsAnimator = heroArms(animator.animatorGameObject);
 		animator.shotGunArmsAnimator = HostParts.Sprite(animator.animatorGameObject, "ShotGunArms").gameObject;
-		animator.beamAnimator = heroBeam(go, hero);
+		animator.beamAnimator = heroBeam(go);
 		animator.blastAnimator = HostParts.Animator(go, "Blast", HostParts.Clip("Blast", 8));
 		animator.blastCircleRenderer = HostParts.Renderer(HostParts.Child(go, "BlastCircle"));
 		animator.tauntSounds = new AudioClip[] { HostParts.Silence("Taunt") };
@@ -228,8 +228,7 @@ internal static class ResourcePrefabs
 	{
 		var clips = new System.Collections.Generic.List<tk2dSpriteAnimationClip>();
 		tk2dSpriteAnimationClip run = HostParts.Clip("Run", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop, "Step", 2);
-		run.frames[6].triggerEvent = true;
-		run.frames[6].eventInfo = "Step";
+		HostParts.AddEvent(run, 6, "Step");
 		clips.Add(run);
 		foreach (string name in LOOPED_BODY_CLIPS) clips.Add(HostParts.Clip(name, 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
 		foreach (string name in ONCE_BODY_CLIPS) clips.Add(HostParts.Clip(name, 8, 15f));
@@ -254,7 +253,7 @@ internal static class ResourcePrefabs
 		return body;
 	}
 
-	private static Bubble bubblePrefab()
+	internal static Bubble bubblePrefab()
 	{
 		return EngineHost.CreatePrefab("Bubble", go => {
 			HostParts.Sprite(go);
@@ -274,31 +273,42 @@ internal static class ResourcePrefabs
 	}
 
 	/// <summary>
-	/// The beam mesh with its particles, glow, gun end and shield; it ignores its own hero and
-	/// stops at solid ground, at heroes and (the one that includes the camera) at the screen's edges.
+	/// A hero's beam, with its sound and pop; it ignores its own hero and (the mask that includes
+	/// the camera) stops at the screen's edges too.
 	/// </summary>
-	private static HeroBeamAnimator heroBeam(GameObject go, Hero hero)
+	private static HeroBeamAnimator heroBeam(GameObject go)
 	{
 		GameObject beamObject = HostParts.Child(go, "Beam");
-		HostParts.Renderer(beamObject);
-		HeroBeamAnimator beam = beamObject.AddComponent<HeroBeamAnimator>();
-		beam.beamTarget = go.GetComponent<HeroBeamTarget>();
+		HeroBeamAnimator beam = ResourcePrefabs.beam(beamObject, go.GetComponent<HeroBeamTarget>(), 1 << LevelScenes.CAMERA_LAYER, go);
 		beam.beamSound = HostParts.Silence("Beam");
-		beam.beamParticleSystem = HostParts.Particles(beamObject, "BeamParticles");
 		beam.beamPopParticleSystem = HostParts.Particles(beamObject, "BeamPop");
-		beam.radialGlow = HostParts.Renderer(HostParts.Child(beamObject, "RadialGlow"));
-		beam.beamGunEndTransform = HostParts.Child(beamObject, "GunEnd", 0.5f, 0f).transform;
+		return beam;
+	}
+
+	/// <summary>
+	/// A beam (a hero's or a boss's) on go: the mesh with its particles, glow, gun end and shield.
+	/// It stops at solid ground and heroes, the mask that includes the camera also at cameraMask,
+	/// and ignores the objects given.
+	/// </summary>
+	internal static HeroBeamAnimator beam(GameObject go, BeamTarget beamTarget, int cameraMask, params GameObject[] ignore)
+	{
+		HostParts.Renderer(go);
+		HeroBeamAnimator beam = go.AddComponent<HeroBeamAnimator>();
+		beam.beamTarget = beamTarget;
+		beam.beamParticleSystem = HostParts.Particles(go, "BeamParticles");
+		beam.radialGlow = HostParts.Renderer(HostParts.Child(go, "RadialGlow"));
+		beam.beamGunEndTransform = HostParts.Child(go, "GunEnd", 0.5f, 0f).transform;
 		beam.beamLayerMask = HostParts.solidGroundMask | HostParts.heroMask;
-		beam.beamLayerMaskInclCamera = beam.beamLayerMask | (1 << LevelScenes.CAMERA_LAYER);
+		beam.beamLayerMaskInclCamera = beam.beamLayerMask | cameraMask;
 		beam.texture1 = new Texture2D(1, 1);
 		beam.texture2 = new Texture2D(1, 1);
-		beam.gameObjectsToIgnore = new GameObject[] { go };
+		beam.gameObjectsToIgnore = ignore;
 
-		GameObject shieldObject = HostParts.Child(beamObject, "Shield");
+		GameObject shieldObject = HostParts.Child(go, "Shield");
 		shieldObject.layer = HERO_TRIGGER_LAYER;
 		HostParts.Box(shieldObject, 0.5f, 1f, true);
 		beam.shield = shieldObject.AddComponent<HeroBeamShield>();
-		beam.shield.beamTarget = beam.beamTarget;
+		beam.shield.beamTarget = beamTarget;
 		return beam;
 	}
 

@@ -1,19 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using Steamworks;
 using UnityEngine;
 using Xunit;
 using Order = LevelOrderManager.LevelOrder;
 
 public class AchievementTests : GameTest
 {
-	private static bool unlocked(string name)
-	{
-		bool achieved;
-		SteamUserStats.GetAchievement(name, out achieved);
-		return achieved;
-	}
-
 	/// <summary>
 	/// A story save that has reached world 10 (the castle before it is done) and owns hat 36.
 	/// </summary>
@@ -141,17 +133,17 @@ public class AchievementTests : GameTest
 		Assert.True(GameHost.RunUntilLevelStarted());
 		tinyAPI.Controllers.Plug(1, 555);
 		EngineHost.RunFrames(3);
-		Play.PressPad(1, tinyAPI.Controllers.XboxButton.A);
+		PadInput.Tap(1, tinyAPI.Controllers.XboxButton.A);
 		Player player = GameHost.playerManager.players[0];
 		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy && player.user.progress.isInitialized, 600));
 		Assert.Equal(555UL, player.user.id);
-		Play.PressPad(1, tinyAPI.Controllers.XboxButton.LB, tinyAPI.Controllers.XboxButton.RB, tinyAPI.Controllers.XboxButton.Back);
+		PadInput.Tap(1, tinyAPI.Controllers.XboxButton.LB, tinyAPI.Controllers.XboxButton.RB, tinyAPI.Controllers.XboxButton.Back);
 
-		Play.PressPad(1, tinyAPI.Controllers.XboxButton.X, tinyAPI.Controllers.XboxButton.Y, tinyAPI.Controllers.XboxButton.A, tinyAPI.Controllers.XboxButton.B, tinyAPI.Controllers.XboxButton.RB);
+		PadInput.Tap(1, tinyAPI.Controllers.XboxButton.X, tinyAPI.Controllers.XboxButton.Y, tinyAPI.Controllers.XboxButton.A, tinyAPI.Controllers.XboxButton.B, tinyAPI.Controllers.XboxButton.RB);
 		Assert.Equal(1f, player.user.progress.gameProgress, 4);
 		Assert.True(unlocked("That was it.") && unlocked("Hatsamingo") && unlocked("Hatsamungojungo"));
 
-		Play.PressPad(1, tinyAPI.Controllers.XboxButton.X, tinyAPI.Controllers.XboxButton.Y, tinyAPI.Controllers.XboxButton.A, tinyAPI.Controllers.XboxButton.B, tinyAPI.Controllers.XboxButton.LB);
+		PadInput.Tap(1, tinyAPI.Controllers.XboxButton.X, tinyAPI.Controllers.XboxButton.Y, tinyAPI.Controllers.XboxButton.A, tinyAPI.Controllers.XboxButton.B, tinyAPI.Controllers.XboxButton.LB);
 		Assert.Equal(0f, player.user.progress.gameProgress, 4);
 		Assert.False(unlocked("That was it.") || unlocked("Hatsamingo") || unlocked("Hatsamungojungo"));
 		Assert.Empty(File.ReadAllLines(Path.Combine(dataFolder, "steam", "achievements.txt")));

@@ -49,20 +49,6 @@ public class BossTests : GameTest
 		return result;
 	}
 
-	/// <summary>
-	/// Builds a boss into the level being played: its parts are made inactive, then woken
-	/// together as a scene's objects are.
-	/// </summary>
-	private static T spawn<T>(Func<GameObject, T> build) where T : Component
-	{
-		GameObject holder = HostParts.Child(GameHost.currentLevel.gameObject, typeof(T).Name);
-		holder.SetActive(false);
-		T boss = build(holder);
-		holder.SetActive(true);
-		EngineHost.RunFrame();
-		return boss;
-	}
-
 	private static T find<T>() where T : UnityEngine.Object
 	{
 		return UnityEngine.Object.FindObjectOfType<T>();

@@ -71,27 +71,19 @@ public class ControllerTests : GameTest
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard());
 		EngineHost.RunSeconds(0.6f);
-		click();
+		GameHost.Click(3);
 		Assert.True(Screen.lockCursor);
 		Assert.True(GameHost.controllerManager.cursorLocked);
 
 		GameHost.Tap(KeyCode.Escape);
 		Assert.True(GameHost.gameGUI.pauseMenu.isActive);
 		Assert.False(Screen.lockCursor);
-		click();
+		GameHost.Click(3);
 		Assert.False(Screen.lockCursor);
 		GameHost.Tap(KeyCode.Escape);
 		EngineHost.RunSeconds(0.6f);
-		click();
+		GameHost.Click(3);
 		Assert.True(Screen.lockCursor);
-	}
-
-	private static void click()
-	{
-		EngineHost.SetMouseButton(0, true);
-		EngineHost.RunFrames(3);
-		EngineHost.SetMouseButton(0, false);
-		EngineHost.RunFrames(3);
 	}
 
 	[Fact]
@@ -197,12 +189,15 @@ public class ControllerTests : GameTest
 /// </summary>
 internal static class PadInput
 {
-	public static void Tap(int pad, Pads.XboxButton button, int frames = 6)
+	/// <summary>
+	/// Presses the buttons together for 6 frames, then lets them go for as many.
+	/// </summary>
+	public static void Tap(int pad, params Pads.XboxButton[] buttons)
 	{
-		Pads.SetButton(button, pad, true);
-		EngineHost.RunFrames(frames);
-		Pads.SetButton(button, pad, false);
-		EngineHost.RunFrames(frames);
+		foreach (Pads.XboxButton button in buttons) Pads.SetButton(button, pad, true);
+		EngineHost.RunFrames(6);
+		foreach (Pads.XboxButton button in buttons) Pads.SetButton(button, pad, false);
+		EngineHost.RunFrames(6);
 	}
 
 	/// <summary>

@@ -72,13 +72,6 @@ public class DebugOverlayTests : GameTest
 		EngineHost.RunFrames(3);
 	}
 
-	private static bool achieved(string name)
-	{
-		bool achieved;
-		Steamworks.SteamUserStats.GetAchievement(name, out achieved);
-		return achieved;
-	}
-
 	[Fact]
 	public void CheatButtonsUnlockWipeAndToggleInADebugBuild()
 	{
@@ -93,12 +86,12 @@ public class DebugOverlayTests : GameTest
 		Assert.True(progress.LevelCompleted(GameHost.TEST_SCENE_LEVELS[0]));
 		Assert.True(progress.HatCollected(HatsManager.MAX_HAT_NUM));
 		EngineHost.RunFrames(2);
-		Assert.True(achieved("That was it."));
+		Assert.True(unlocked("That was it."));
 
 		combo(1, XYAB, Pads.XboxButton.LB);
 		Assert.Equal(0f, progress.gameProgress);
 		Assert.False(progress.LevelCompleted(GameHost.TEST_SCENE_LEVELS[0]));
-		Assert.False(achieved("That was it."));
+		Assert.False(unlocked("That was it."));
 
 		SceneManager sceneManager = GameHost.sceneManager;
 		bool turbo = sceneManager.turboLoadEnabled;

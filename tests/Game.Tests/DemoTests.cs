@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -91,17 +89,12 @@ public class DemoTests : GameTest
 	[Fact]
 	public void AnAIHeroWithoutAPlayerPlaysInDemoMode()
 	{
-		StringWriter log = new StringWriter();
-		TextWriter stdout = Console.Out;
-		Console.SetOut(log);
-		try {
+		using (LogCapture log = new LogCapture()) {
 			FlowHost.Boot(LevelOrderManager.LevelOrder.Demo, LevelOrderManager.LEVEL_NAME_NONE, new string[] { "05-140-World5Level14", LEVELS[0] });
 			Assert.True(GameHost.RunUntilLevelStarted());
 			FlowHost.JoinWithPad();
 			EngineHost.RunSeconds(5f);
-		} finally {
-			Console.SetOut(stdout);
+			Assert.DoesNotContain("Exception", log.text);
 		}
-		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }

@@ -154,14 +154,6 @@ public class IntroTests : GameTest
 		return GameHost.currentLevel.GetComponent<HubLevel>();
 	}
 
-	private static AudioSource source(AudioClip clip)
-	{
-		foreach (AudioSource audioSource in Object.FindObjectsOfType<AudioSource>()) {
-			if (audioSource.clip == clip) return audioSource;
-		}
-		return null;
-	}
-
 	/// <summary>
 	/// Writes StreamingAssets/~/&lt;name&gt;.ogv: an Ogg file holding a Vorbis stream of the given length.
 	/// </summary>

@@ -16,31 +16,13 @@ internal static class FlowHost
 	{
 		EngineHost.Reset();
 		EngineHost.isDebugBuild = debugBuild;
-		GameHost.LevelOrderSetup setup = new GameHost.LevelOrderSetup();
-		setup.levelOrder = levelOrder;
-		setup.startLevelName = startLevelName;
+		List<LevelOrderManager.OrderedLevel> orderedLevels = new List<LevelOrderManager.OrderedLevel>();
 		foreach (LevelOrderManager.LevelOrder order in Enum.GetValues(typeof(LevelOrderManager.LevelOrder))) {
-			LevelOrderManager.OrderedLevel orderedLevel = new LevelOrderManager.OrderedLevel();
-			orderedLevel.levelOrder = order;
-			orderedLevel.hubLevel = hubLevel;
-			orderedLevel.userLevel = GameHost.USER_LEVEL;
-			orderedLevel.userLevelCreator = GameHost.USER_LEVEL_CREATOR;
-			orderedLevel.levels = new List<string>(levels);
-			setup.orderedLevels.Add(orderedLevel);
+			orderedLevels.Add(GameHost.orderedLevel(order, hubLevel, levels));
 		}
-		setup.sceneNames.Add(BootScene.NAME);
-		setup.sceneCompletable.Add(false);
-		EngineHost.RegisterScene(BootScene.NAME, () => BootScene.Build(setup));
-		List<string> names = new List<string>(levels) { hubLevel, GameHost.USER_LEVEL, GameHost.USER_LEVEL_CREATOR };
-		foreach (string name in names) {
-			if (name == LevelOrderManager.LEVEL_NAME_NONE || setup.sceneNames.Contains(name)) continue;
-			setup.sceneNames.Add(name);
-			setup.sceneCompletable.Add(!allOpen && !name.StartsWith("00-", StringComparison.Ordinal));
-			Action<Level> levelShape = Array.IndexOf(levels, name) >= 0 ? shape : null;
-			EngineHost.RegisterScene(name, () => build(name, levelShape));
-		}
-		ResourcePrefabs.Register();
-		EngineHost.LoadFirstScene();
+		GameHost.LevelOrderSetup setup = GameHost.levelOrderSetup(levelOrder, startLevelName, orderedLevels);
+		if (allOpen) setup.sceneCompletable = new List<bool>(new bool[setup.sceneNames.Count]);
+		GameHost.Boot(setup, name => build(name, Array.IndexOf(levels, name) >= 0 ? shape : null));
 	}
 
 	private static void build(string sceneName, Action<Level> shape)
@@ -51,7 +33,7 @@ internal static class FlowHost
 		}
 		LevelScenes.Parts parts = LevelScenes.level(sceneName);
 		shape(parts.level);
-		parts.root.GetComponent<ZLayerPositioner>().zLayers = parts.root.GetComponentsInChildren<ZLayer>(true);
+		LevelScenes.finish(parts);
 	}
 
 	/// <summary>
@@ -62,10 +44,7 @@ internal static class FlowHost
 		int joined = GameHost.playerManager.joinedPlayers.Count;
 		Pads.Plug(1, 7);
 		EngineHost.RunFrame();
-		Pads.SetButton(Pads.XboxButton.A, 1, true);
-		EngineHost.RunFrames(3);
-		Pads.SetButton(Pads.XboxButton.A, 1, false);
-		Assert.True(EngineHost.RunUntil(() => GameHost.playerManager.joinedPlayers.Count > joined, 60));
+		Assert.True(PadInput.Join(1));
 		return GameHost.playerManager.joinedPlayers[joined];
 	}
 

@@ -14,11 +14,7 @@ public class LightingTests : GameTest
 	{
 		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
 		Assert.True(GameHost.RunUntilLevelStarted());
-		Assert.True(GameHost.JoinWithKeyboard());
-		Player player = GameHost.playerManager.joinedPlayers[0];
-		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 120));
-		EngineHost.RunFrames(30);
-		return player.hero;
+		return Play.Join(KeyCode.Space).hero;
 	}
 
 	/// <summary>

@@ -151,7 +151,7 @@ public class MusicTests : GameTest
 	{
 		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
 		Assert.True(GameHost.RunUntilLevelStarted());
-		joinWithArrows();
+		Assert.True(GameHost.JoinWithKeyboard(KeyCode.Return));
 		Assert.True(EngineHost.RunUntil(() => GameHost.currentLevel.heroes.Count > 0 && GameHost.currentLevel.heroes[0].gameObject.activeSelf, 180));
 		EngineHost.RunSeconds(3f);
 		return GameHost.currentLevel;
@@ -164,17 +164,11 @@ public class MusicTests : GameTest
 	{
 		GameHost.Boot(LevelOrderManager.LevelOrder.Story, GameHost.HUB_LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
-		Player player = joinWithArrows();
+		Assert.True(GameHost.JoinWithKeyboard(KeyCode.Return));
+		Player player = GameHost.playerManager.joinedPlayers[0];
 		player.user.progress.UnlockAllLevelsAndHats(player);
 		// The hub's scene starts (and plays its theme) once the sign-in is over.
 		EngineHost.RunSeconds(1f);
-	}
-
-	private static Player joinWithArrows()
-	{
-		GameHost.Tap(KeyCode.Return);
-		Assert.True(EngineHost.RunUntil(() => GameHost.playerManager.joinedPlayers.Count > 0, 60));
-		return GameHost.playerManager.joinedPlayers[0];
 	}
 
 	/// <summary>
@@ -188,16 +182,5 @@ public class MusicTests : GameTest
 		GameHost.sceneManager.TransitionToLevel(index, SceneManager.TransitionEffect.FadeToBlack);
 		Assert.True(GameHost.RunUntilLevelStarted(previous));
 		return GameHost.currentLevel;
-	}
-
-	/// <summary>
-	/// The boot object's AudioSource that holds clip (a music channel or a sound effect), or null.
-	/// </summary>
-	private static AudioSource source(AudioClip clip)
-	{
-		foreach (AudioSource audioSource in GameHost.gameManager.GetComponents<AudioSource>()) {
-			if (audioSource.clip == clip) return audioSource;
-		}
-		return null;
 	}
 }

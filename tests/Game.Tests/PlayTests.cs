@@ -29,12 +29,7 @@ public class PlayTests : GameTest
 	/// </summary>
 	private static Player join(KeyCode key)
 	{
-		int joined = GameHost.playerManager.joinedPlayers.Count;
-		GameHost.Tap(key);
-		Assert.True(EngineHost.RunUntil(() => GameHost.playerManager.joinedPlayers.Count > joined, 60));
-		Player player = GameHost.playerManager.joinedPlayers[joined];
-		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 120));
-		EngineHost.RunFrames(30);
+		Player player = Play.Join(key);
 		Assert.True(player.hero.isGrounded);
 		return player;
 	}
@@ -147,7 +142,11 @@ public class PlayTests : GameTest
 		Player second = join(KeyCode.Return);
 		Level first = level;
 		first.dieAction = Level.DieAction.Restart;
-		RetryPoint retryPoint = retryPointAt(new Vector2(20.5f, 2.5f), 1);
+		RetryPoint retryPoint = spawn(holder => {
+			RetryPoint point = BossScenes.retryPoint(holder, 20.5f, 2.5f);
+			point.retriesLeft = 1;
+			return point;
+		});
 		bool restarted = false;
 		first.onLevelRestart += () => restarted = true;
 
@@ -182,30 +181,6 @@ public class PlayTests : GameTest
 		Assert.True(level.timeBursts.TrueForAll(burst => burst.hasSpawnedHero));
 		Assert.Equal(new Vector2(3.875f, 2.5f), (Vector2)heroes[0].transform.position);
 		Assert.Equal(new Vector2(3.125f, 2.5f), (Vector2)heroes[1].transform.position);
-	}
-
-	/// <summary>
-	/// A retry point as a level holds one: its animator, the orbiting sprites (one a retry) and the
-	/// bursts the hero comes back through.
-	/// </summary>
-	private static RetryPoint retryPointAt(Vector2 position, int retries)
-	{
-		GameObject go = new GameObject("RetryPoint");
-		go.SetActive(false);
-		go.transform.parent = level.transform;
-		go.transform.position = position;
-		HostParts.Animator(go, HostParts.Clip("Open", 8));
-		RetryPoint retryPoint = go.AddComponent<RetryPoint>();
-		retryPoint.retriesLeft = retries;
-		retryPoint.retryPointSpritePrefab = EngineHost.CreatePrefab("RetryPointSprite", sprite => {
-			HostParts.Sprite(sprite);
-			sprite.AddComponent<RetryPointSprite>();
-		}).GetComponent<RetryPointSprite>();
-		retryPoint.burstAnimator = HostParts.Animator(go, "Burst", HostParts.Clip("Burst", 8));
-		retryPoint.burst2Animator = HostParts.Animator(go, "Burst2", HostParts.Clip("Burst2", 8));
-		retryPoint.burstSound = HostParts.Silence("Burst");
-		go.SetActive(true);
-		return retryPoint;
 	}
 
 	[Fact]

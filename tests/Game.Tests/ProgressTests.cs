@@ -8,8 +8,8 @@ using Order = LevelOrderManager.LevelOrder;
 using Pads = tinyAPI.Controllers;
 
 /// <summary>
-/// What the progress, hats, achievement and presence tests share: booting and joining as a player
-/// does, walking a hero into the exit portal, the Steam Cloud files and the log lines.
+/// What the tests of playing a level share: booting and joining as a player does, walking a hero
+/// into the exit portal, the Steam Cloud files and the log lines.
 /// </summary>
 internal static class Play
 {
@@ -40,6 +40,20 @@ internal static class Play
 	}
 
 	/// <summary>
+	/// Joins a player with a sign-in key (Space or Return, the keyboard's two halves) and waits
+	/// until the player's hero has come in and settled.
+	/// </summary>
+	public static Player Join(KeyCode key)
+	{
+		int joined = GameHost.playerManager.joinedPlayers.Count;
+		Assert.True(GameHost.JoinWithKeyboard(key));
+		Player player = GameHost.playerManager.joinedPlayers[joined];
+		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 120));
+		EngineHost.RunFrames(30);
+		return player;
+	}
+
+	/// <summary>
 	/// Holds right (D, or the pad's stick) until the player's user has finished the level through
 	/// the exit portal.
 	/// </summary>
@@ -60,14 +74,6 @@ internal static class Play
 	{
 		if (pad > 0) Pads.SetAxis(Pads.XboxAxis.LeftStickX, pad, down ? 1f : 0f);
 		else EngineHost.SetKey(KeyCode.D, down);
-	}
-
-	public static void PressPad(int pad, params Pads.XboxButton[] buttons)
-	{
-		foreach (Pads.XboxButton button in buttons) Pads.SetButton(button, pad, true);
-		EngineHost.RunFrames(6);
-		foreach (Pads.XboxButton button in buttons) Pads.SetButton(button, pad, false);
-		EngineHost.RunFrames(6);
 	}
 }
 
@@ -269,8 +275,7 @@ public class ProgressTests : GameTest
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Pads.Plug(1, userId);
 		EngineHost.RunFrames(3);
-		Play.PressPad(1, Pads.XboxButton.A);
-		Assert.True(EngineHost.RunUntil(() => GameHost.playerManager.joinedPlayers.Count > 0, 60));
+		Assert.True(PadInput.Join(1));
 		Player player = GameHost.playerManager.joinedPlayers[0];
 		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy && (player.user.progress.isInitialized || !waitForProgress), 600));
 		return player;

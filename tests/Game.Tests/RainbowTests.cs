@@ -21,17 +21,6 @@ public class RainbowTests : GameTest
 		return UnityEngine.Object.FindObjectsOfType<RainbowEnemy>();
 	}
 
-	private static Player join(KeyCode key)
-	{
-		int joined = GameHost.playerManager.joinedPlayers.Count;
-		GameHost.Tap(key);
-		Assert.True(EngineHost.RunUntil(() => GameHost.playerManager.joinedPlayers.Count > joined, 60));
-		Player player = GameHost.playerManager.joinedPlayers[joined];
-		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 120));
-		EngineHost.RunFrames(30);
-		return player;
-	}
-
 	private static void restartLevel()
 	{
 		Level before = level;
@@ -40,21 +29,13 @@ public class RainbowTests : GameTest
 		EngineHost.RunFrames(60);
 	}
 
-	private static void click()
-	{
-		EngineHost.SetMouseButton(0, true);
-		EngineHost.RunFrames(6);
-		EngineHost.SetMouseButton(0, false);
-		EngineHost.RunFrames(6);
-	}
-
 	[Fact]
 	public void TheArmedHeroShootsPooledRainbowsAndEveryLevelSpawnsItsEnemies()
 	{
 		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
 		Assert.True(GameHost.RunUntilLevelStarted());
-		Player armed = join(KeyCode.Space);
-		Player guest = join(KeyCode.Return);
+		Player armed = Play.Join(KeyCode.Space);
+		Player guest = Play.Join(KeyCode.Return);
 		Assert.Empty(enemies());
 		armed.user.progress.UnlockAllLevelsAndHats(armed);
 		armed.currentHat = Hat.HAT_KEYS;
@@ -83,13 +64,13 @@ public class RainbowTests : GameTest
 		Assert.True(target.health < 1f);
 		EngineHost.SetMouseButton(0, false);
 		EngineHost.RunFrames(6);
-		click();
+		GameHost.Click();
 		Assert.Equal(2, rainbows().Length);
 
 		// After five seconds they fade back into the pool, and the next shot takes one from it.
 		EngineHost.RunSeconds(6f);
 		Assert.Empty(rainbows());
-		click();
+		GameHost.Click();
 		Rainbow again = Assert.Single(rainbows());
 		Assert.Contains(again, new Rainbow[] { first });
 	}
@@ -99,28 +80,28 @@ public class RainbowTests : GameTest
 	{
 		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
 		Assert.True(GameHost.RunUntilLevelStarted());
-		Player player = join(KeyCode.Space);
+		Player player = Play.Join(KeyCode.Space);
 
 		// The hat, but no progress.
 		player.currentHat = Hat.HAT_KEYS;
-		click();
+		GameHost.Click();
 		Assert.False(player.hero.canShoot);
 		Assert.Empty(rainbows());
 
 		// Full progress, but another hat: nothing either, in this level or the next.
 		player.user.progress.UnlockAllLevelsAndHats(player);
 		player.currentHat = Hat.HAT_KEYS - 1;
-		click();
+		GameHost.Click();
 		Assert.Empty(rainbows());
 		restartLevel();
 		Assert.False(player.hero.canShoot);
 		Assert.Empty(enemies());
-		click();
+		GameHost.Click();
 		Assert.Empty(rainbows());
 
 		// Putting the hat on arms the hero at once.
 		player.currentHat = Hat.HAT_KEYS;
-		click();
+		GameHost.Click();
 		Assert.True(player.hero.canShoot);
 		Assert.Single(rainbows());
 	}
