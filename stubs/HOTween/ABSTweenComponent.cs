@@ -3,6 +3,8 @@ namespace Holoville.HOTween.Core
 {
 	public abstract class ABSTweenComponent : IHOTweenComponent
 	{
+		private const float TIME_TOLERANCE = 0.0001f;
+
 		internal UpdateType updateType = UpdateType.Update;
 		internal bool isKilled;
 		internal bool isDone;
@@ -32,5 +34,15 @@ namespace Holoville.HOTween.Core
 
 		/// <summary>Kills what in this component tweens the target; returns how many tweens that was.</summary>
 		internal abstract int KillTarget(object target);
+
+		/// <summary>
+		/// Whether a wait of duration seconds is over after elapsed seconds. The sum of many frame times drifts
+		/// from the exact time by rounding; a wait ends on the step that reaches its duration within that drift,
+		/// as it would with exact time.
+		/// </summary>
+		internal static bool Reached(float elapsed, float duration)
+		{
+			return elapsed >= duration - TIME_TOLERANCE;
+		}
 	}
 }

@@ -43,7 +43,7 @@ namespace Holoville.HOTween
 				if (member == null)
 				{
 					_intervalElapsed += leftover;
-					if (_intervalElapsed < _intervals[_current])
+					if (!Reached(_intervalElapsed, _intervals[_current]))
 					{
 						leftover = 0f;
 						return false;

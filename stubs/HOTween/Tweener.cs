@@ -6,8 +6,6 @@ namespace Holoville.HOTween
 {
 	public class Tweener : ABSTweenComponent
 	{
-		private const float TIME_TOLERANCE = 0.0001f;
-
 		private readonly object _target;
 		private readonly float _duration;
 		private readonly TweenParms _parms;
@@ -63,9 +61,7 @@ namespace Holoville.HOTween
 				}
 			}
 			_elapsed += deltaTime;
-			// The sum of many frame times drifts from the exact time by rounding; a tween ends on the
-			// step that reaches its duration within that drift, as it would with exact time.
-			bool atEnd = _elapsed >= _duration - TIME_TOLERANCE;
+			bool atEnd = Reached(_elapsed, _duration);
 			float eased = atEnd ? 1f : Core.Ease.Evaluate(_parms.easeType, _elapsed / _duration);
 			foreach (PropTween prop in _props)
 			{

@@ -13,7 +13,7 @@ public class JPGEncoder
 	{
 		int width = texture.width;
 		int height = texture.height;
-		Color[] pixels = texture.GetPixels();
+		Color32[] pixels = texture.GetPixels32();
 		int jpegQuality = Math.Clamp((int)Math.Round(quality), 1, 100);
 		_encoding = Task.Run(() => encode(pixels, width, height, jpegQuality));
 	}
@@ -29,7 +29,7 @@ public class JPGEncoder
 		return _encoding.Result;
 	}
 
-	private static byte[] encode(Color[] pixels, int width, int height, int quality)
+	private static byte[] encode(Color32[] pixels, int width, int height, int quality)
 	{
 		// Texture rows run from the bottom up, JPEG rows from the top down.
 		byte[] rgb = new byte[width * height * 3];
@@ -39,10 +39,10 @@ public class JPGEncoder
 			int target = y * width * 3;
 			for (int x = 0; x < width; x++)
 			{
-				Color c = pixels[source + x];
-				rgb[target + x * 3] = toByte(c.r);
-				rgb[target + x * 3 + 1] = toByte(c.g);
-				rgb[target + x * 3 + 2] = toByte(c.b);
+				Color32 c = pixels[source + x];
+				rgb[target + x * 3] = c.r;
+				rgb[target + x * 3 + 1] = c.g;
+				rgb[target + x * 3 + 2] = c.b;
 			}
 		}
 		using (MemoryStream stream = new MemoryStream())
@@ -50,10 +50,5 @@ public class JPGEncoder
 			new ImageWriter().WriteJpg(rgb, width, height, ColorComponents.RedGreenBlue, stream, quality);
 			return stream.ToArray();
 		}
-	}
-
-	private static byte toByte(float value)
-	{
-		return (byte)Math.Clamp((int)Math.Round(value * 255f), 0, 255);
 	}
 }

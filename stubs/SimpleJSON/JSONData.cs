@@ -52,12 +52,6 @@ namespace SimpleJSON
 			}
 		}
 
-		protected override void setNumber(string text)
-		{
-			_data = text;
-			_isLiteral = true;
-		}
-
 		protected override void setLiteral(string text)
 		{
 			_data = text;

@@ -57,11 +57,6 @@ namespace SimpleJSON
 			set { attach(new JSONData(value)); }
 		}
 
-		protected override void setNumber(string text)
-		{
-			attach(JSONData.Literal(text));
-		}
-
 		protected override void setLiteral(string text)
 		{
 			attach(JSONData.Literal(text));

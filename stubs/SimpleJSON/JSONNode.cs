@@ -74,16 +74,6 @@ namespace SimpleJSON
 			}
 		}
 
-		public JSONArray AsArray
-		{
-			get { return this as JSONArray; }
-		}
-
-		public JSONClass AsObject
-		{
-			get { return this as JSONClass; }
-		}
-
 		public virtual int AsInt
 		{
 			get
@@ -93,13 +83,13 @@ namespace SimpleJSON
 				if (d <= int.MinValue) return int.MinValue;
 				return (int)d;
 			}
-			set { setNumber(value.ToString(CultureInfo.InvariantCulture)); }
+			set { setLiteral(value.ToString(CultureInfo.InvariantCulture)); }
 		}
 
 		public virtual float AsFloat
 		{
 			get { return (float)AsDouble; }
-			set { setNumber(value.ToString("R", CultureInfo.InvariantCulture)); }
+			set { setLiteral(value.ToString("R", CultureInfo.InvariantCulture)); }
 		}
 
 		public virtual double AsDouble
@@ -118,7 +108,7 @@ namespace SimpleJSON
 				}
 				return 0;
 			}
-			set { setNumber(value.ToString("R", CultureInfo.InvariantCulture)); }
+			set { setLiteral(value.ToString("R", CultureInfo.InvariantCulture)); }
 		}
 
 		public virtual bool AsBool
@@ -140,12 +130,7 @@ namespace SimpleJSON
 			set { setLiteral(value ? "true" : "false"); }
 		}
 
-		// Number and literal setters: a value node keeps the text unquoted; a missing node becomes one.
-		protected virtual void setNumber(string text)
-		{
-			Value = text;
-		}
-
+		// Number and true/false setter: a value node keeps the text unquoted; a missing node becomes one.
 		protected virtual void setLiteral(string text)
 		{
 			Value = text;

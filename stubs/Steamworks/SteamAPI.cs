@@ -50,11 +50,6 @@ namespace Steamworks
 			return true;
 		}
 
-		public static bool IsSteamRunning()
-		{
-			return true;
-		}
-
 		// Results still waiting are dropped; registered Callback/CallResult objects stay for a later Init.
 		public static void Shutdown()
 		{
@@ -155,11 +150,6 @@ namespace Steamworks
 			{
 				SteamAPI.callResults.Add(this);
 			}
-		}
-
-		public bool IsActive()
-		{
-			return _call != SteamAPICall_t.Invalid;
 		}
 
 		public void Cancel()

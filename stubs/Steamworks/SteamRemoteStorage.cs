@@ -145,10 +145,7 @@ namespace Steamworks
 				byte[] data = File.ReadAllBytes(item.previewFile);
 				_downloads[hContent.m_UGCHandle] = data;
 				result.m_eResult = EResult.k_EResultOK;
-				result.m_nAppID = new AppId_t(item.app);
 				result.m_nSizeInBytes = data.Length;
-				result.m_pchFileName = "pv";
-				result.m_ulSteamIDOwner = item.owner;
 			}
 			return SteamAPI.QueueCallResult(result);
 		}

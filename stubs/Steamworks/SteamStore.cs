@@ -18,7 +18,6 @@ namespace Steamworks
 		public string description = string.Empty;
 		public ERemoteStoragePublishedFileVisibility visibility = ERemoteStoragePublishedFileVisibility.k_ERemoteStoragePublishedFileVisibilityPrivate;
 		public long created;
-		public long updated;
 		public ulong previewHandle;
 		public Dictionary<ulong, bool> votes = new Dictionary<ulong, bool>();
 		public List<ulong> subscribers = new List<ulong>();
@@ -55,7 +54,6 @@ namespace Steamworks
 			node["description"] = description;
 			node["visibility"].AsInt = (int)visibility;
 			node["created"] = created.ToString();
-			node["updated"] = updated.ToString();
 			node["previewHandle"] = previewHandle.ToString();
 			JSONClass voteNode = new JSONClass();
 			foreach (KeyValuePair<ulong, bool> vote in votes)
@@ -79,7 +77,6 @@ namespace Steamworks
 			item.description = node["description"].Value;
 			item.visibility = (ERemoteStoragePublishedFileVisibility)node["visibility"].AsInt;
 			item.created = (long)parseULong(node["created"]);
-			item.updated = (long)parseULong(node["updated"]);
 			item.previewHandle = parseULong(node["previewHandle"]);
 			foreach (string voter in node["votes"].Keys)
 			{
@@ -284,7 +281,6 @@ namespace Steamworks
 			item.ownerName = userName;
 			item.app = app;
 			item.created = DateTime.UtcNow.Ticks;
-			item.updated = item.created;
 			_items.Add(item);
 			SaveItems();
 			return item;
@@ -329,11 +325,6 @@ namespace Steamworks
 			names.Sort(StringComparer.Ordinal);
 			Directory.CreateDirectory(root);
 			File.WriteAllLines(achievementsFile, names);
-		}
-
-		public static uint ToUnixTime(long ticks)
-		{
-			return (uint)Math.Max(0, (ticks - DateTime.UnixEpoch.Ticks) / TimeSpan.TicksPerSecond);
 		}
 	}
 }

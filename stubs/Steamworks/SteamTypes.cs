@@ -18,7 +18,6 @@ namespace Steamworks
 	public struct CSteamID
 	{
 		public ulong m_SteamID;
-		public static readonly CSteamID Nil = new CSteamID(0);
 
 		public CSteamID(ulong ulSteamID) { m_SteamID = ulSteamID; }
 

@@ -156,7 +156,6 @@ namespace Steamworks
 					}
 					copyFolder(u.contentFolder, item.contentFolder);
 				}
-				item.updated = DateTime.UtcNow.Ticks;
 				SteamStore.SaveItems();
 				result.m_eResult = EResult.k_EResultOK;
 			}
@@ -244,18 +243,10 @@ namespace Steamworks
 			SteamUGCDetails_t d = new SteamUGCDetails_t();
 			d.m_eResult = EResult.k_EResultOK;
 			d.m_nPublishedFileId = new PublishedFileId_t(item.id);
-			d.m_eFileType = EWorkshopFileType.k_EWorkshopFileTypeFirst;
-			d.m_nCreatorAppID = new AppId_t(item.app);
-			d.m_nConsumerAppID = new AppId_t(item.app);
 			d.m_rgchTitle = item.title;
 			d.m_rgchDescription = item.description;
 			d.m_ulSteamIDOwner = item.owner;
-			d.m_rtimeCreated = SteamStore.ToUnixTime(item.created);
-			d.m_rtimeUpdated = SteamStore.ToUnixTime(item.updated);
-			d.m_eVisibility = item.visibility;
 			d.m_hPreviewFile = new UGCHandle_t(item.previewHandle);
-			d.m_nPreviewFileSize = File.Exists(item.previewFile) ? (int)new FileInfo(item.previewFile).Length : 0;
-			d.m_nFileSize = (int)folderSize(item.contentFolder);
 			d.m_unVotesUp = item.votesUp;
 			d.m_unVotesDown = item.votesDown;
 			return d;

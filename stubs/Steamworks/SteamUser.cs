@@ -75,16 +75,6 @@ namespace Steamworks
 			return true;
 		}
 
-		public static bool ClearAchievement(string pchName)
-		{
-			if (string.IsNullOrEmpty(pchName))
-			{
-				return false;
-			}
-			SteamStore.achievements.Remove(pchName);
-			return true;
-		}
-
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
 		{
 			pbAchieved = pchName != null && SteamStore.achievements.Contains(pchName);

@@ -67,11 +67,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public bool Playing { get { return _playing; } }
 
-	public bool IsPlaying(string name)
-	{
-		return _playing && _clip != null && _clip.name == name;
-	}
-
 	public tk2dBaseSprite Sprite
 	{
 		get
