@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -66,7 +65,6 @@ public class ControlsIndicators : MonoBehaviour
 	/// </summary>
 	private string describeControlActions()
 	{
-		StringBuilder text = new StringBuilder();
 		List<string> lines = new List<string>();
 		foreach (Player player in _playerManager.joinedPlayers)
 		{
@@ -80,15 +78,10 @@ public class ControlsIndicators : MonoBehaviour
 				if (!lines.Contains(line))
 				{
 					lines.Add(line);
-					if (text.Length > 0)
-					{
-						text.Append('\n');
-					}
-					text.Append(line);
 				}
 			}
 		}
-		return text.ToString();
+		return string.Join("\n", lines);
 	}
 
 	private void setText(string text)

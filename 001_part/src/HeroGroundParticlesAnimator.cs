@@ -12,12 +12,7 @@ public class HeroGroundParticlesAnimator : MonoBehaviour
 
 	private void Awake()
 	{
-		Transform t = transform;
-		while (t != null && _hero == null)
-		{
-			_hero = t.GetComponent<Hero>();
-			t = t.parent;
-		}
+		_hero = GetComponentInParent<Hero>();
 	}
 
 	private void Update()

@@ -96,6 +96,5 @@ public class PlayerIndicator : MonoBehaviour
 	public void Reset()
 	{
 		hero = null;
-		reset();
 	}
 }

@@ -240,19 +240,16 @@ public class TerrainGenerator : MonoBehaviour
 	/// </summary>
 	public void Initialize(Level level, MonoBehaviour coroutineHost)
 	{
-		coroutineHost.StartCoroutine(build(true));
+		coroutineHost.StartCoroutine(build());
 	}
 
-	private IEnumerator build(bool useYield)
+	private IEnumerator build()
 	{
 		int buildId = _buildId;
 
-		if (useYield)
-		{
-			// give a chance for clean to execute first
-			yield return new WaitForSeconds(0.1f);
-			if (buildId != _buildId || this == null) yield break;
-		}
+		// give a chance for clean to execute first
+		yield return new WaitForSeconds(0.1f);
+		if (buildId != _buildId || this == null) yield break;
 
 		_built = false;
 		clearColliders();
@@ -264,15 +261,12 @@ public class TerrainGenerator : MonoBehaviour
 
 			buildRow(y);
 
-			if (useYield)
+			counter++;
+			if (counter > _loadSpeed)
 			{
-				counter++;
-				if (counter > _loadSpeed)
-				{
-					counter = 0;
-					yield return null;
-					if (buildId != _buildId || this == null) yield break;
-				}
+				counter = 0;
+				yield return null;
+				if (buildId != _buildId || this == null) yield break;
 			}
 		}
 
@@ -284,12 +278,9 @@ public class TerrainGenerator : MonoBehaviour
 
 		if (onBuildComplete != null)
 		{
-			if (useYield)
-			{
-				// Delay before announcing completion when building incrementally.
-				yield return new WaitForSeconds(0.25f);
-				if (buildId != _buildId || this == null) yield break;
-			}
+			// Delay before announcing completion.
+			yield return new WaitForSeconds(0.25f);
+			if (buildId != _buildId || this == null) yield break;
 
 			onBuildComplete(this);
 		}
