@@ -9,61 +9,24 @@ namespace UnityEngine
 		float _orthographicSize = 5f;
 		float _fieldOfView = 60f;
 		float _nearClipPlane = 0.3f;
-		float _farClipPlane = 1000f;
 		float _depth;
 		int _cullingMask = -1;
 		CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
-		Color _backgroundColor = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0f);
-		Rect _rect = new Rect(0f, 0f, 1f, 1f);
 		RenderTexture _targetTexture;
 		float _aspect;
 		bool _aspectSet;
-
-		// The enabled camera tagged "MainCamera".
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in FindObjectsOfType<Camera>())
-					if (c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera")
-						return c;
-				return null;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get { return Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled && c.gameObject.activeInHierarchy); }
-		}
 
 		public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
 		public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
 		public float fieldOfView { get { return _fieldOfView; } set { _fieldOfView = value; } }
 		public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
-		public float farClipPlane { get { return _farClipPlane; } set { _farClipPlane = value; } }
 		public float depth { get { return _depth; } set { _depth = value; } }
 		public int cullingMask { get { return _cullingMask; } set { _cullingMask = value; } }
 		public CameraClearFlags clearFlags { get { return _clearFlags; } set { _clearFlags = value; } }
-		public Color backgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
 		public RenderTexture targetTexture { get { return _targetTexture; } set { _targetTexture = value; } }
 
-		// The part of the target that the camera covers, in 0..1 of its width and height.
-		public Rect rect { get { return _rect; } set { _rect = value; } }
-
-		// The part of the target that the camera covers, in pixels (the target is its texture, else the screen).
-		public Rect pixelRect
-		{
-			get
-			{
-				float w = targetWidth, h = targetHeight;
-				return new Rect(_rect.x * w, _rect.y * h, _rect.width * w, _rect.height * h);
-			}
-			set
-			{
-				float w = targetWidth, h = targetHeight;
-				_rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
-			}
-		}
+		// The part of the target that the camera covers, in pixels: all of it (its texture, else the screen).
+		public Rect pixelRect { get { return new Rect(0f, 0f, targetWidth, targetHeight); } }
 
 		public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
 		public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
@@ -84,11 +47,6 @@ namespace UnityEngine
 				_aspectSet = true;
 			}
 		}
-
-		public void ResetAspect() { _aspectSet = false; }
-
-		// Nothing is drawn.
-		public void Render() { }
 
 		float targetWidth { get { return _targetTexture != null ? _targetTexture.width : Screen.width; } }
 		float targetHeight { get { return _targetTexture != null ? _targetTexture.height : Screen.height; } }

@@ -46,14 +46,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Bounds bounds {
-			get {
-				UpdateShape();
-				return new Bounds(new Vector3((_shape.minX + _shape.maxX) / 2f, (_shape.minY + _shape.maxY) / 2f, transform.position.z),
-					new Vector3(_shape.width, _shape.height, 0f));
-			}
-		}
-
 		// Builds the shape in world space from local points mapped by p + ex * x + ey * y; a circle's radius is scaled by scale.
 		internal abstract void BuildShape(ColliderShape2D shape, Vector2 p, Vector2 ex, Vector2 ey, float scale);
 

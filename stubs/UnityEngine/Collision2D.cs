@@ -4,20 +4,14 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		private readonly Collider2D _collider;
-		private readonly Rigidbody2D _rigidbody;
 
-		internal Collision2D(Collider2D collider, Rigidbody2D rigidbody)
+		internal Collision2D(Collider2D collider)
 		{
 			_collider = collider;
-			_rigidbody = rigidbody;
 		}
 
 		public Collider2D collider {
 			get { return _collider; }
-		}
-
-		public Rigidbody2D rigidbody {
-			get { return _rigidbody; }
 		}
 
 		public GameObject gameObject {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's LineRenderer: keeps its points, widths and colours; nothing is drawn.
+// Stand-in for Unity's LineRenderer: keeps its points; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,16 +6,6 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		readonly List<Vector3> _positions = new List<Vector3> { Vector3.zero, Vector3.zero };
-		bool _useWorldSpace = true;
-
-		public float startWidth = 1f;
-		public float endWidth = 1f;
-		public Color startColor = Color.white;
-		public Color endColor = Color.white;
-
-		public bool useWorldSpace { get { return _useWorldSpace; } set { _useWorldSpace = value; } }
-
-		public int positionCount { get { return _positions.Count; } }
 
 		public void SetVertexCount(int count)
 		{
@@ -35,20 +25,6 @@ namespace UnityEngine
 				return;
 			}
 			_positions[index] = position;
-		}
-
-		public Vector3 GetPosition(int index) { return _positions[index]; }
-
-		public void SetWidth(float start, float end)
-		{
-			startWidth = start;
-			endWidth = end;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			startColor = start;
-			endColor = end;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Mesh: keeps vertices, uvs, triangles, normals and colours (copied in and out, as Unity does) and works out bounds and normals.
+// Stand-in for Unity's Mesh: keeps vertices, uvs, triangles and normals (copied in and out, as Unity does) and works out bounds and normals.
 using System;
 
 namespace UnityEngine
@@ -8,8 +8,6 @@ namespace UnityEngine
 		Vector3[] _vertices = new Vector3[0];
 		Vector3[] _normals = new Vector3[0];
 		Vector2[] _uv = new Vector2[0];
-		Vector2[] _uv2 = new Vector2[0];
-		Color[] _colors = new Color[0];
 		int[] _triangles = new int[0];
 		Bounds _bounds;
 
@@ -23,8 +21,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return Copy(_vertices); } set { _vertices = Copy(value); } }
 		public Vector3[] normals { get { return Copy(_normals); } set { _normals = Copy(value); } }
 		public Vector2[] uv { get { return Copy(_uv); } set { _uv = Copy(value); } }
-		public Vector2[] uv2 { get { return Copy(_uv2); } set { _uv2 = Copy(value); } }
-		public Color[] colors { get { return Copy(_colors); } set { _colors = Copy(value); } }
 		// Setting the triangles also works out the bounds again, as Unity does.
 		public int[] triangles
 		{
@@ -44,8 +40,6 @@ namespace UnityEngine
 			_vertices = new Vector3[0];
 			_normals = new Vector3[0];
 			_uv = new Vector2[0];
-			_uv2 = new Vector2[0];
-			_colors = new Color[0];
 			_triangles = new int[0];
 			_bounds = new Bounds();
 		}

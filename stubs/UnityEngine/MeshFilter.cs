@@ -32,8 +32,6 @@ namespace UnityEngine
 					copy.vertices = _sharedMesh.vertices;
 					copy.normals = _sharedMesh.normals;
 					copy.uv = _sharedMesh.uv;
-					copy.uv2 = _sharedMesh.uv2;
-					copy.colors = _sharedMesh.colors;
 					copy.triangles = _sharedMesh.triangles;
 					copy.bounds = _sharedMesh.bounds;
 					_sharedMesh = copy;

@@ -7,11 +7,9 @@ namespace UnityEngine
 	public class MovieTexture : Texture
 	{
 		readonly bool _ready;
+		// Length in seconds (0 when the file gives none).
 		readonly float _duration;
-		readonly int _width;
-		readonly int _height;
 		bool _playing;
-		bool _loop;
 		float _position;
 		float _startedAt;
 
@@ -22,26 +20,18 @@ namespace UnityEngine
 			if (data != null && data.Length > 0)
 			{
 				_ready = true;
-				ReadOgg(data, out _duration, out _width, out _height);
+				_duration = ReadOggDuration(data);
 			}
 		}
 
-		public override int width { get { return _width; } set { } }
-		public override int height { get { return _height; } set { } }
-
 		public bool isReadyToPlay { get { return _ready; } }
 
-		// Length in seconds (0 when the file gives none).
-		public float duration { get { return _duration; } }
-
-		public bool loop { get { return _loop; } set { _loop = value; } }
-
-		// True from Play until Pause or Stop, or until the end of a movie that does not loop.
+		// True from Play until Pause or Stop, or until the end of the movie.
 		public bool isPlaying
 		{
 			get
 			{
-				if (_playing && !_loop && CurrentPosition() >= _duration)
+				if (_playing && CurrentPosition() >= _duration)
 				{
 					_playing = false;
 					_position = 0f;
@@ -78,17 +68,13 @@ namespace UnityEngine
 		{
 			if (!_playing)
 				return _position;
-			float position = _position + (Time.realtimeSinceStartup - _startedAt);
-			if (_loop && _duration > 0f)
-				position %= _duration;
-			return position;
+			return _position + (Time.realtimeSinceStartup - _startedAt);
 		}
 
-		// Reads the length (the last granule position of each Theora or Vorbis stream) and the picture size from an Ogg file.
-		static void ReadOgg(byte[] d, out float duration, out int width, out int height)
+		// Reads the length (the last granule position of each Theora or Vorbis stream) from an Ogg file.
+		static float ReadOggDuration(byte[] d)
 		{
-			duration = 0f;
-			width = height = 0;
+			float duration = 0f;
 			Dictionary<int, double[]> streams = new Dictionary<int, double[]>();
 			Dictionary<int, long> lastGranule = new Dictionary<int, long>();
 			int i = 0;
@@ -109,8 +95,6 @@ namespace UnityEngine
 					if (d[body] == 0x80 && d[body + 1] == 't' && d[body + 2] == 'h' && d[body + 3] == 'e')
 					{
 						// Theora: frame rate numerator and denominator, and the shift that splits a granule position.
-						width = (d[body + 14] << 16) | (d[body + 15] << 8) | d[body + 16];
-						height = (d[body + 17] << 16) | (d[body + 18] << 8) | d[body + 19];
 						double rateNumerator = (uint)((d[body + 22] << 24) | (d[body + 23] << 16) | (d[body + 24] << 8) | d[body + 25]);
 						double rateDenominator = (uint)((d[body + 26] << 24) | (d[body + 27] << 16) | (d[body + 28] << 8) | d[body + 29]);
 						int shift = ((d[body + 40] & 3) << 3) | (d[body + 41] >> 5);
@@ -146,6 +130,7 @@ namespace UnityEngine
 				}
 				duration = Math.Max(duration, (float)seconds);
 			}
+			return duration;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics2D: gravity, the fixed step and the ray and overlap queries against the 2D colliders.
+// Stand-in for Unity's Physics2D: the fixed step and the ray and overlap queries against the 2D colliders.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,16 +7,12 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		private static readonly List<Collider2D> _candidates = new List<Collider2D>();
+		// What the last overlap query found; the callers copy it out.
+		private static readonly List<Collider2D> _found = new List<Collider2D>();
 		private static readonly List<RaycastHit2D> _hits = new List<RaycastHit2D>();
 		private static readonly ColliderShape2D _area = new ColliderShape2D();
-
-		public static Vector2 gravity {
-			get { return PhysicsWorld2D.gravity; }
-			set { PhysicsWorld2D.gravity = value; }
-		}
 
 		// Runs one physics step: moves the bodies, stops them at solid colliders and sends the
 		// trigger and collision messages. The frame loop calls it after each FixedUpdate pass.
@@ -36,11 +32,7 @@ namespace UnityEngine
 		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			raycast(origin, direction, distance, layerMask, false);
-			int count = System.Math.Min(_hits.Count, results.Length);
-			for (int i = 0; i < count; i++) {
-				results[i] = _hits[i];
-			}
-			return count;
+			return copy(_hits, results);
 		}
 
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
@@ -52,13 +44,6 @@ namespace UnityEngine
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
 		{
 			return overlapPoint(point, layerMask).ToArray();
-		}
-
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			_area.SetCircle(point.x, point.y, radius);
-			List<Collider2D> found = overlapShape(layerMask);
-			return found.Count > 0 ? found[0] : null;
 		}
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
@@ -74,25 +59,13 @@ namespace UnityEngine
 		}
 
 		// The box with corners pointA and pointB (either order).
-		public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)
-		{
-			setArea(pointA, pointB);
-			List<Collider2D> found = overlapShape(layerMask);
-			return found.Count > 0 ? found[0] : null;
-		}
-
 		public static int OverlapAreaNonAlloc(Vector2 pointA, Vector2 pointB, Collider2D[] results, int layerMask = DefaultRaycastLayers)
 		{
-			setArea(pointA, pointB);
+			_area.SetBox(System.Math.Min(pointA.x, pointB.x), System.Math.Min(pointA.y, pointB.y), System.Math.Max(pointA.x, pointB.x), System.Math.Max(pointA.y, pointB.y));
 			return copy(overlapShape(layerMask), results);
 		}
 
-		private static void setArea(Vector2 a, Vector2 b)
-		{
-			_area.SetBox(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y), System.Math.Max(a.x, b.x), System.Math.Max(a.y, b.y));
-		}
-
-		private static int copy(List<Collider2D> found, Collider2D[] results)
+		private static int copy<T>(List<T> found, T[] results)
 		{
 			int count = System.Math.Min(found.Count, results.Length);
 			for (int i = 0; i < count; i++) {
@@ -116,14 +89,14 @@ namespace UnityEngine
 		{
 			_candidates.Clear();
 			PhysicsWorld2D.Collect(point.x, point.y, point.x, point.y, _candidates, true);
-			List<Collider2D> found = new List<Collider2D>();
+			_found.Clear();
 			foreach (Collider2D c in _candidates) {
 				if (inMask(c, layerMask) && c._shape.ContainsPoint(point.x, point.y)) {
-					found.Add(c);
+					_found.Add(c);
 				}
 			}
-			sortById(found);
-			return found;
+			sortById(_found);
+			return _found;
 		}
 
 		// Colliders that touch or overlap the query shape in _area.
@@ -131,15 +104,15 @@ namespace UnityEngine
 		{
 			_candidates.Clear();
 			PhysicsWorld2D.Collect(_area.minX, _area.minY, _area.maxX, _area.maxY, _candidates, true);
-			List<Collider2D> found = new List<Collider2D>();
+			_found.Clear();
 			foreach (Collider2D c in _candidates) {
 				float nx, ny;
 				if (inMask(c, layerMask) && ColliderShape2D.Depth(_area, c._shape, out nx, out ny) >= 0f) {
-					found.Add(c);
+					_found.Add(c);
 				}
 			}
-			sortById(found);
-			return found;
+			sortById(_found);
+			return _found;
 		}
 
 		// Fills _hits with the hits along the ray, nearest first (only the nearest is sure to be there with nearestOnly).

@@ -14,7 +14,6 @@ namespace UnityEngine
 		private sealed class Contact
 		{
 			public Collider2D a, b;
-			public Rigidbody2D bodyA, bodyB;
 			public GameObject objectA, objectB;
 			public bool trigger;
 		}
@@ -36,8 +35,7 @@ namespace UnityEngine
 		// Steps a moved collider must stay still before it goes back into the grid.
 		private const int STILL_STEPS = 25;
 
-		internal static readonly Vector2 defaultGravity = new Vector2(0f, -9.81f);
-		internal static Vector2 gravity = defaultGravity;
+		private static readonly Vector2 gravity = new Vector2(0f, -9.81f);
 
 		private static bool _hooked;
 		private static int _nextId;
@@ -101,7 +99,6 @@ namespace UnityEngine
 			_bodies.Clear();
 			_contacts.Clear();
 			_nextContacts.Clear();
-			gravity = defaultGravity;
 		}
 
 		internal static bool IsLive(Collider2D collider)
@@ -173,7 +170,8 @@ namespace UnityEngine
 		}
 
 		// Brings the registry up to date: drops destroyed colliders and bodies, files new and resting
-		// colliders into the grid and takes out those whose Transform moved.
+		// colliders into the grid and takes out those whose Transform moved. Each loose collider
+		// notes the body it belongs to for this step.
 		private static void sync()
 		{
 			int w = 0;
@@ -210,12 +208,16 @@ namespace UnityEngine
 						c._place = Place.Loose;
 						c._moved = true;
 						c._stillSteps = 0;
+						c._stepBody = c.attachedRigidbody;
 					}
-				} else if (c.attachedRigidbody == null) {
-					bool changed = c.UpdateShape();
-					c._stillSteps = changed ? 0 : c._stillSteps + 1;
-					if (!c._moved || c._stillSteps >= STILL_STEPS) {
-						insertStatic(c);
+				} else {
+					c._stepBody = c.attachedRigidbody;
+					if (c._stepBody == null) {
+						bool changed = c.UpdateShape();
+						c._stillSteps = changed ? 0 : c._stillSteps + 1;
+						if (!c._moved || c._stillSteps >= STILL_STEPS) {
+							insertStatic(c);
+						}
 					}
 				}
 			}
@@ -355,7 +357,6 @@ namespace UnityEngine
 				hit.point = new Vector2(ox + dx * d, oy + dy * d);
 				hit.normal = new Vector2(nx, ny);
 				hit.distance = d;
-				hit.fraction = float.IsInfinity(distance) || distance == 0f ? 0f : d / distance;
 				hits.Add(hit);
 			}
 		}
@@ -386,10 +387,10 @@ namespace UnityEngine
 				body._stepColliders.Clear();
 			}
 			foreach (Collider2D c in _loose) {
-				c._stepBody = null;
-				if (IsLive(c)) {
+				if (!IsLive(c)) {
+					c._stepBody = null;
+				} else {
 					c.UpdateShape();
-					c._stepBody = c.attachedRigidbody;
 					if (c._stepBody != null) {
 						c._stepBody._stepColliders.Add(c);
 					}
@@ -561,7 +562,7 @@ namespace UnityEngine
 						_contacts.Remove(key);
 						_messages.Add(new KeyValuePair<int, Contact>(1, contact));
 					} else {
-						contact = new Contact { a = a, b = b, bodyA = bodyA, bodyB = bodyB, objectA = a.gameObject, objectB = b.gameObject, trigger = trigger };
+						contact = new Contact { a = a, b = b, objectA = a.gameObject, objectB = b.gameObject, trigger = trigger };
 						_messages.Add(new KeyValuePair<int, Contact>(0, contact));
 					}
 					_nextContacts[key] = contact;
@@ -584,8 +585,8 @@ namespace UnityEngine
 					c.objectA.SendMessage(_triggerMessages[message.Key], c.b);
 					c.objectB.SendMessage(_triggerMessages[message.Key], c.a);
 				} else {
-					c.objectA.SendMessage(_collisionMessages[message.Key], new Collision2D(c.b, c.bodyB));
-					c.objectB.SendMessage(_collisionMessages[message.Key], new Collision2D(c.a, c.bodyA));
+					c.objectA.SendMessage(_collisionMessages[message.Key], new Collision2D(c.b));
+					c.objectB.SendMessage(_collisionMessages[message.Key], new Collision2D(c.a));
 				}
 			}
 		}

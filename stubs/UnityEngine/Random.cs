@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		const int DefaultSeed = 0;
 
-		static int _seed;
 		static System.Random _random;
 
 		static Random()
@@ -18,15 +17,7 @@ namespace UnityEngine
 
 		static void Reseed(int value)
 		{
-			_seed = value;
 			_random = new System.Random(value);
-		}
-
-		// Setting the seed restarts the sequence, so the same seed gives the same numbers.
-		public static int seed
-		{
-			get { return _seed; }
-			set { Reseed(value); }
 		}
 
 		// A float in [0, 1], both ends included.
@@ -59,22 +50,6 @@ namespace UnityEngine
 				double radius = Math.Sqrt(value);
 				return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
 			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				double z = _random.NextDouble() * 2.0 - 1.0;
-				double angle = _random.NextDouble() * Math.PI * 2.0;
-				double r = Math.Sqrt(1.0 - z * z);
-				return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
 		}
 	}
 }

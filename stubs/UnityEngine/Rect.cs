@@ -26,35 +26,10 @@ namespace UnityEngine
 			_height = source._height;
 		}
 
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-		{
-			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-		}
-
-		public void Set(float left, float top, float width, float height)
-		{
-			_x = left;
-			_y = top;
-			_width = width;
-			_height = height;
-		}
-
 		public float x { get { return _x; } set { _x = value; } }
 		public float y { get { return _y; } set { _y = value; } }
 		public float width { get { return _width; } set { _width = value; } }
 		public float height { get { return _height; } set { _height = value; } }
-
-		public Vector2 position
-		{
-			get { return new Vector2(_x, _y); }
-			set { _x = value.x; _y = value.y; }
-		}
-
-		public Vector2 size
-		{
-			get { return new Vector2(_width, _height); }
-			set { _width = value.x; _height = value.y; }
-		}
 
 		public Vector2 center
 		{
@@ -96,11 +71,6 @@ namespace UnityEngine
 		public bool Contains(Vector3 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 		}
 
 		public static bool operator ==(Rect lhs, Rect rhs)

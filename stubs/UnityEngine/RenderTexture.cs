@@ -5,9 +5,8 @@ namespace UnityEngine
 	{
 		static RenderTexture _active;
 
-		int _width;
-		int _height;
-		int _depth;
+		readonly int _width;
+		readonly int _height;
 		Color[] _pixels;
 
 		static RenderTexture()
@@ -19,26 +18,14 @@ namespace UnityEngine
 		{
 			_width = width;
 			_height = height;
-			_depth = depth;
 			name = "";
 		}
 
 		// The render target that Texture2D.ReadPixels reads (null: the screen).
 		public static RenderTexture active { get { return _active; } set { _active = value; } }
 
-		public override int width { get { return _width; } set { _width = value; _pixels = null; } }
-		public override int height { get { return _height; } set { _height = value; _pixels = null; } }
-		public int depth { get { return _depth; } set { _depth = value; } }
-
-		public bool Create()
-		{
-			GetPixelBuffer();
-			return true;
-		}
-
-		public void Release() { _pixels = null; }
-
-		public bool IsCreated() { return _pixels != null; }
+		public override int width { get { return _width; } }
+		public override int height { get { return _height; } }
 
 		// Row by row from the bottom-left pixel.
 		internal Color[] GetPixelBuffer()

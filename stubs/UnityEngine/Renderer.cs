@@ -1,4 +1,4 @@
-// Stand-in for Unity's Renderer: keeps whether it is enabled, its material(s) and sorting; its bounds follow the transform. Nothing is drawn.
+// Stand-in for Unity's Renderer: keeps whether it is enabled and its material(s); its bounds follow the transform. Nothing is drawn.
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -6,8 +6,6 @@ namespace UnityEngine
 		bool _enabled = true;
 		Material _sharedMaterial;
 		bool _materialIsOwn;
-		string _sortingLayerName = "Default";
-		int _sortingOrder;
 
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 
@@ -42,9 +40,6 @@ namespace UnityEngine
 				_materialIsOwn = true;
 			}
 		}
-
-		public string sortingLayerName { get { return _sortingLayerName; } set { _sortingLayerName = value; } }
-		public int sortingOrder { get { return _sortingOrder; } set { _sortingOrder = value; } }
 
 		// World-space box around the mesh of this object's MeshFilter, or around a unit quad when there is no mesh or it is empty.
 		public Bounds bounds

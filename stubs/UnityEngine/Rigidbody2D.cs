@@ -10,7 +10,6 @@ namespace UnityEngine
 		public float angularVelocity { get; set; }
 		public float gravityScale { get; set; } = 1f;
 		public bool isKinematic { get; set; }
-		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
 
 		// Physics bookkeeping (PhysicsWorld2D): whether its colliders were looked up, and its colliders in this step.

@@ -9,16 +9,11 @@ namespace UnityEngine
 		{
 		}
 
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
-			instance.name = "";
-			return instance;
-		}
-
 		public static T CreateInstance<T>() where T : ScriptableObject
 		{
-			return (T)CreateInstance(typeof(T));
+			T instance = (T)Activator.CreateInstance(typeof(T), true);
+			instance.name = "";
+			return instance;
 		}
 	}
 }

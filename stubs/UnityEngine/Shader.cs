@@ -30,8 +30,6 @@ namespace UnityEngine
 			return shader;
 		}
 
-		public bool isSupported { get { return true; } }
-
 		internal bool HasProperty(string propertyName) { return _properties.Contains(propertyName); }
 	}
 }

@@ -17,8 +17,8 @@ namespace UnityEngine
 			name = "";
 		}
 
-		public override int width { get { return _width; } set { } }
-		public override int height { get { return _height; } set { } }
+		public override int width { get { return _width; } }
+		public override int height { get { return _height; } }
 
 		// Outside the texture, coordinates repeat or are clamped as the wrap mode says.
 		int Index(int x, int y)
@@ -36,42 +36,10 @@ namespace UnityEngine
 			return y * _width + x;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			if (_pixels.Length == 0)
-				return Color.clear;
-			return _pixels[Index(x, y)];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (_pixels.Length != 0)
 				_pixels[Index(x, y)] = color;
-		}
-
-		public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					block[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return block;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors.Length != _pixels.Length)
-				throw new ArgumentException("Array size must be at least width*height");
-			Array.Copy(colors, _pixels, colors.Length);
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 
 		public Color32[] GetPixels32()
@@ -82,20 +50,8 @@ namespace UnityEngine
 			return result;
 		}
 
-		public void SetPixels32(Color32[] colors)
-		{
-			if (colors.Length != _pixels.Length)
-				throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < colors.Length; i++)
-				_pixels[i] = colors[i];
-		}
-
 		// Uploads to the graphics card in Unity; here the pixels are already where they are read.
 		public void Apply() { }
-
-		public void Apply(bool updateMipmaps) { }
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		// New size; the pixels become blank.
 		public bool Resize(int width, int height)
@@ -125,8 +81,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { ReadPixels(source, destX, destY); }
 
 		// Takes the size of a PNG or JPEG image from its header; the pixels are not decoded and stay blank.
 		// True for any non-empty data.

@@ -1,20 +1,17 @@
 // Stand-in for Unity's WWW: fetches a file:// URL or a plain file path at once; other URLs fail, as there is no network here.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
-	public class WWW : IDisposable
+	public class WWW
 	{
-		readonly string _url;
 		readonly byte[] _bytes;
 		readonly string _error;
 		MovieTexture _movie;
 
 		public WWW(string url)
 		{
-			_url = url;
 			_bytes = new byte[0];
 			string path = null;
 			try
@@ -35,17 +32,11 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get { return _url; } }
-
 		// The whole file is read in the constructor.
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 
 		// Null when the data arrived, else what went wrong.
 		public string error { get { return _error; } }
-
-		public byte[] bytes { get { return _bytes; } }
-		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
 
 		// The data as a movie (the same object each time).
 		public MovieTexture movie
@@ -57,7 +48,5 @@ namespace UnityEngine
 				return _movie;
 			}
 		}
-
-		public void Dispose() { }
 	}
 }
