@@ -35,17 +35,17 @@ namespace UnityEngine
 		}
 
 		public Quaternion rotation {
-			get { return _parent == null ? _localRotation : Mul(_parent.rotation, _localRotation); }
-			set { _localRotation = _parent == null ? Normalize(value) : Normalize(Mul(Inverse(_parent.rotation), value)); }
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { _localRotation = _parent == null ? Normalize(value) : Normalize(Quaternion.Inverse(_parent.rotation) * value); }
 		}
 
 		public Vector3 eulerAngles {
-			get { return NormalizeAngles(rotation.eulerAngles); }
+			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 localEulerAngles {
-			get { return NormalizeAngles(_localRotation.eulerAngles); }
+			get { return _localRotation.eulerAngles; }
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
@@ -55,9 +55,9 @@ namespace UnityEngine
 				if (_parent == null) return _localScale;
 				Quaternion r = rotation;
 				return new Vector3(
-					Dot(Rotate(r, new Vector3(1f, 0f, 0f)), TransformVector(new Vector3(1f, 0f, 0f))),
-					Dot(Rotate(r, new Vector3(0f, 1f, 0f)), TransformVector(new Vector3(0f, 1f, 0f))),
-					Dot(Rotate(r, new Vector3(0f, 0f, 1f)), TransformVector(new Vector3(0f, 0f, 1f))));
+					Vector3.Dot(r * new Vector3(1f, 0f, 0f), TransformVector(new Vector3(1f, 0f, 0f))),
+					Vector3.Dot(r * new Vector3(0f, 1f, 0f), TransformVector(new Vector3(0f, 1f, 0f))),
+					Vector3.Dot(r * new Vector3(0f, 0f, 1f), TransformVector(new Vector3(0f, 0f, 1f))));
 			}
 		}
 
@@ -135,44 +135,25 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 position)
 		{
-			Vector3 p = Add(_localPosition, Rotate(_localRotation, Scale(_localScale, position)));
+			Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, position);
 			return _parent == null ? p : _parent.TransformPoint(p);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = _parent == null ? position : _parent.InverseTransformPoint(position);
-			p = Rotate(Inverse(_localRotation), Sub(p, _localPosition));
+			p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
 			return new Vector3(Div(p.x, _localScale.x), Div(p.y, _localScale.y), Div(p.z, _localScale.z));
 		}
 
 		// A vector: rotated and scaled, not moved.
 		Vector3 TransformVector(Vector3 vector)
 		{
-			Vector3 v = Rotate(_localRotation, Scale(_localScale, vector));
+			Vector3 v = _localRotation * Vector3.Scale(_localScale, vector);
 			return _parent == null ? v : _parent.TransformVector(v);
 		}
 
-		static Vector3 NormalizeAngles(Vector3 v)
-		{
-			return new Vector3(NormalizeAngle(v.x), NormalizeAngle(v.y), NormalizeAngle(v.z));
-		}
-
-		static float NormalizeAngle(float a)
-		{
-			a %= 360f;
-			if (a < 0f) a += 360f;
-			if (a >= 360f) a = 0f;
-			return a;
-		}
-
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-		static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-		static Vector3 Add(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		static Vector3 Sub(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-
-		static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
 		static Quaternion Normalize(Quaternion q)
 		{
@@ -181,25 +162,5 @@ namespace UnityEngine
 			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
 
-		static Quaternion Mul(Quaternion a, Quaternion b)
-		{
-			return new Quaternion(
-				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
-		static Vector3 Rotate(Quaternion q, Vector3 v)
-		{
-			// v' = v + 2w(u x v) + 2u x (u x v), u = (x, y, z)
-			float tx = 2f * (q.y * v.z - q.z * v.y);
-			float ty = 2f * (q.z * v.x - q.x * v.z);
-			float tz = 2f * (q.x * v.y - q.y * v.x);
-			return new Vector3(
-				v.x + q.w * tx + (q.y * tz - q.z * ty),
-				v.y + q.w * ty + (q.z * tx - q.x * tz),
-				v.z + q.w * tz + (q.x * ty - q.y * tx));
-		}
 	}
 }
