@@ -130,11 +130,13 @@ internal static class HostParts
 	}
 
 	/// <summary>
-	/// A child with a trigger box and a ColliderTrigger of type T listening to layerMask.
+	/// A child with a trigger box and a ColliderTrigger of type T listening to layerMask, on
+	/// Ignore Raycast (ResourcePrefabs.HERO_TRIGGER_LAYER), so it stops no beam.
 	/// </summary>
 	public static T Trigger<T>(GameObject parent, string name, float width, float height, int layerMask, float x = 0f, float y = 0f) where T : ColliderTrigger
 	{
 		GameObject go = Child(parent, name, x, y);
+		go.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
 		Box(go, width, height, true);
 		T trigger = go.AddComponent<T>();
 		trigger.layerMask = layerMask;

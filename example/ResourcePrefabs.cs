@@ -194,16 +194,12 @@ internal static class ResourcePrefabs
 	/// </summary>
 	private static ColliderTrigger wallTrigger(GameObject go, string name, float x)
 	{
-		ColliderTrigger trigger = HostParts.Trigger(go, name, 0.1f, 0.6f, HostParts.solidGroundMask, x, 0.1f);
-		trigger.gameObject.layer = HERO_TRIGGER_LAYER;
-		return trigger;
+		return HostParts.Trigger(go, name, 0.1f, 0.6f, HostParts.solidGroundMask, x, 0.1f);
 	}
 
 	private static T heroTrigger<T>(GameObject go, string name, int layerMask) where T : ColliderTrigger
 	{
-		T trigger = HostParts.Trigger<T>(go, name, 0.8f, 0.9f, layerMask);
-		trigger.gameObject.layer = HERO_TRIGGER_LAYER;
-		return trigger;
+		return HostParts.Trigger<T>(go, name, 0.8f, 0.9f, layerMask);
 	}
 
 	private static HeroHeadAnimator heroHead(GameObject parent)
