@@ -97,7 +97,10 @@ Options: --realtime (pace frames to the clock), --fast (don't), --order Story|Te
 				if (due > now) Thread.Sleep((int)(due - now));
 			}
 		}
-		Console.WriteLine("[host] Stopped after " + (EngineHost.frameTime * frame).ToString("0.00", CultureInfo.InvariantCulture) + " s of game time" + (EngineHost.quitRequested ? " (the game quit)." : "."));
+		// Leaving (quit or the end of input) closes the game as a player closing it does: the game's OnApplicationQuit saves.
+		bool gameQuit = EngineHost.quitRequested;
+		if (!gameQuit) EngineHost.Quit();
+		Console.WriteLine("[host] Stopped after " + (EngineHost.frameTime * frame).ToString("0.00", CultureInfo.InvariantCulture) + " s of game time" + (gameQuit ? " (the game quit)." : "."));
 		return 0;
 	}
 
@@ -223,7 +226,7 @@ Options: --realtime (pace frames to the clock), --fast (don't), --order Story|Te
 	private static void printStatus()
 	{
 		Console.WriteLine("[host] t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, level " + (GameHost.currentLevelName ?? "(none)")
-			+ ", paused: " + GameHost.pauseManager.isPaused());
+			+ ", paused: " + GameHost.pauseManager.isPaused() + ", fullscreen: " + Screen.fullScreen);
 		foreach (Player player in GameHost.playerManager.joinedPlayers) {
 			string hero = "no hero";
 			if (player.hero != null) {

@@ -3,7 +3,7 @@ using Steamworks;
 
 /// <summary>
 /// Starts Steam on the boot object when the game targets Steam, hands out Steam's callbacks every
-/// frame and shuts Steam down when the game quits or the object goes.
+/// frame and shuts Steam down when the object goes (on quit, after every OnApplicationQuit).
 /// </summary>
 public class SteamManager : MonoBehaviour
 {
@@ -44,26 +44,17 @@ public class SteamManager : MonoBehaviour
 		}
 	}
 
-	void OnApplicationQuit()
-	{
-		shutdown();
-	}
-
+	// Not in OnApplicationQuit: other scripts save to Steam there, in no set order; the objects go after.
 	void OnDestroy()
-	{
-		shutdown();
-		if (_instance == this)
-		{
-			_instance = null;
-		}
-	}
-
-	private void shutdown()
 	{
 		if (_initialized)
 		{
 			_initialized = false;
 			SteamAPI.Shutdown();
+		}
+		if (_instance == this)
+		{
+			_instance = null;
 		}
 	}
 }

@@ -24,6 +24,7 @@ namespace UnityEngine
 		internal static int _frameCount;
 		internal static bool _inFixedStep;
 		static bool _inFrame;
+		static bool _quitPending;
 
 		// Live scene objects and scripts; assets apart. Destroyed entries are dropped at the end of the frame.
 		static List<GameObject> _gameObjects = new List<GameObject>();
@@ -56,9 +57,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in _gameObjects.ToArray()) {
-				if (!go._destroyed && go._transform._parent == null) DestroyGameObject(go);
-			}
+			DestroyRoots();
 			foreach (GameObject go in _gameObjects) MarkDestroyed(go);
 			foreach (GameObject go in _assets) MarkDestroyed(go);
 			Object.DestroyAllOthers();
@@ -94,7 +93,7 @@ namespace UnityEngine
 			Application._loadedLevel = -1;
 			Application._loadedLevelName = "";
 			Application.backgroundLoadingPriority = ThreadPriority.Normal;
-			quitRequested = false;
+			quitRequested = _quitPending = false;
 			isDebugBuild = false;
 
 			PlayerPrefs.Reload();
@@ -238,11 +237,29 @@ namespace UnityEngine
 
 		// ---- Application events ----
 
-		internal static void Quit()
+		// Application.Quit, or the player closing the game: at the end of the frame (now, between frames)
+		// OnApplicationQuit goes to every script before any object is destroyed, then every object goes
+		// (OnDisable, OnDestroy) and PlayerPrefs are written.
+		public static void Quit()
 		{
+			if (quitRequested) return;
 			quitRequested = true;
+			if (_inFrame) _quitPending = true;
+			else Shutdown();
+		}
+
+		static void Shutdown()
+		{
 			foreach (MonoBehaviour mb in AwakeActiveBehaviours()) Messages.Call(mb, mb._messages.onApplicationQuit);
+			DestroyRoots();
 			PlayerPrefs.Save();
+		}
+
+		static void DestroyRoots()
+		{
+			foreach (GameObject go in _gameObjects.ToArray()) {
+				if (!go._destroyed && go._transform._parent == null) DestroyGameObject(go);
+			}
 		}
 
 		public static void SetFocus(bool focused)
@@ -308,6 +325,10 @@ namespace UnityEngine
 					LoadSceneNow(index);
 				}
 				if (_dirty) Compact();
+				if (_quitPending) {
+					_quitPending = false;
+					Shutdown();
+				}
 			} finally {
 				_inFrame = false;
 				_inFixedStep = false;

@@ -164,6 +164,29 @@ public class PauseMenuTests : GameTest
 	}
 
 	[Fact]
+	public void QuitSavesTheStatsAndTheLastSettingForTheNextStart()
+	{
+		Player player = Play.BootAndJoin(LevelOrderManager.LevelOrder.TestScene);
+		// Beam fuel is only saved on quitting, and Fullscreen is the last setting changed.
+		EngineHost.SetMouseButton(0, true);
+		EngineHost.RunSeconds(2f);
+		EngineHost.SetMouseButton(0, false);
+		choose(MenuOption.Action.ShowOptionsMenu);
+		MenuKeys.Select(MenuKeys.Option(GameHost.gameGUI.optionsMenu.menuOptions, MenuOption.Action.ToggleFullscreen));
+		GameHost.Tap(KeyCode.D);
+		GameHost.Tap(KeyCode.Escape);
+		using (LogCapture log = new LogCapture()) {
+			MenuKeys.Choose(MenuKeys.Option(pauseMenu.menuOptions, MenuOption.Action.Quit));
+			Assert.True(EngineHost.quitRequested);
+			Assert.Equal(0, log.Count("Warning: Error saving stats"));
+		}
+
+		player = Play.BootAndJoin(LevelOrderManager.LevelOrder.TestScene);
+		Assert.InRange(player.user.progress.totalBeamFuelUsed, 1.9f, 2.1f);
+		Assert.True(Screen.fullScreen);
+	}
+
+	[Fact]
 	public void LosingFocusOpensTheMenuForPlayerOne()
 	{
 		// Nobody has joined yet, and the sign-in prompt holds the pause: neither focus nor the
