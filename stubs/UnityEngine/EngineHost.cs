@@ -316,6 +316,7 @@ namespace UnityEngine
 				RunList(_updaters, 0);
 				Coroutines.RunUpdatePass();
 				RunList(_lateUpdaters, 2);
+				GUI.labels.Clear();
 				RunList(_guiUsers, 3);
 				Coroutines.RunEndOfFramePass();
 				RunDestroyQueue();

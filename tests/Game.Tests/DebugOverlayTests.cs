@@ -173,6 +173,26 @@ public class DebugOverlayTests : GameTest
 	}
 
 	[Fact]
+	public void ThePagesWriteTheCheatChartAndTheProgress()
+	{
+		boot(true, 1);
+		waitForHeroes();
+		// Down from the log page: Controllers, Textures, MaterialLeaks, Materials, ControllerInput, Controls.
+		for (int i = 0; i < 6; i++) {
+			combo(1, XYA, Pads.XboxDPad.Down);
+		}
+		Assert.Contains(GUI.labels, text => text.Contains("Progress unlock\t( X + Y + A + B + Right-bumper )"));
+		// Nine up, through Log, to Progress.
+		for (int i = 0; i < 9; i++) {
+			combo(1, XYA, Pads.XboxDPad.Up);
+		}
+		Assert.Contains(GUI.labels, text => text.Contains("game progress: 0% (levels: 0% , hats: 0%)"));
+		combo(1, XYAB, Pads.XboxButton.RB);
+		Assert.Contains(GUI.labels, text => text.Contains("game progress: 100% (levels: 100% , hats: 100%)")
+			&& text.Contains("completed: True") && text.Contains("World 10: 010,"));
+	}
+
+	[Fact]
 	public void WithCheatsOffTheCheatButtonsDoNothing()
 	{
 		boot(false, 1);
