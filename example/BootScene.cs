@@ -24,7 +24,7 @@ internal static class BootScene
 		buildPlayerManager();
 		new GameObject("CarryOverLevelData").AddComponent<CarryOverLevelData>();
 		new GameObject("EventManager").AddComponent<EventManager>();
-		new GameObject("HatsManager").AddComponent<HatsManager>();
+		new GameObject("HatsManager").AddComponent<HatsManager>().hats = storyHats();
 		new GameObject("LightManager").AddComponent<LightManager>();
 		buildZLayerGroupManager();
 		GuiPrefabs.BuildGameGUI(guiCamera);
@@ -110,6 +110,32 @@ internal static class BootScene
 			player.currentHeroType = Hero.HeroType.RegularGuy;
 			playerManager.players[i] = player;
 		}
+	}
+
+	/// <summary>
+	/// Steedrun's players wear hat 36 through world 10 (SteedrunAchievement), whose run starts at
+	/// its first level.
+	/// </summary>
+	private const int STEEDRUN_HAT = 36;
+	private const string STEEDRUN_FIRST_LEVEL = "10-010-World10Level1";
+
+	/// <summary>
+	/// One hat a world level of the story (world 1 and up), numbered one after the other in the
+	/// story's order so that Steedrun's hat lies in the first level of its run: collected there, it
+	/// can be put on before the level's first achievement update (a death, a cake or the finish).
+	/// </summary>
+	private static List<HatsManager.Hat> storyHats()
+	{
+		List<string> worldLevels = new List<string>(Array.FindAll(GameHost.STORY_LEVELS, name => int.Parse(name.Substring(0, 2)) > 0));
+		int firstHat = STEEDRUN_HAT - worldLevels.IndexOf(STEEDRUN_FIRST_LEVEL);
+		List<HatsManager.Hat> hats = new List<HatsManager.Hat>();
+		for (int i = 0; i < worldLevels.Count; i++) {
+			HatsManager.Hat hat = new HatsManager.Hat();
+			hat.hatNum = firstHat + i;
+			hat.level = worldLevels[i];
+			hats.Add(hat);
+		}
+		return hats;
 	}
 
 	/// <summary>

@@ -80,6 +80,9 @@ internal static class BossScenes
 		script.consistantShark.particleSystems = new ParticleSystem[] { HostParts.Particles(script.consistantShark.gameObject, "Bubbles") };
 		script.shotGunFans = HostParts.Child(parts.root, "ShotGunFans");
 		script.shotGunFans.SetActive(false);
+		// The regular heroes are kicked out before they get far: the hat lies on the shot guys'
+		// way from their entrance to the hole.
+		parts.hatX = 25;
 		return parts;
 	}
 
@@ -421,6 +424,8 @@ internal static class BossScenes
 		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false);
 		parts.entrance.heroType = Hero.HeroType.RunnerHero;
 		parts.entrance.overrideCurrentHeroType = false;
+		// The runner hero keeps to x 4 (RunnerHero.goalX): the hat lies there.
+		parts.hatX = 4;
 		GameObject platforms = HostParts.Child(parts.root, "Platforms");
 		for (int floor = 0; floor < 3; floor++) {
 			for (int i = 0; i < 20; i++) {

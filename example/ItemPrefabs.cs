@@ -191,10 +191,12 @@ internal static class ItemPrefabs
 	}
 
 	/// <summary>
-	/// The level's hat, bobbing in front of its glow.
+	/// The level's hat, bobbing in front of its glow; like the host's triggers it is on Ignore
+	/// Raycast, so it stops no beam.
 	/// </summary>
 	private static void hat(GameObject go)
 	{
+		go.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
 		HostParts.Animator(go, HostParts.Clip("Hat", 1));
 		HostParts.Box(go, 1f, 1f, true);
 		go.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;

@@ -28,12 +28,20 @@ internal static class LevelScenes
 		public SafeArea safeArea;
 		public int width;
 		public int height;
+		/// <summary>
+		/// The column of the floor where the level's hat lies, if it has one (HatsManager).
+		/// </summary>
+		public int hatX = HAT_X;
 	}
 
 	private const int WIDTH = 40;
 	private const int HEIGHT = 16;
 	private const int FLOOR_ROWS = 2;
 	private const float CAMERA_SIZE = 7f;
+	/// <summary>
+	/// A few tiles right of the entrance, where the heroes walk first.
+	/// </summary>
+	private const int HAT_X = 8;
 	/// <summary>
 	/// An unnamed layer for the camera's edge colliders, which the beams may hit.
 	/// </summary>
@@ -65,11 +73,16 @@ internal static class LevelScenes
 	}
 
 	/// <summary>
-	/// Hands the level's Z layers to its positioner, numbered one after the other within each group
+	/// Puts the level's hat in its items, if the boot scene's HatsManager gives the scene one, and
+	/// hands the level's Z layers to its positioner, numbered one after the other within each group
 	/// (as the editor numbers them).
 	/// </summary>
 	internal static void finish(Parts parts)
 	{
+		if (ObjectPool.hatsManager.HasHat(parts.level.sceneName)) {
+			parts.items.AddItem(parts.level, parts.hatX, FLOOR_ROWS, ItemsGenerator.ItemType.Hat);
+		}
+
 		ZLayer[] zLayers = parts.root.GetComponentsInChildren<ZLayer>(true);
 		Dictionary<string, int> next = new Dictionary<string, int>();
 		foreach (ZLayer zLayer in zLayers) {

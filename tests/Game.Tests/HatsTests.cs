@@ -5,27 +5,32 @@ using Order = LevelOrderManager.LevelOrder;
 
 public class HatsTests : GameTest
 {
-	private const int HAT = 5;
+	/// <summary>
+	/// The hat of the TestScene order's level (10-010-World10Level1), the one Steedrun asks for.
+	/// </summary>
+	private const int HAT = 36;
 
 	/// <summary>
-	/// The level's hat (as the boot scene's hats list and the level's items name it) in the hero's
-	/// way, a few tiles to the right of the entrance.
+	/// The level's own hat, which its scene puts in the hero's way a few tiles to the right of the
+	/// entrance. A level built before anybody joined counts it as collected: the player restarts
+	/// the level from the pause menu (Escape, S to Restart, Space).
 	/// </summary>
-	private static Hat placeHat(int hatNum)
+	private static Hat restartForTheLevelHat(Player player)
 	{
 		Level level = GameHost.currentLevel;
-		ObjectPool.hatsManager.hats.Add(new HatsManager.Hat { hatNum = hatNum, level = level.sceneName });
-		level.itemsGenerator.AddItem(level, 8, 2, ItemsGenerator.ItemType.Hat, true);
-		EngineHost.RunUntil(() => level.itemsGenerator.GetItems(ItemsGenerator.ItemType.Hat).Count > 0, 60);
-		EngineHost.RunFrames(2);
-		return (Hat)level.itemsGenerator.GetItems(ItemsGenerator.ItemType.Hat)[0];
+		GameHost.Tap(KeyCode.Escape);
+		GameHost.Tap(KeyCode.S);
+		GameHost.Tap(KeyCode.Space);
+		Assert.True(GameHost.RunUntilLevelStarted(level));
+		Assert.True(EngineHost.RunUntil(() => player.hero != null && player.hero.gameObject.activeInHierarchy, 600));
+		return (Hat)GameHost.currentLevel.itemsGenerator.GetItems(ItemsGenerator.ItemType.Hat)[0];
 	}
 
 	[Fact]
 	public void PickingUpAHatRecordsItAndShowsTheOverlay()
 	{
 		Player player = Play.BootAndJoin(Order.TestScene);
-		placeHat(HAT);
+		Assert.Equal(Vector3.one, restartForTheLevelHat(player).transform.localScale);
 		HatCollectedOverlay overlay = GameHost.gameGUI.hatCollectedOverlay;
 
 		EngineHost.SetKey(KeyCode.D, true);
@@ -87,7 +92,7 @@ public class HatsTests : GameTest
 	{
 		Play.WriteCloud(dataFolder, "collectedHats-TestScene", ArraySerializer.IntArrayToBytes(new int[] { HAT }));
 		Player player = Play.BootAndJoin(Order.TestScene);
-		Hat hat = placeHat(HAT);
+		Hat hat = restartForTheLevelHat(player);
 		HatCollectedOverlay overlay = GameHost.gameGUI.hatCollectedOverlay;
 
 		EngineHost.SetKey(KeyCode.D, true);

@@ -196,7 +196,7 @@ public class LevelFlowTests : GameTest
 	public void RotateButtonsAndRotatorBlocksTurnTheCameraAndHeroesAndPickSafeSpotsOfTheRotation()
 	{
 		FlowHost.Boot(LevelOrderManager.LevelOrder.TestScene, LevelOrderManager.LEVEL_NAME_NONE, THREE_LEVELS, null, true, true, level => {
-			level.itemsGenerator.AddItem(level, 8, 2, ItemsGenerator.ItemType.RotatorBlockCCW);
+			level.itemsGenerator.AddItem(level, 10, 2, ItemsGenerator.ItemType.RotatorBlockCCW);
 			level.safeSpotsGenerator.AddSafeSpotData(38, 5, Level.ScreenRotation.Rotate90, SafeSpotsGenerator.SafeSpotData.SafeSpotGroup.Default, false);
 		});
 		Assert.True(GameHost.RunUntilLevelStarted());
