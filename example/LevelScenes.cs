@@ -277,7 +277,8 @@ internal static class LevelScenes
 	/// The hub: house 1 on the left (day), house 2 on the right (night) behind a border that opens
 	/// when a disk 2 world is unlocked; an entrance inside and outside each house (entrance groups
 	/// 1 to 4, as HubLevel picks them), and a ball portal to the first level of each world in the
-	/// story, the portal of world n at worldEntrancePoints[n-1].
+	/// story, the portal of world n at worldEntrancePoints[n-1], counting the hats of that world's
+	/// levels.
 	/// </summary>
 	private static Parts hubLevel(string sceneName)
 	{
@@ -352,7 +353,7 @@ internal static class LevelScenes
 			portal.levelToLoad = EntranceExitPoint.LevelToLoad.CustomLevel;
 			portal.customLevelNameToLoad = levelName;
 			portal.showNEWhenNotCompleted = new string[] { levelName };
-			portal.trackHatsFromLevels = new string[0];
+			portal.trackHatsFromLevels = Array.FindAll(GameHost.STORY_LEVELS, name => name.StartsWith(levelName.Substring(0, 3), StringComparison.Ordinal));
 			hub.worldEntrancePoints[world - 1] = portal;
 			points.Add(portal);
 			if (world >= 8) disk2Portals.Add(portal);

@@ -43,7 +43,8 @@ public class PortalBall : Portal
 	protected override void Awake() {
 		base.Awake();
 		_hatsManager = ObjectPool.hatsManager;
-		_numHatsCollectedOverlays = GetComponentsInChildren<NumHatsCollectedOverlay>();
+		// The overlays hide themselves when they wake, which children do before their parent.
+		_numHatsCollectedOverlays = GetComponentsInChildren<NumHatsCollectedOverlay>(true);
 		health.onKilled += handleOnKilled;
 		health.onLosingHealth += handleOnLosingHealth;
 		

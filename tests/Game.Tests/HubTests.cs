@@ -24,15 +24,20 @@ public class HubTests : GameTest
 		return player;
 	}
 
+	/// <summary>
+	/// The broken ball shows how many of its world's hats the user has: world 3's one hat, 31.
+	/// </summary>
 	[Fact]
 	public void BreakingAPortalBallAndWalkingIntoItsPortalGoesToThatWorld()
 	{
+		Play.WriteCloud(dataFolder, "collectedHats-Story", ArraySerializer.IntArrayToBytes(new int[] { 31 }));
 		bootInTheHubAndJoin();
 		PortalBall world3 = portalBall(3);
 		Assert.True(world3.gameObject.activeSelf);
 
 		world3.health.ApplyDamage(world3.health.maxAmount);
 		Assert.True(EngineHost.RunUntil(() => world3.portal.activeSelf, 60));
+		Assert.Equal("1/1", world3.GetComponentsInChildren<NumHatsCollectedOverlay>()[0].numCollectedTextMesh.text);
 		LevelFlowTests.GoesTo(() => Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f), WORLD_3, 2);
 
 		// Back in the hub, the heroes come out below the portal of the world they played.
