@@ -24,7 +24,7 @@ public static class Program
   click              tap the left mouse button
   mouse <x> <y>      move the mouse to screen pixel x, y
   type <text>        type text (what Input.inputString returns)
-  status             print the level, the joined players and their heroes
+  status             print the level, the joined players, their heroes and hats, the hat overlays shown
   quit               leave (so does the end of input)
 Keys: Unity KeyCode names (case does not matter) and left, right, up, down, enter, esc, shift, ctrl.
 The keyboard is split in two players: Space joins and jumps, A/D walk, W jumps, Escape opens the
@@ -231,7 +231,20 @@ Options: --realtime (pace frames to the clock), --fast (don't), --order Story|Te
 				hero = player.hero.name + " at (" + position.x.ToString("0.00", CultureInfo.InvariantCulture) + ", "
 					+ position.y.ToString("0.00", CultureInfo.InvariantCulture) + ")" + (player.hero.gameObject.activeInHierarchy ? "" : " (not spawned)");
 			}
-			Console.WriteLine("[host]   " + player.name + " on " + (player.controller != null ? player.controller.name : "no controller") + ": " + hero);
+			Console.WriteLine("[host]   " + player.name + " on " + (player.controller != null ? player.controller.name : "no controller") + ": " + hero + ", wears hat " + player.currentHat);
+		}
+		printHatOverlays();
+	}
+
+	/// <summary>
+	/// The hat overlays on screen: the collected hat's popup and a portal ball's hat counts.
+	/// </summary>
+	private static void printHatOverlays()
+	{
+		HatCollectedOverlay collected = GameHost.gameGUI.hatCollectedOverlay;
+		if (collected.popup.transform.localScale.x > 0f) Console.WriteLine("[host]   hat collected: hat " + collected.hatIcon.spriteId);
+		foreach (NumHatsCollectedOverlay count in UnityEngine.Object.FindObjectsOfType<NumHatsCollectedOverlay>()) {
+			Console.WriteLine("[host]   hats collected by " + count.userNameTextMesh.text + ": " + count.numCollectedTextMesh.text);
 		}
 	}
 }
