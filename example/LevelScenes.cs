@@ -28,12 +28,20 @@ internal static class LevelScenes
 		public SafeArea safeArea;
 		public int width;
 		public int height;
+		/// <summary>
+		/// The column of the floor where the level's hat lies, if it has one (HatsManager).
+		/// </summary>
+		public int hatX = HAT_X;
 	}
 
 	private const int WIDTH = 40;
 	private const int HEIGHT = 16;
 	private const int FLOOR_ROWS = 2;
 	private const float CAMERA_SIZE = 7f;
+	/// <summary>
+	/// A few tiles right of the entrance, where the heroes walk first.
+	/// </summary>
+	private const int HAT_X = 8;
 	/// <summary>
 	/// An unnamed layer for the camera's edge colliders, which the beams may hit.
 	/// </summary>
@@ -65,11 +73,16 @@ internal static class LevelScenes
 	}
 
 	/// <summary>
-	/// Hands the level's Z layers to its positioner, numbered one after the other within each group
+	/// Puts the level's hat in its items, if the boot scene's HatsManager gives the scene one, and
+	/// hands the level's Z layers to its positioner, numbered one after the other within each group
 	/// (as the editor numbers them).
 	/// </summary>
 	internal static void finish(Parts parts)
 	{
+		if (ObjectPool.hatsManager.HasHat(parts.level.sceneName)) {
+			parts.items.AddItem(parts.level, parts.hatX, FLOOR_ROWS, ItemsGenerator.ItemType.Hat);
+		}
+
 		ZLayer[] zLayers = parts.root.GetComponentsInChildren<ZLayer>(true);
 		Dictionary<string, int> next = new Dictionary<string, int>();
 		foreach (ZLayer zLayer in zLayers) {
@@ -264,7 +277,8 @@ internal static class LevelScenes
 	/// The hub: house 1 on the left (day), house 2 on the right (night) behind a border that opens
 	/// when a disk 2 world is unlocked; an entrance inside and outside each house (entrance groups
 	/// 1 to 4, as HubLevel picks them), and a ball portal to the first level of each world in the
-	/// story, the portal of world n at worldEntrancePoints[n-1].
+	/// story, the portal of world n at worldEntrancePoints[n-1], counting the hats of that world's
+	/// levels.
 	/// </summary>
 	private static Parts hubLevel(string sceneName)
 	{
@@ -339,7 +353,7 @@ internal static class LevelScenes
 			portal.levelToLoad = EntranceExitPoint.LevelToLoad.CustomLevel;
 			portal.customLevelNameToLoad = levelName;
 			portal.showNEWhenNotCompleted = new string[] { levelName };
-			portal.trackHatsFromLevels = new string[0];
+			portal.trackHatsFromLevels = Array.FindAll(GameHost.STORY_LEVELS, name => name.StartsWith(levelName.Substring(0, 3), StringComparison.Ordinal));
 			hub.worldEntrancePoints[world - 1] = portal;
 			points.Add(portal);
 			if (world >= 8) disk2Portals.Add(portal);
