@@ -311,18 +311,6 @@ layout, a JSON 2D array, and stop).";
 			Console.WriteLine("[host]   " + player.name + " on " + (player.controller != null ? player.controller.name : "no controller") + ": " + hero + ", wears hat " + player.currentHat);
 		}
 		printHatOverlays();
-	}
-
-	/// <summary>
-	/// The hat overlays on screen: the collected hat's popup and a portal ball's hat counts.
-	/// </summary>
-	private static void printHatOverlays()
-	{
-		HatCollectedOverlay collected = GameHost.gameGUI.hatCollectedOverlay;
-		if (collected.popup.transform.localScale.x > 0f) Console.WriteLine("[host]   hat collected: hat " + collected.hatIcon.spriteId);
-		foreach (NumHatsCollectedOverlay count in UnityEngine.Object.FindObjectsOfType<NumHatsCollectedOverlay>()) {
-			Console.WriteLine("[host]   hats collected by " + count.userNameTextMesh.text + ": " + count.numCollectedTextMesh.text);
-		}
 		LevelCreator creator = GameHost.currentLevel != null ? GameHost.currentLevel.GetComponent<LevelCreator>() : null;
 		if (creator != null) {
 			UserGeneratedLevel level = creator.GetComponent<UserGeneratedLevel>();
@@ -334,6 +322,18 @@ layout, a JSON 2D array, and stop).";
 		// What the game's OnGUI wrote on screen in the last frame (the debug overlay).
 		foreach (string text in GUI.labels) {
 			if (text.Trim().Length > 0) Console.WriteLine("[host]   | " + text.TrimEnd().Replace("\n", "\n[host]   | "));
+		}
+	}
+
+	/// <summary>
+	/// The hat overlays on screen: the collected hat's popup and a portal ball's hat counts.
+	/// </summary>
+	private static void printHatOverlays()
+	{
+		HatCollectedOverlay collected = GameHost.gameGUI.hatCollectedOverlay;
+		if (collected.popup.transform.localScale.x > 0f) Console.WriteLine("[host]   hat collected: hat " + collected.hatIcon.spriteId);
+		foreach (NumHatsCollectedOverlay count in UnityEngine.Object.FindObjectsOfType<NumHatsCollectedOverlay>()) {
+			Console.WriteLine("[host]   hats collected by " + count.userNameTextMesh.text + ": " + count.numCollectedTextMesh.text);
 		}
 	}
 
