@@ -105,6 +105,14 @@ internal static class BossScenes
 	public static LevelScenes.Parts world4Level7(string sceneName)
 	{
 		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false, 34);
+		// The octopus holds its head at y 21 (World4Level7): the camera shows the arena up to y 24,
+		// which is wider than the floor, so walls close the floor's ends.
+		parts.followCam.camera.orthographicSize = 12f;
+		parts.camBounds.bounds = new Rect(0f, 0f, parts.width, 24f);
+		for (int y = 2; y < parts.height; y++) {
+			parts.terrain.GetTile(0, y).shape = TerrainTile.Shape.Full;
+			parts.terrain.GetTile(parts.width - 1, y).shape = TerrainTile.Shape.Full;
+		}
 		World4Level7 script = parts.root.AddComponent<World4Level7>();
 		script.silenceClip = HostParts.Silence("Silence");
 		script.face = HostParts.Animator(parts.root, "Face");

@@ -335,8 +335,8 @@ public class BossTests : GameTest
 		script.sharkHealth.ApplyDamage(1f);
 		Assert.True(EngineHost.RunUntil(() => script.octoShark.octoState == OctoShark.OctoState.AllFours, 60 * 8));
 		Assert.False(script.sharkShip.gameObject.activeSelf);
-		script.octoHealth.ApplyDamage(1f);
-		Assert.True(script.sharkShip.gameObject.activeSelf);
+		// The camera shows the arena up to the octopus's head at y 21, so the hero's beam reaches it.
+		Assert.True(beam(hero, script.octoShark.head.transform, () => script.sharkShip.gameObject.activeSelf, 3f));
 		Assert.True(EngineHost.RunUntil(() => !hero.gameObject.activeSelf, 60 * 10));
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 6));
 		Assert.Equal("05-130-World5Level13", GameHost.currentLevelName);
