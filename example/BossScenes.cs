@@ -255,6 +255,8 @@ internal static class BossScenes
 		ResourcePrefabs.beamHero<T>(go);
 		T hero = go.GetComponent<T>();
 		hero.level = parts.level;
+		// As a scene's hero, its body knows the level too (a spawned hero's gets it on LateAwake).
+		go.GetComponentInChildren<HeroBodyAnimator>().level = parts.level;
 		go.SetActive(false);
 		return hero;
 	}
@@ -318,7 +320,9 @@ internal static class BossScenes
 			InnershipPiece piece = go.AddComponent<InnershipPiece>();
 			piece.explosion = explosion(go).gameObject;
 			piece.danger = danger(go, "Danger").gameObject;
-			piece.pieceCollider = HostParts.Trigger(go, "PieceCollider", 1f, 1f, HostParts.solidGroundMask).gameObject;
+			// It notes the ground and the other pieces' PieceColliders (on the trigger layer): a
+			// landed piece that another one lands on breaks (InnershipPiece.handleCollission).
+			piece.pieceCollider = HostParts.Trigger(go, "PieceCollider", 1f, 1f, HostParts.solidGroundMask | 1 << ResourcePrefabs.HERO_TRIGGER_LAYER).gameObject;
 			piece.smoke = go.transform.Find("Smoke").gameObject;
 		}).GetComponent<InnershipPiece>();
 	}

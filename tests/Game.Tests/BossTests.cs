@@ -374,4 +374,32 @@ public class BossTests : GameTest
 		Assert.Equal("05-140-World5Level14", GameHost.currentLevelName);
 	}
 
+	[Fact]
+	public void ALandedInnershipPieceBreaksWhenAnotherLandsOnIt()
+	{
+		startLevel("05-130-World5Level13");
+		InnershipBoss boss = find<World5Level13>().innershipBoss;
+		boss.core.ApplyDamage(1f);
+		boss.core.ApplyDamage(1f);
+		InnershipPiece landed = null, falling = null;
+		Assert.True(EngineHost.RunUntil(() => (landed = find<InnershipPiece>()) != null, 60 * 3));
+		Assert.True(EngineHost.RunUntil(() => (falling = Array.Find(UnityEngine.Object.FindObjectsOfType<InnershipPiece>(), p => p != landed)) != null, 60 * 3));
+		// Once it has picked its own x (in Start), the next piece comes down where the first one lies.
+		EngineHost.RunFrame();
+		falling.posX = landed.posX;
+		Assert.True(EngineHost.RunUntil(() => !landed.renderer.enabled, 60 * 3));
+	}
+
+	[Fact]
+	public void TheFutureHeroOfTheShipDiesAsAnyHero()
+	{
+		startLevel("05-130-World5Level13");
+		Hero futureHero = find<World5Level13>().futureHero;
+		futureHero.gameObject.SetActive(true);
+		EngineHost.RunFrame();
+		futureHero.Die();
+		EngineHost.RunFrames(2);
+		Assert.Equal("Die", futureHero.GetComponentInChildren<HeroBodyAnimator>().GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+	}
+
 }
