@@ -496,13 +496,15 @@ internal static class BossScenes
 	// ---- The walking castle ----
 
 	/// <summary>
-	/// A castle walks on four legs (their clips shake the camera) until its door is broken; then
-	/// walking into it leads to the next level.
+	/// A castle walks left on four legs (their clips shake the camera) carrying the heroes on its
+	/// walkway (solid ground at y 10: WalkingCastle moves the grounded heroes above y 10 with it).
+	/// The heroes come in on the walkway in front of the door; once it is broken, walking through
+	/// it into the castle leads to the next level. The level is long enough for the walk.
 	/// </summary>
 	public static LevelScenes.Parts walkingCastle(string sceneName)
 	{
-		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false);
-		WalkingCastle castle = part<WalkingCastle>(parts.root, "WalkingCastle", 30f, 12f);
+		LevelScenes.Parts parts = LevelScenes.level(sceneName, null, 2, false, 60);
+		WalkingCastle castle = part<WalkingCastle>(parts.root, "WalkingCastle", 50f, 12f);
 		castle.level = parts.level;
 		castle.walk = true;
 		castle.leg1 = castleLeg(castle.gameObject, "Leg1");
@@ -510,11 +512,16 @@ internal static class BossScenes
 		castle.leg4 = castleLeg(castle.gameObject, "Leg4");
 		castle.leg5 = castleLeg(castle.gameObject, "Leg5");
 		castle.castleBodyMeshRenderer = HostParts.Renderer(HostParts.Child(castle.gameObject, "Body"));
-		GameObject door = HostParts.Child(castle.gameObject, "Door", -2f, -2f);
+		GameObject walkway = HostParts.Child(castle.gameObject, "Walkway", 0f, -2.5f);
+		walkway.layer = SOLID_GROUND;
+		HostParts.Box(walkway, 16f, 1f);
+		GameObject door = HostParts.Child(castle.gameObject, "Door", 4f, -1f);
 		HostParts.Sprite(door);
 		castle.door = health(door, 1f, 2f);
 		castle.blinkDoor = HostParts.Sprite(castle.gameObject, "BlinkDoor").gameObject;
-		castle.nextLevelColliderTrigger = HostParts.Trigger(castle.gameObject, "NextLevelTrigger", 1f, 2f, HostParts.heroMask, 0f, -2f);
+		castle.nextLevelColliderTrigger = HostParts.Trigger(castle.gameObject, "NextLevelTrigger", 1f, 2f, HostParts.heroMask, 6f, -1f);
+		// The entrance stands on the walkway where the castle starts.
+		parts.entrance.transform.localPosition = new Vector3(46f, 10.5f, 0f);
 		return parts;
 	}
 

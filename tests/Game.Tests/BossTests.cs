@@ -402,4 +402,28 @@ public class BossTests : GameTest
 		Assert.Equal("Die", futureHero.GetComponentInChildren<HeroBodyAnimator>().GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
 	}
 
+	[Fact]
+	public void HeroesRideTheWalkingCastleBreakItsDoorAndWalkIntoTheNextLevel()
+	{
+		// World 5's last level moves on by itself: the hero comes in as a joined player does.
+		startLevel("05-140-World5Level14");
+		Assert.True(GameHost.RunUntilLevelStarted(GameHost.currentLevel, 60 * 15));
+		Assert.Equal("07-010-WalkingCastle", GameHost.currentLevelName);
+		WalkingCastle castle = find<WalkingCastle>();
+		Hero hero = null;
+		Assert.True(EngineHost.RunUntil(() => (hero = GameHost.playerManager.joinedPlayers[0].hero) != null && hero.gameObject.activeInHierarchy, 120));
+		// It rides the castle's walkway as the castle walks left.
+		float x = castle.transform.position.x;
+		float onCastle = hero.transform.position.x - x;
+		EngineHost.RunSeconds(1f);
+		Assert.True(castle.transform.position.x < x - 4f);
+		Assert.InRange(hero.transform.position.x - castle.transform.position.x, onCastle - 0.1f, onCastle + 0.1f);
+
+		Assert.True(beam(hero, castle.door.transform, () => !castle.door.gameObject.activeSelf, 3f));
+		Level level = GameHost.currentLevel;
+		EngineHost.SetKey(KeyCode.D, true);
+		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 5));
+		EngineHost.SetKey(KeyCode.D, false);
+		Assert.Equal("00-030-HubDisk2Intro", GameHost.currentLevelName);
+	}
 }
