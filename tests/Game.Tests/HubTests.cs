@@ -31,8 +31,12 @@ public class HubTests : GameTest
 		PortalBall world3 = portalBall(3);
 		Assert.True(world3.gameObject.activeSelf);
 
-		world3.health.ApplyDamage(world3.health.maxAmount);
-		Assert.True(EngineHost.RunUntil(() => world3.portal.activeSelf, 60));
+		// The hero's beam (Y), aimed right, breaks the ball: none of the portal's triggers stops it.
+		Pads.SetAxis(Pads.XboxAxis.RightStickX, 1, 1f);
+		Pads.SetButton(Pads.XboxButton.Y, 1, true);
+		Assert.True(EngineHost.RunUntil(() => world3.portal.activeSelf, 120));
+		Pads.SetButton(Pads.XboxButton.Y, 1, false);
+		Pads.SetAxis(Pads.XboxAxis.RightStickX, 1, 0f);
 		LevelFlowTests.GoesTo(() => Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f), WORLD_3, 2);
 
 		// Back in the hub, the heroes come out below the portal of the world they played.
