@@ -335,8 +335,8 @@ public class BossTests : GameTest
 		script.sharkHealth.ApplyDamage(1f);
 		Assert.True(EngineHost.RunUntil(() => script.octoShark.octoState == OctoShark.OctoState.AllFours, 60 * 8));
 		Assert.False(script.sharkShip.gameObject.activeSelf);
-		script.octoHealth.ApplyDamage(1f);
-		Assert.True(script.sharkShip.gameObject.activeSelf);
+		// The camera shows the arena up to the octopus's head at y 21, so the hero's beam reaches it.
+		Assert.True(beam(hero, script.octoShark.head.transform, () => script.sharkShip.gameObject.activeSelf, 3f));
 		Assert.True(EngineHost.RunUntil(() => !hero.gameObject.activeSelf, 60 * 10));
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 6));
 		Assert.Equal("05-130-World5Level13", GameHost.currentLevelName);
@@ -374,4 +374,56 @@ public class BossTests : GameTest
 		Assert.Equal("05-140-World5Level14", GameHost.currentLevelName);
 	}
 
+	[Fact]
+	public void ALandedInnershipPieceBreaksWhenAnotherLandsOnIt()
+	{
+		startLevel("05-130-World5Level13");
+		InnershipBoss boss = find<World5Level13>().innershipBoss;
+		boss.core.ApplyDamage(1f);
+		boss.core.ApplyDamage(1f);
+		InnershipPiece landed = null, falling = null;
+		Assert.True(EngineHost.RunUntil(() => (landed = find<InnershipPiece>()) != null, 60 * 3));
+		Assert.True(EngineHost.RunUntil(() => (falling = Array.Find(UnityEngine.Object.FindObjectsOfType<InnershipPiece>(), p => p != landed)) != null, 60 * 3));
+		// Once it has picked its own x (in Start), the next piece comes down where the first one lies.
+		EngineHost.RunFrame();
+		falling.posX = landed.posX;
+		Assert.True(EngineHost.RunUntil(() => !landed.renderer.enabled, 60 * 3));
+	}
+
+	[Fact]
+	public void TheFutureHeroOfTheShipDiesAsAnyHero()
+	{
+		startLevel("05-130-World5Level13");
+		Hero futureHero = find<World5Level13>().futureHero;
+		futureHero.gameObject.SetActive(true);
+		EngineHost.RunFrame();
+		futureHero.Die();
+		EngineHost.RunFrames(2);
+		Assert.Equal("Die", futureHero.GetComponentInChildren<HeroBodyAnimator>().GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+	}
+
+	[Fact]
+	public void HeroesRideTheWalkingCastleBreakItsDoorAndWalkIntoTheNextLevel()
+	{
+		// World 5's last level moves on by itself: the hero comes in as a joined player does.
+		startLevel("05-140-World5Level14");
+		Assert.True(GameHost.RunUntilLevelStarted(GameHost.currentLevel, 60 * 15));
+		Assert.Equal("07-010-WalkingCastle", GameHost.currentLevelName);
+		WalkingCastle castle = find<WalkingCastle>();
+		Hero hero = null;
+		Assert.True(EngineHost.RunUntil(() => (hero = GameHost.playerManager.joinedPlayers[0].hero) != null && hero.gameObject.activeInHierarchy, 120));
+		// It rides the castle's walkway as the castle walks left.
+		float x = castle.transform.position.x;
+		float onCastle = hero.transform.position.x - x;
+		EngineHost.RunSeconds(1f);
+		Assert.True(castle.transform.position.x < x - 4f);
+		Assert.InRange(hero.transform.position.x - castle.transform.position.x, onCastle - 0.1f, onCastle + 0.1f);
+
+		Assert.True(beam(hero, castle.door.transform, () => !castle.door.gameObject.activeSelf, 3f));
+		Level level = GameHost.currentLevel;
+		EngineHost.SetKey(KeyCode.D, true);
+		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 5));
+		EngineHost.SetKey(KeyCode.D, false);
+		Assert.Equal("00-030-HubDisk2Intro", GameHost.currentLevelName);
+	}
 }
