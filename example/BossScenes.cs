@@ -525,8 +525,11 @@ internal static class BossScenes
 		castle.door = health(door, 1f, 2f);
 		castle.blinkDoor = HostParts.Sprite(castle.gameObject, "BlinkDoor").gameObject;
 		castle.nextLevelColliderTrigger = HostParts.Trigger(castle.gameObject, "NextLevelTrigger", 1f, 2f, HostParts.heroMask, 6f, -1f);
-		// The entrance stands on the walkway where the castle starts.
+		// The entrance stands on the walkway where the castle starts; the hat hangs at the walkway's
+		// height a little ahead, where the castle carries the heroes past it.
 		parts.entrance.transform.localPosition = new Vector3(46f, 10.5f, 0f);
+		parts.hatX = 40;
+		parts.hatY = 10;
 		return parts;
 	}
 

@@ -42,6 +42,15 @@ public static class GameHost
 		"14-010-World14Level1"
 	};
 
+	/// <summary>
+	/// Story levels whose script goes on to the next level without completing this one
+	/// (World5Level14.gotoNextLevel, WalkingCastle's next-level trigger).
+	/// </summary>
+	private static readonly string[] MOVE_ON_LEVELS = new string[] {
+		"05-140-World5Level14",
+		"07-010-WalkingCastle"
+	};
+
 	public static readonly string[] TEST_SCENE_LEVELS = new string[] {
 		"10-010-World10Level1"
 	};
@@ -118,8 +127,9 @@ public static class GameHost
 			foreach (string name in names) {
 				if (name != LevelOrderManager.LEVEL_NAME_NONE && !setup.sceneNames.Contains(name)) {
 					setup.sceneNames.Add(name);
-					// World levels (world 1 and up) complete; the hub's scenes and the user levels do not.
-					setup.sceneCompletable.Add(!name.StartsWith("00-", StringComparison.Ordinal));
+					// World levels (world 1 and up) complete; the hub's scenes, the user levels and the
+					// scripted levels that move on by themselves without completing do not.
+					setup.sceneCompletable.Add(!name.StartsWith("00-", StringComparison.Ordinal) && Array.IndexOf(MOVE_ON_LEVELS, name) < 0);
 				}
 			}
 		}

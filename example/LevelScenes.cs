@@ -29,9 +29,10 @@ internal static class LevelScenes
 		public int width;
 		public int height;
 		/// <summary>
-		/// The column of the floor where the level's hat lies, if it has one (HatsManager).
+		/// The tile where the level's hat lies, if it has one (HatsManager): on the floor by default.
 		/// </summary>
 		public int hatX = HAT_X;
+		public int hatY = FLOOR_ROWS;
 	}
 
 	private const int WIDTH = 40;
@@ -80,7 +81,7 @@ internal static class LevelScenes
 	internal static void finish(Parts parts)
 	{
 		if (ObjectPool.hatsManager.HasHat(parts.level.sceneName)) {
-			parts.items.AddItem(parts.level, parts.hatX, FLOOR_ROWS, ItemsGenerator.ItemType.Hat);
+			parts.items.AddItem(parts.level, parts.hatX, parts.hatY, ItemsGenerator.ItemType.Hat);
 		}
 
 		ZLayer[] zLayers = parts.root.GetComponentsInChildren<ZLayer>(true);

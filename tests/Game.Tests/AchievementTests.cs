@@ -7,11 +7,12 @@ using Order = LevelOrderManager.LevelOrder;
 public class AchievementTests : GameTest
 {
 	/// <summary>
-	/// A story save that has reached world 10 (the castle before it is done) and owns hat 36.
+	/// A story save that has reached world 10 (the last completable level before it is done) and
+	/// owns hat 36.
 	/// </summary>
 	private void saveReachedWorld10()
 	{
-		Play.WriteCloud(dataFolder, "completedLevels-Story", ArraySerializer.StringArrayToBytes(new string[] { "07-010-WalkingCastle" }));
+		Play.WriteCloud(dataFolder, "completedLevels-Story", ArraySerializer.StringArrayToBytes(new string[] { "05-130-World5Level13" }));
 		Play.WriteCloud(dataFolder, "collectedHats-Story", ArraySerializer.IntArrayToBytes(new int[] { 36 }));
 	}
 

@@ -9,13 +9,13 @@ public class BossTests : GameTest
 	/// </summary>
 	private const string PLAIN_LEVEL = "10-010-World10Level1";
 
-	private static Hero startLevel(string sceneName)
+	private static Hero startLevel(string sceneName, bool unlockAll = true)
 	{
 		GameHost.Boot(LevelOrderManager.LevelOrder.Story, sceneName);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard());
 		Player player = GameHost.playerManager.joinedPlayers[0];
-		player.user.progress.UnlockAllLevelsAndHats(player);
+		if (unlockAll) player.user.progress.UnlockAllLevelsAndHats(player);
 		Assert.True(EngineHost.RunUntil(() => GameHost.currentLevel.heroes.Count > 0 && GameHost.currentLevel.heroes[0].gameObject.activeSelf, 300));
 		return GameHost.currentLevel.heroes[0];
 	}
@@ -405,8 +405,10 @@ public class BossTests : GameTest
 	[Fact]
 	public void HeroesRideTheWalkingCastleBreakItsDoorAndWalkIntoTheNextLevel()
 	{
-		// World 5's last level moves on by itself: the hero comes in as a joined player does.
-		startLevel("05-140-World5Level14");
+		// World 5's last level moves on by itself, completing nothing: the hero comes in as a
+		// joined player does, whose save has the story done up to 05-130.
+		Play.WriteCloud(dataFolder, "completedLevels-Story", ArraySerializer.StringArrayToBytes(new string[] { "05-130-World5Level13" }));
+		startLevel("05-140-World5Level14", false);
 		Assert.True(GameHost.RunUntilLevelStarted(GameHost.currentLevel, 60 * 15));
 		Assert.Equal("07-010-WalkingCastle", GameHost.currentLevelName);
 		WalkingCastle castle = find<WalkingCastle>();
@@ -418,6 +420,9 @@ public class BossTests : GameTest
 		EngineHost.RunSeconds(1f);
 		Assert.True(castle.transform.position.x < x - 4f);
 		Assert.InRange(hero.transform.position.x - castle.transform.position.x, onCastle - 0.1f, onCastle + 0.1f);
+		// The castle carries it through the level's hat; the progress that updates leaves the level
+		// open, so the door leads on rather than back to the hub.
+		Assert.True(EngineHost.RunUntil(() => hero.player.user.progress.HatCollected(35), 60));
 
 		Assert.True(beam(hero, castle.door.transform, () => !castle.door.gameObject.activeSelf, 3f));
 		Level level = GameHost.currentLevel;

@@ -157,14 +157,14 @@ public class ProgressTests : GameTest
 		Player player = Play.BootAndJoin(Order.Story, Play.LEVEL);
 		UserProgress progress = player.user.progress;
 
-		// 16 completable story levels, 59 hats to find (hat 1 is everyone's).
+		// 14 completable story levels (05-140 and 07-010 move on without completing), 59 hats to find (hat 1 is everyone's).
 		Assert.Equal(2, progress.TotalLevelsCompleted());
 		Assert.True(progress.LevelCompleted("03-010-World3Level1") && progress.LevelCompleted(Play.LEVEL));
 		Assert.Equal(3, progress.TotalHatsCollected());
 		Assert.True(progress.HatCollected(36) && !progress.HatCollected(61) && !progress.HatCollected(0));
-		Assert.Equal(2f / 16f, progress.levelsProgress, 4);
+		Assert.Equal(2f / 14f, progress.levelsProgress, 4);
 		Assert.Equal(2f / 59f, progress.hatsProgress, 4);
-		Assert.Equal(0.8f * 2f / 16f + 0.2f * 2f / 59f, progress.gameProgress, 4);
+		Assert.Equal(0.8f * 2f / 14f + 0.2f * 2f / 59f, progress.gameProgress, 4);
 	}
 
 	[Fact]
