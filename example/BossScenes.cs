@@ -516,9 +516,148 @@ internal static class BossScenes
 		return HostParts.Animator(parent, name, walk);
 	}
 
+	// ---- The boss fights of the TestScene order ----
+
+	/// <summary>
+	/// A plain level with the boss that the script part of its name ("CakeBossFight"...) names,
+	/// built below. No script of the code starts the guts boss's or the ship's attack or names the
+	/// biter's prey: the scene does, for the first hero that comes in. The dinosaurs that move to
+	/// fixed points (x 20 to 40) get a wider level; the twin leads on by itself, so its level has
+	/// no exit.
+	/// </summary>
+	public static LevelScenes.Parts fight(string sceneName, string script)
+	{
+		LevelScenes.Parts parts = script.StartsWith("Megaceratops") || script.StartsWith("RaptorRex")
+			? LevelScenes.level(sceneName, null, 2, true, 48) : LevelScenes.level(sceneName, null, 2, script != "EvilYouFight");
+		switch (script) {
+			case "CakeBossFight":
+				cakeBoss(parts.root, 20f, 2f);
+				// The cakes that make a hero fat enough to press the weak spot.
+				parts.items.AddItem(parts.level, 8, 2, ItemsGenerator.ItemType.Cake);
+				parts.items.AddItem(parts.level, 10, 2, ItemsGenerator.ItemType.Cake);
+				break;
+			case "GutsBossFight":
+				GutsBoss guts = gutsBoss(parts.root, 20f, 6f);
+				onFirstHero(parts, hero => guts.Attack());
+				break;
+			case "WeaselFight":
+				// Low enough that a hero's level beam meets both its belly and its eye.
+				weasel(parts.root, 20f, 0.8f);
+				break;
+			case "ShipFight":
+				Ship ship = BossScenes.ship(parts.root, 20f, 10f);
+				onFirstHero(parts, hero => ship.StartAttacking());
+				break;
+			case "EvilYouFight":
+				evilYouBoss(parts.root, parts.level, 20f, 2.5f);
+				break;
+			case "FutureHeroChase":
+				futureHeroChase(parts);
+				break;
+			case "BrachioBlasterFight":
+				brachioBlaster(parts.root, 24f, 3f);
+				break;
+			case "MegaceratopsFight":
+				megaceratops(parts.root, 30f, 3f);
+				break;
+			case "RaptorRexFight":
+				raptorRex(parts.root, 40f, 8f);
+				break;
+			case "RaptorRexPhase2Fight":
+				raptorRexPhase2(parts.root, parts.level, 34f, 16f);
+				break;
+			case "TinyBiteyFight":
+				TinyBitey bitey = tinyBitey(parts.root, null, 20f, 8f);
+				bitey.gameObject.SetActive(false);
+				onFirstHero(parts, hero => {
+					bitey.target = hero.transform;
+					bitey.gameObject.SetActive(true);
+				});
+				break;
+			case "CrocoFight":
+				croco(parts.root, 10f, 3f);
+				break;
+		}
+		return parts;
+	}
+
+	/// <summary>
+	/// The future hero runs to the heroes with the level's exit portal; a jet hero hovers with him as
+	/// its future hero, and the terrordactyl flies at it from far left, to pass it about when the
+	/// future hero reaches a hero at the entrance.
+	/// </summary>
+	private static void futureHeroChase(LevelScenes.Parts parts)
+	{
+		FutureHeroBoss boss = futureHeroBoss(parts.root, parts.level, parts.exit, 28f, 3f);
+		JetHero jetHero = sceneHero<JetHero>(parts, "JetHero", 12f);
+		jetHero.transform.localPosition = new Vector3(12f, 10f, 0f);
+		jetHero.gameObject.AddComponent<JetHeroBoss>();
+		jetHero.futureHero = boss.hero;
+		jetHero.gameObject.SetActive(true);
+		terrordactyl(parts.root, jetHero, -200f, 10f);
+	}
+
+	private static void onFirstHero(LevelScenes.Parts parts, System.Action<Hero> action)
+	{
+		Level.SpawnedHeroDelegate handler = null;
+		handler = delegate (Hero hero) {
+			parts.level.onHeroSpawned -= handler;
+			action(hero);
+		};
+		parts.level.onHeroSpawned += handler;
+	}
+
+	private static readonly System.Type[] BOSS_TYPES = new System.Type[] {
+		typeof(CakeBoss), typeof(GutsBoss), typeof(Weasel), typeof(Ship), typeof(EvilYouBoss), typeof(FutureHeroBoss), typeof(JetHero),
+		typeof(Terrordactyl), typeof(BrachioBlaster), typeof(Megaceratops), typeof(RaptorRex), typeof(RaptorRexPhase2), typeof(TinyBitey), typeof(Croco)
+	};
+
+	/// <summary>
+	/// What `status` shows of a level's bosses, which have no art to be seen by: where each is, what
+	/// is left of each Health that no player's hero carries, the dangers and boss beams that are on,
+	/// what the bosses have spawned and the exit a boss opened.
+	/// </summary>
+	internal static IEnumerable<string> status(Level level)
+	{
+		if (level == null) yield break;
+		foreach (MonoBehaviour boss in level.GetComponentsInChildren<MonoBehaviour>(true)) {
+			if (System.Array.IndexOf(BOSS_TYPES, boss.GetType()) < 0) continue;
+			Hero hero = boss.GetComponent<Hero>();
+			yield return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} at ({1:0.00}, {2:0.00}){3}{4}{5}", boss.GetType().Name,
+				boss.transform.position.x, boss.transform.position.y, boss.gameObject.activeInHierarchy ? "" : ", inactive",
+				hero != null && hero.isOnFire ? ", on fire" : "", hero != null && hero.isEnteringPortal ? ", entering the portal" : "");
+		}
+		foreach (Health health in level.GetComponentsInChildren<Health>(true)) {
+			Hero hero = health.GetComponentInParent<Hero>();
+			if (hero != null && hero.player != null) continue;
+			string state = !health.gameObject.activeInHierarchy ? ", inactive" : health.collider2D != null && !health.collider2D.enabled ? ", shut" : "";
+			yield return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}/{1}: health {2:0.00}{3}", health.transform.parent.name, health.name, health.amount, state);
+		}
+		foreach (Danger danger in level.GetComponentsInChildren<Danger>()) {
+			if (danger.collider2D != null && danger.collider2D.enabled) yield return "danger on: " + danger.transform.parent.name + "/" + danger.name;
+		}
+		foreach (HeroBeamAnimator beam in level.GetComponentsInChildren<HeroBeamAnimator>()) {
+			Hero hero = beam.GetComponentInParent<Hero>();
+			if (beam.isFiring && (hero == null || hero.player == null)) yield return "beam firing: " + beam.transform.parent.name + "/" + beam.name;
+		}
+		Dictionary<string, int> spawned = new Dictionary<string, int>();
+		foreach (Transform part in level.GetComponentsInChildren<Transform>()) {
+			if (part.name.EndsWith("(Clone)") && part.GetComponentInParent<Hero>() == null && part.GetComponentInParent<Portal>() == null
+				&& part.GetComponent<TimeBurst>() == null && part.GetComponent<Item>() == null && part.GetComponent<RetryPointSprite>() == null) {
+				int count;
+				spawned.TryGetValue(part.name, out count);
+				spawned[part.name] = count + 1;
+			}
+		}
+		foreach (KeyValuePair<string, int> pair in spawned) yield return "spawned: " + pair.Value + " " + pair.Key;
+		foreach (ColliderTrigger trigger in level.GetComponentsInChildren<ColliderTrigger>()) {
+			if (trigger.name == "Exit") yield return "exit open: " + trigger.transform.parent.name + "/" + trigger.name;
+		}
+	}
+
 	// ---- Bosses of levels that are not among these scenes ----
-	// Each is built under parent around (x, y), with the parts its code reads; the tests put them
-	// into a level that is being played.
+	// Each is built under parent around (x, y), with the parts its code reads; the fight scenes
+	// above put them into a plain level.
 
 	private static Transform point(GameObject parent, string name, float x, float y)
 	{
@@ -967,11 +1106,13 @@ internal static class BossScenes
 
 	/// <summary>
 	/// The small biter chasing its target (it latches on when its trigger meets the target's
-	/// collider), trailing a tail.
+	/// collider, a unit from its centre, and bites it there), trailing a tail. Its trigger stops no
+	/// beam, so beams reach its Health.
 	/// </summary>
 	internal static TinyBitey tinyBitey(GameObject parent, Transform target, float x, float y)
 	{
 		GameObject go = HostParts.Child(parent, "TinyBitey", x, y);
+		go.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
 		HostParts.Box(go, 0.5f, 0.5f, true);
 		TinyBitey bitey = go.AddComponent<TinyBitey>();
 		bitey.target = target;
@@ -979,7 +1120,7 @@ internal static class BossScenes
 		bitey.colliderTrigger.layerMask = HostParts.heroMask;
 		bitey.animator = HostParts.Animator(go, "Body", HostParts.Clip("Bite", 4));
 		bitey.blood = HostParts.Particles(go, "Blood");
-		bitey.danger = danger(go, "Danger", 0.5f, 0.5f);
+		bitey.danger = danger(go, "Danger", 1.5f, 1.5f);
 		bitey.danger.gameObject.SetActive(false);
 		bitey.health = health(HostParts.Child(go, "Health"), 0.5f, 0.5f);
 		bitey.trail = go.AddComponent<TrailRenderer>();

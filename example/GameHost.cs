@@ -42,8 +42,24 @@ public static class GameHost
 		"14-010-World14Level1"
 	};
 
+	/// <summary>
+	/// The test scenes: a level of world 10, then a fight for each boss that no story level holds.
+	/// The fights are of world 0, so they complete nothing (and each is open once 10-010 is done).
+	/// </summary>
 	public static readonly string[] TEST_SCENE_LEVELS = new string[] {
-		"10-010-World10Level1"
+		"10-010-World10Level1",
+		"00-110-CakeBossFight",
+		"00-120-GutsBossFight",
+		"00-130-WeaselFight",
+		"00-140-ShipFight",
+		"00-150-EvilYouFight",
+		"00-160-FutureHeroChase",
+		"00-170-BrachioBlasterFight",
+		"00-180-MegaceratopsFight",
+		"00-190-RaptorRexFight",
+		"00-200-RaptorRexPhase2Fight",
+		"00-210-TinyBiteyFight",
+		"00-220-CrocoFight"
 	};
 
 	public static readonly string[] DEMO_LEVELS = new string[] {

@@ -59,6 +59,18 @@ internal static class LevelScenes
 			case "World5Level14": parts = BossScenes.world5Level14(sceneName); break;
 			case "World14Level1": parts = BossScenes.world14Level1(sceneName); break;
 			case "WalkingCastle": parts = BossScenes.walkingCastle(sceneName); break;
+			case "CakeBossFight":
+			case "GutsBossFight":
+			case "WeaselFight":
+			case "ShipFight":
+			case "EvilYouFight":
+			case "FutureHeroChase":
+			case "BrachioBlasterFight":
+			case "MegaceratopsFight":
+			case "RaptorRexFight":
+			case "RaptorRexPhase2Fight":
+			case "TinyBiteyFight":
+			case "CrocoFight": parts = BossScenes.fight(sceneName, script); break;
 			default: parts = level(sceneName); break;
 		}
 		finish(parts);

@@ -233,5 +233,6 @@ Options: --realtime (pace frames to the clock), --fast (don't), --order Story|Te
 			}
 			Console.WriteLine("[host]   " + player.name + " on " + (player.controller != null ? player.controller.name : "no controller") + ": " + hero);
 		}
+		foreach (string line in BossScenes.status(GameHost.currentLevel)) Console.WriteLine("[host]   " + line);
 	}
 }

@@ -9,9 +9,13 @@ public class BossTests : GameTest
 	/// </summary>
 	private const string PLAIN_LEVEL = "10-010-World10Level1";
 
-	private static Hero startLevel(string sceneName)
+	/// <summary>
+	/// Starts the level as the program does with --level, joins from the keyboard and unlocks
+	/// everything (the test scenes after the first are locked until it is completed).
+	/// </summary>
+	private static Hero startLevel(string sceneName, LevelOrderManager.LevelOrder order = LevelOrderManager.LevelOrder.Story)
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.Story, sceneName);
+		GameHost.Boot(order, sceneName);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard());
 		Player player = GameHost.playerManager.joinedPlayers[0];
@@ -80,28 +84,47 @@ public class BossTests : GameTest
 		Assert.Equal(2, kills);
 	}
 
+	/// <summary>
+	/// A boss fight of the TestScene order, started with --order TestScene --level.
+	/// </summary>
+	private static Hero startFight(string sceneName)
+	{
+		return startLevel(sceneName, LevelOrderManager.LevelOrder.TestScene);
+	}
+
+	/// <summary>
+	/// Holds a walking key until done or maxSeconds; true when done.
+	/// </summary>
+	private static bool walk(KeyCode key, Func<bool> done, float maxSeconds)
+	{
+		EngineHost.SetKey(key, true);
+		bool result = EngineHost.RunUntil(done, (int)(maxSeconds / EngineHost.frameTime));
+		EngineHost.SetKey(key, false);
+		return result;
+	}
+
 	[Fact]
 	public void ABlastHurtsTheHeroOnlyWhileItsDangerIsOn()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
-		Assert.True(EngineHost.RunUntil(() => hero.transform.position.y < 2.6f, 60));
-		BrachioBlaster brachio = spawn(p => BossScenes.brachioBlaster(p, hero.transform.position.x + 2.5f, hero.transform.position.y));
+		Hero hero = startFight("00-170-BrachioBlasterFight");
+		BrachioBlaster brachio = find<BrachioBlaster>();
 		bool hit = false;
 		brachio.blastDanger.onHit += () => hit = true;
-		EngineHost.RunFrames(10);
-		Assert.False(brachio.blastDanger.collider2D.enabled);
+		// The blast, six wide, goes off at the head, which recoils to three right of its goal.
+		Assert.True(walk(KeyCode.D, () => hero.transform.position.x > brachio.goalPos.x - 0.5f, 8f));
+		Assert.True(EngineHost.RunUntil(() => !brachio.blastDanger.collider2D.enabled, 60));
 		Assert.False(hit);
 		Assert.False(hero.isDying);
-		Assert.True(EngineHost.RunUntil(() => hit, 60));
+		Assert.True(EngineHost.RunUntil(() => hit, 60 * 5));
 		Assert.True(EngineHost.RunUntil(() => hero.isDying, 10));
 	}
 
 	[Fact]
 	public void EvilTwinLosesItsShieldBurnsAndWalksToThePortal()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
+		Hero hero = startFight("00-150-EvilYouFight");
 		Level level = GameHost.currentLevel;
-		EvilYouBoss boss = spawn(p => BossScenes.evilYouBoss(p, level, 20f, 2.5f));
+		EvilYouBoss boss = find<EvilYouBoss>();
 		bool exited = false;
 		boss.onExit += () => exited = true;
 		Assert.True(beam(hero, boss.transform, () => boss.evilShieldHealth.health <= 0f, 4f));
@@ -111,53 +134,77 @@ public class BossTests : GameTest
 		Assert.Equal(EvilYouBoss.Mode.ToPortal, boss._mode);
 		Assert.True(EngineHost.RunUntil(() => exited, 60 * 6));
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 6));
-		Assert.Equal("10-020-World10Level2", GameHost.currentLevelName);
+		Assert.Equal("00-160-FutureHeroChase", GameHost.currentLevelName);
 	}
 
+	/// <summary>
+	/// The terrordactyl of the scene passes the jet hero about when the future hero jumps in, and
+	/// takes him.
+	/// </summary>
 	[Fact]
 	public void FutureHeroRunsToTheHeroAndJumpsIntoThePortalItOpensThere()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
+		Hero hero = startFight("00-160-FutureHeroChase");
 		Level level = GameHost.currentLevel;
 		EntranceExitPoint exit = level.entranceExitPoints[1];
-		FutureHeroBoss boss = spawn(p => BossScenes.futureHeroBoss(p, level, exit, 12f, 3f));
-		Assert.True(EngineHost.RunUntil(() => boss.hero.isEnteringPortal, 60 * 8));
+		FutureHeroBoss boss = find<FutureHeroBoss>();
+		float x = boss.transform.position.x;
+		Assert.True(EngineHost.RunUntil(() => boss.hero.isEnteringPortal, 60 * 12));
 		Assert.True(Vector2.Distance(exit.portal.transform.position, hero.transform.position) < 2f);
-		Assert.True(boss.transform.position.x < 12f);
+		Assert.True(boss.transform.position.x < x);
+		Terrordactyl terrordactyl = find<Terrordactyl>();
+		Assert.True(EngineHost.RunUntil(() => !boss.gameObject.activeSelf, 60 * 2));
+		Assert.True(terrordactyl.transform.position.x >= terrordactyl.jetHero.transform.position.x);
+		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 3));
 	}
 
+	/// <summary>
+	/// Each dinosaur in its own fight: its attack, then its death through its Health.
+	/// </summary>
 	[Fact]
 	public void DinosaursAttackAndAreBeatenThroughTheirHealth()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
-		Level level = GameHost.currentLevel;
-		BrachioBlaster brachio = spawn(p => BossScenes.brachioBlaster(p, 30f, 8f));
-		Megaceratops mega = spawn(p => BossScenes.megaceratops(p, 30f, 4f));
-		RaptorRex rex = spawn(p => BossScenes.raptorRex(p, 36f, 8f));
-		RaptorRexPhase2 rex2 = spawn(p => BossScenes.raptorRexPhase2(p, level, 34f, 12f));
-		TinyBitey bitey = spawn(p => BossScenes.tinyBitey(p, hero.transform, 12f, 6f));
-		Croco croco = spawn(p => BossScenes.croco(p, 10f, 8f));
+		startFight("00-170-BrachioBlasterFight");
+		BrachioBlaster brachio = find<BrachioBlaster>();
 		Assert.True(EngineHost.RunUntil(() => brachio.blastDanger.collider2D.enabled, 60 * 2));
-		Assert.True(EngineHost.RunUntil(() => mega.leftDanger.gameObject.activeSelf, 60 * 3));
-		Assert.Equal(3, copies(mega.level, "Rocket"));
-		Assert.True(copies(rex.level, "Missile") > 0);
-		Assert.True(EngineHost.RunUntil(() => Vector2.Distance(bitey.transform.position, hero.transform.position) < 1.5f, 60 * 2));
-
-		foreach (Health health in new Health[] { brachio.health, mega.health, rex.health, rex2.health, bitey.health, croco.health }) {
-			health.ApplyDamage(1f);
-		}
+		brachio.health.ApplyDamage(1f);
 		Assert.False(brachio.gameObject.activeSelf);
 		Assert.True(brachio.explosion.activeSelf);
-		Assert.False(rex.health.gameObject.activeSelf);
-		Assert.False(rex.danger.gameObject.activeSelf);
-		Assert.False(bitey.gameObject.activeSelf);
-		Assert.True(bitey.explosion.activeSelf);
-		Assert.False(croco.gameObject.activeSelf);
-		Assert.True(croco.explosion.activeSelf);
-		Assert.True(EngineHost.RunUntil(() => !rex2.gameObject.activeSelf, 60));
-		Assert.True(rex2.bigExplosions[0].activeSelf);
+
+		startFight("00-180-MegaceratopsFight");
+		Megaceratops mega = find<Megaceratops>();
+		Assert.True(EngineHost.RunUntil(() => mega.leftDanger.gameObject.activeSelf, 60 * 3));
+		Assert.Equal(3, copies(mega.level, "Rocket"));
+		mega.health.ApplyDamage(1f);
 		Assert.True(EngineHost.RunUntil(() => mega.explosion.activeSelf, 60 * 2));
 		Assert.False(mega.headAnimator.gameObject.activeSelf);
+
+		startFight("00-190-RaptorRexFight");
+		RaptorRex rex = find<RaptorRex>();
+		Assert.True(copies(rex.level, "Missile") > 0);
+		rex.health.ApplyDamage(1f);
+		Assert.False(rex.health.gameObject.activeSelf);
+		Assert.False(rex.danger.gameObject.activeSelf);
+
+		startFight("00-200-RaptorRexPhase2Fight");
+		RaptorRexPhase2 rex2 = find<RaptorRexPhase2>();
+		rex2.health.ApplyDamage(1f);
+		Assert.True(EngineHost.RunUntil(() => !rex2.gameObject.activeSelf, 60));
+		Assert.True(rex2.bigExplosions[0].activeSelf);
+
+		Hero hero = startFight("00-210-TinyBiteyFight");
+		TinyBitey bitey = find<TinyBitey>();
+		Assert.Equal(hero.transform, bitey.target);
+		Assert.True(EngineHost.RunUntil(() => Vector2.Distance(bitey.transform.position, hero.transform.position) < 1.5f, 60 * 2));
+		bitey.health.ApplyDamage(1f);
+		Assert.False(bitey.gameObject.activeSelf);
+		Assert.True(bitey.explosion.activeSelf);
+
+		startFight("00-220-CrocoFight");
+		Croco croco = find<Croco>();
+		croco.health.ApplyDamage(1f);
+		Assert.False(croco.gameObject.activeSelf);
+		Assert.True(croco.explosion.activeSelf);
 	}
 
 	private static int copies(Transform parent, string name)
@@ -172,8 +219,8 @@ public class BossTests : GameTest
 	[Fact]
 	public void WeaselLosesABeamDuelOnceItsBellyBreaksAndDiesInTheSecondLeavingTheExit()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
-		Weasel weasel = spawn(p => BossScenes.weasel(p, 24f, 1.5f));
+		Hero hero = startFight("00-130-WeaselFight");
+		Weasel weasel = find<Weasel>();
 		WeaselEye eye = weasel.Eye1.GetComponentInChildren<WeaselEye>();
 		Health belly = weasel.belly.GetComponent<Health>();
 		bool killed = false, lava = false;
@@ -196,17 +243,26 @@ public class BossTests : GameTest
 		Assert.True(weasel.explosion.activeSelf);
 	}
 
+	/// <summary>
+	/// The scene starts the attack when the first hero comes in.
+	/// </summary>
 	[Fact]
 	public void ShipBoostersHoldUntilTheAttackThenTheShipFallsWhenAllAreShot()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
-		Ship ship = spawn(p => BossScenes.ship(p, 20f, 10f));
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, "00-140-ShipFight");
+		Assert.True(GameHost.RunUntilLevelStarted());
+		Ship ship = find<Ship>();
+		ShipBooster first = ship.boosters[0];
+		first.GetComponent<Health>().ApplyDamage(1f);
+		EngineHost.RunFrame();
+		Assert.True(first.renderer.enabled);
+		Assert.Equal(1f, first.GetComponent<Health>().amount);
+
+		Hero hero = startFight("00-140-ShipFight");
+		ship = find<Ship>();
+		first = ship.boosters[0];
 		bool killed = false;
 		ship.onKilled += () => killed = true;
-		ShipBooster first = ship.boosters[0];
-		Assert.False(beam(hero, first.transform, () => !first.renderer.enabled, 1.5f));
-
-		ship.StartAttacking();
 		Assert.True(beam(hero, first.transform, () => !first.renderer.enabled, 1.5f));
 		Assert.True(first.explosion.activeSelf);
 		ship.boosters[1].GetComponent<Health>().ApplyDamage(1f);
@@ -219,16 +275,17 @@ public class BossTests : GameTest
 		Assert.True(EngineHost.RunUntil(() => killed, 60 * 5));
 	}
 
+	/// <summary>
+	/// The scene starts the attack when the first hero comes in.
+	/// </summary>
 	[Fact]
 	public void GutsBossLosesItsShieldToTheBeamAndItsHeadAfterEightLives()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
-		GutsBoss boss = spawn(p => BossScenes.gutsBoss(p, 20f, 8f));
+		Hero hero = startFight("00-120-GutsBossFight");
+		GutsBoss boss = find<GutsBoss>();
 		bool killed = false, exited = false;
 		boss.onKilled += () => killed = true;
 		boss.onExit += () => exited = true;
-		boss.Attack();
-		EngineHost.RunSeconds(1f);
 		Assert.True(beam(hero, boss.head.transform, () => !boss.shield.gameObject.activeSelf, 2f));
 
 		Health head = boss.head.GetComponent<Health>();
@@ -244,21 +301,21 @@ public class BossTests : GameTest
 		Assert.True(EngineHost.RunUntil(() => exited, 60 * 3));
 	}
 
+	/// <summary>
+	/// The hero gets fat on the scene's cake on the way to the weak spot.
+	/// </summary>
 	[Fact]
 	public void CakeBossOpensToAFatHeroOnItsWeakSpotAndDiesAfterThreeBrains()
 	{
-		Hero hero = startLevel(PLAIN_LEVEL);
-		CakeBoss boss = spawn(p => BossScenes.cakeBoss(p, 6f, 2f));
+		Hero hero = startFight("00-110-CakeBossFight");
+		CakeBoss boss = find<CakeBoss>();
 		bool killed = false;
 		boss.onKilled += () => killed = true;
-		hero.EatCake();
 		Assert.True(EngineHost.RunUntil(() => Mathf.Abs(boss.transform.position.y - boss.spikesHover.position.y) < 0.1f, 60 * 8));
 		Health brain = boss.brain;
 		Assert.False(beam(hero, brain.transform, () => brain.amount < 1f, 0.5f));
 
-		EngineHost.SetKey(KeyCode.D, true);
-		Assert.True(EngineHost.RunUntil(() => brain.collider2D.enabled, 60 * 3));
-		EngineHost.SetKey(KeyCode.D, false);
+		Assert.True(walk(KeyCode.D, () => brain.collider2D.enabled, 12f));
 		Assert.True(EngineHost.RunUntil(() => !hero.isFat, 60 * 3));
 		GameHost.Tap(KeyCode.A, 20);
 		int brains = 0;
