@@ -51,7 +51,24 @@ public static class GameHost
 		"07-010-WalkingCastle"
 	};
 
+	/// <summary>
+	/// The test scenes: a fight for each boss that no story level holds, then a level of world 10.
+	/// The fights are of world 0, so they complete nothing; with no completable level before them
+	/// none of them is locked.
+	/// </summary>
 	public static readonly string[] TEST_SCENE_LEVELS = new string[] {
+		"00-110-CakeBossFight",
+		"00-120-GutsBossFight",
+		"00-130-WeaselFight",
+		"00-140-ShipFight",
+		"00-150-EvilYouFight",
+		"00-160-FutureHeroChase",
+		"00-170-BrachioBlasterFight",
+		"00-180-MegaceratopsFight",
+		"00-190-RaptorRexFight",
+		"00-200-RaptorRexPhase2Fight",
+		"00-210-TinyBiteyFight",
+		"00-220-CrocoFight",
 		"10-010-World10Level1"
 	};
 

@@ -323,6 +323,7 @@ layout, a JSON 2D array, and stop).";
 		foreach (string text in GUI.labels) {
 			if (text.Trim().Length > 0) Console.WriteLine("[host]   | " + text.TrimEnd().Replace("\n", "\n[host]   | "));
 		}
+		foreach (string line in BossScenes.status(GameHost.currentLevel)) Console.WriteLine("[host]   " + line);
 	}
 
 	/// <summary>

@@ -12,7 +12,7 @@ public class ControllerTests : GameTest
 	[Fact]
 	public void SpaceJoinsTheFirstPlayerAtTheSignInPrompt()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		EngineHost.RunSeconds(0.5f);
 		GameGUIOSD osd = GameHost.gameGUI.OSD;
@@ -38,7 +38,7 @@ public class ControllerTests : GameTest
 	[Fact]
 	public void EnterJoinsASecondPlayerOnlyWithTheSplitKeyboard()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard());
 		GameHost.Tap(KeyCode.Return);
@@ -53,7 +53,7 @@ public class ControllerTests : GameTest
 		// no second keyboard player.
 		PlayerPrefs.SetInt("UseSplitKeyboard", 0);
 		PlayerPrefs.Save();
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.False(GameHost.controllerManager.controllers[1].isConnected);
 		GameHost.Tap(KeyCode.Return);
@@ -67,7 +67,7 @@ public class ControllerTests : GameTest
 	[Fact]
 	public void AClickInPlayLocksTheCursorAndEscapeFreesIt()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard());
 		EngineHost.RunSeconds(0.6f);
@@ -89,7 +89,7 @@ public class ControllerTests : GameTest
 	[Fact]
 	public void APadButtonJoinsWithTheUserSignedInOnThePad()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Pads.Plug(1, PAD_USER);
 		EngineHost.RunFrames(2);
@@ -108,7 +108,7 @@ public class ControllerTests : GameTest
 	[Fact]
 	public void TheLastPlayersLostPadPausesUntilAControllerSignsIn()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Pads.Plug(1, PAD_USER);
 		Assert.True(PadInput.Join(1));

@@ -22,7 +22,7 @@ public class DebugOverlayTests : GameTest
 		Action debug = () => EngineHost.isDebugBuild = debugBuild;
 		EngineHost.onReset += debug;
 		try {
-			GameHost.Boot(levelOrder);
+			GameHost.Boot(levelOrder, levelOrder == LevelOrderManager.LevelOrder.TestScene ? Play.LEVEL : null);
 		} finally {
 			EngineHost.onReset -= debug;
 		}
@@ -83,14 +83,14 @@ public class DebugOverlayTests : GameTest
 
 		combo(1, XYAB, Pads.XboxButton.RB);
 		Assert.Equal(1f, progress.gameProgress);
-		Assert.True(progress.LevelCompleted(GameHost.TEST_SCENE_LEVELS[0]));
+		Assert.True(progress.LevelCompleted(Play.LEVEL));
 		Assert.True(progress.HatCollected(HatsManager.MAX_HAT_NUM));
 		EngineHost.RunFrames(2);
 		Assert.True(unlocked("That was it."));
 
 		combo(1, XYAB, Pads.XboxButton.LB);
 		Assert.Equal(0f, progress.gameProgress);
-		Assert.False(progress.LevelCompleted(GameHost.TEST_SCENE_LEVELS[0]));
+		Assert.False(progress.LevelCompleted(Play.LEVEL));
 		Assert.False(unlocked("That was it."));
 
 		SceneManager sceneManager = GameHost.sceneManager;

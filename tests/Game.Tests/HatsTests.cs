@@ -29,7 +29,7 @@ public class HatsTests : GameTest
 	[Fact]
 	public void PickingUpAHatRecordsItAndShowsTheOverlay()
 	{
-		Player player = Play.BootAndJoin(Order.TestScene);
+		Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 		Assert.Equal(Vector3.one, restartForTheLevelHat(player).transform.localScale);
 		HatCollectedOverlay overlay = GameHost.gameGUI.hatCollectedOverlay;
 
@@ -53,7 +53,7 @@ public class HatsTests : GameTest
 	public void TheHatsMenuChangesTheWornHatToOwnedHatsOnly()
 	{
 		Play.WriteCloud(dataFolder, "collectedHats-TestScene", ArraySerializer.IntArrayToBytes(new int[] { 12 }));
-		Player player = Play.BootAndJoin(Order.TestScene);
+		Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 		int worn = 0;
 		player.onPlayerHatChanged += (p, hat) => worn = hat;
 		HatsMenu menu = GameHost.gameGUI.hatsMenu;
@@ -91,7 +91,7 @@ public class HatsTests : GameTest
 	public void AnOwnedHatStaysHiddenAndHatsCollectedTogetherShowOneAfterTheOther()
 	{
 		Play.WriteCloud(dataFolder, "collectedHats-TestScene", ArraySerializer.IntArrayToBytes(new int[] { HAT }));
-		Player player = Play.BootAndJoin(Order.TestScene);
+		Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 		Hat hat = restartForTheLevelHat(player);
 		HatCollectedOverlay overlay = GameHost.gameGUI.hatCollectedOverlay;
 

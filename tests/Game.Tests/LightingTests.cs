@@ -12,7 +12,7 @@ public class LightingTests : GameTest
 {
 	private static Hero start()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		return Play.Join(KeyCode.Space).hero;
 	}

@@ -149,7 +149,7 @@ public class MusicTests : GameTest
 	/// </summary>
 	private static Level startWorld10()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard(KeyCode.Return));
 		Assert.True(EngineHost.RunUntil(() => GameHost.currentLevel.heroes.Count > 0 && GameHost.currentLevel.heroes[0].gameObject.activeSelf, 180));

@@ -11,7 +11,7 @@ public class OptionsTests : GameTest
 
 	private static void bootToOptions()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Assert.True(GameHost.JoinWithKeyboard());
 		GameHost.Tap(KeyCode.Escape);

@@ -191,7 +191,7 @@ public class PauseMenuTests : GameTest
 	{
 		// Nobody has joined yet, and the sign-in prompt holds the pause: neither focus nor the
 		// menu button opens the menu.
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		EngineHost.SetFocus(false);
 		EngineHost.RunFrames(2);

@@ -18,7 +18,7 @@ public class PlayTests : GameTest
 	/// </summary>
 	private static Hero startAs(Hero.HeroType heroType)
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		level.entranceExitPoints[0].heroType = heroType;
 		return join(KeyCode.Space).hero;
@@ -342,7 +342,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void TheJetHeroFliesWithTheKeys()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Player player = join(KeyCode.Space);
 		// Levels don't spawn jet heroes from an entrance...

@@ -11,7 +11,7 @@ public class PresenceTests : GameTest
 	public void AFinishedLevelAndProgressAreReportedForTheSignedInUserAndNeverForTheGuest()
 	{
 		using (LogCapture log = new LogCapture()) {
-			Player player = Play.BootAndJoin(Order.TestScene);
+			Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 			GameHost.Tap(KeyCode.Return);
 			Assert.True(EngineHost.RunUntil(() => GameHost.playerManager.joinedPlayers.Count == 2, 60));
 			Player guest = GameHost.playerManager.joinedPlayers[1];
@@ -32,7 +32,7 @@ public class PresenceTests : GameTest
 	public void PresenceStartsOnJoinGoesAwayAfterTenSecondsOfPauseAndStopsOnLeave()
 	{
 		using (LogCapture log = new LogCapture()) {
-			Player player = Play.BootAndJoin(Order.TestScene);
+			Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 			string presence = "SendPresence: Player 1, " + player.user.niceName + ", , ";
 			Assert.Equal(1, log.Count(presence + "Started"));
 

@@ -120,7 +120,7 @@ public class ProgressTests : GameTest
 	[Fact]
 	public void ExitCompletesTheLevelAndTheProgressLoadsBackAfterARestart()
 	{
-		Player player = Play.BootAndJoin(Order.TestScene);
+		Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 		ulong userId = player.user.id;
 		Assert.False(player.user.isGuest);
 
@@ -133,7 +133,7 @@ public class ProgressTests : GameTest
 		float[] stats = ArraySerializer.BytesToFloatArray(File.ReadAllBytes(Play.Cloud(dataFolder, "floatStats-" + userId)));
 		Assert.Equal(1f, stats[0]);
 
-		player = Play.BootAndJoin(Order.TestScene);
+		player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 
 		Assert.Equal(userId, player.user.id);
 		Assert.True(player.user.progress.LevelCompleted(Play.LEVEL));
@@ -245,7 +245,7 @@ public class ProgressTests : GameTest
 	[Fact]
 	public void AFailedCloudSaveIsRetriedFiveTimesAndALaterSaveStillWrites()
 	{
-		Player player = Play.BootAndJoin(Order.TestScene);
+		Player player = Play.BootAndJoin(Order.TestScene, Play.LEVEL);
 		string file = Play.Cloud(dataFolder, "completedLevels-TestScene");
 		Directory.CreateDirectory(file);
 		List<bool> saved = new List<bool>();
@@ -270,7 +270,7 @@ public class ProgressTests : GameTest
 	/// </summary>
 	private static Player joinOffSteam(ulong userId, bool waitForProgress = true)
 	{
-		GameHost.Boot(Order.TestScene);
+		GameHost.Boot(Order.TestScene, Play.LEVEL);
 		tinyAPI.Platform.Disable(tinyAPI.Platform.Steam);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Pads.Plug(1, userId);

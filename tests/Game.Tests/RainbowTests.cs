@@ -32,7 +32,7 @@ public class RainbowTests : GameTest
 	[Fact]
 	public void TheArmedHeroShootsPooledRainbowsAndEveryLevelSpawnsItsEnemies()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Player armed = Play.Join(KeyCode.Space);
 		Player guest = Play.Join(KeyCode.Return);
@@ -78,7 +78,7 @@ public class RainbowTests : GameTest
 	[Fact]
 	public void WithoutTheHatOrFullProgressNoRainbowsAndNoEnemies()
 	{
-		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene);
+		GameHost.Boot(LevelOrderManager.LevelOrder.TestScene, Play.LEVEL);
 		Assert.True(GameHost.RunUntilLevelStarted());
 		Player player = Play.Join(KeyCode.Space);
 
