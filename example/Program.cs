@@ -32,7 +32,7 @@ public static class Program
   click              tap the left mouse button
   mouse <x> <y>      move the mouse to screen pixel x, y
   type <text>        type text (what Input.inputString returns)
-  status             print the level, the joined players, their heroes and hats, the hat overlays shown
+  status             print the level, the joined players, their heroes and hats, and what the screen shows
   quit               leave (so does the end of input)
 Keys: Unity KeyCode names (case does not matter) and left, right, up, down, enter, esc, shift, ctrl;
 mouse (or mouse0), mouse1 and mouse2 are the mouse buttons. Pad inputs: the buttons a b x y lb rb back
