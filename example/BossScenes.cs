@@ -267,14 +267,17 @@ internal static class BossScenes
 	/// <summary>
 	/// The core (its Health and animator), its danger and hit sprite, the shield (panels in rows),
 	/// the piece it throws, the red alert and the electric floor, and the points it moves between.
+	/// The core is as wide as its shield's panels reach as they turn (3 from its middle), so a beam
+	/// that wears the shield down hits the core once the shield is gone. It slams down to just above
+	/// the heroes' heads, clear of the safe spots beneath, and lies on the floor when it dies.
 	/// </summary>
 	private static InnershipBoss innershipBoss(LevelScenes.Parts parts)
 	{
 		InnershipBoss boss = part<InnershipBoss>(parts.root, "InnershipBoss", 20f, 10f);
 		GameObject core = HostParts.Child(boss.gameObject, "Core");
 		HostParts.Animator(core, HostParts.Clip("Undamaged", 1), HostParts.Clip("Damaged", 1), HostParts.Clip("Open", 8), HostParts.Clip("Powerdown", 8));
-		boss.core = health(core, 2f, 2f);
-		boss.coreDanger = danger(boss.gameObject, "CoreDanger", 2f, 2f).gameObject;
+		boss.core = health(core, 6f, 6f);
+		boss.coreDanger = danger(boss.gameObject, "CoreDanger", 6f, 6f).gameObject;
 		boss.coreHit = HostParts.Sprite(boss.gameObject, "CoreHit").gameObject;
 		boss.shield = innershipShield(boss.gameObject);
 		boss.innershipPiecePrefab = innershipPiece();
@@ -282,10 +285,10 @@ internal static class BossScenes
 		boss.redAlert.SetActive(false);
 		boss.electricFloor = HostParts.Animator(parts.root, "ElectricFloor", HostParts.Clip("Electric", 8, 15f, tk2dSpriteAnimationClip.WrapMode.Loop));
 		boss.electricFloorDanger = danger(parts.root, "ElectricFloorDanger", parts.width, 0.5f).gameObject;
-		boss.CoreCrashed = HostParts.Child(parts.root, "CoreCrashed", 20f, 3f).transform;
-		boss.CoreFloor = HostParts.Child(parts.root, "CoreFloor", 20f, 4f).transform;
+		boss.CoreCrashed = HostParts.Child(parts.root, "CoreCrashed", 20f, 5f).transform;
+		boss.CoreFloor = HostParts.Child(parts.root, "CoreFloor", 20f, 6.5f).transform;
 		boss.CoreWarning = HostParts.Child(parts.root, "CoreWarning", 20f, 12f).transform;
-		boss.PieceFloor = HostParts.Child(parts.root, "PieceFloor", 20f, 2.5f).transform;
+		boss.PieceFloor = HostParts.Child(parts.root, "PieceFloor", 20f, 2.2f).transform;
 		boss.PieceHigh = HostParts.Child(parts.root, "PieceHigh", 20f, 14f).transform;
 		boss.PieceLeft = HostParts.Child(parts.root, "PieceLeft", 2f, 2.5f).transform;
 		boss.PieceRight = HostParts.Child(parts.root, "PieceRight", 38f, 2.5f).transform;
@@ -293,7 +296,9 @@ internal static class BossScenes
 	}
 
 	/// <summary>
-	/// Shield, then a ring, then rows, then the panels (each panel's Health on a round collider).
+	/// Shield, then a ring, then rows, then the panels (each panel's Health on a round collider):
+	/// eight panels in two rows of four, so the fourth one shot down explodes the shield
+	/// (InnershipBossShield.handlePanelKilled).
 	/// </summary>
 	private static InnershipBossShield innershipShield(GameObject parent)
 	{
@@ -302,8 +307,8 @@ internal static class BossScenes
 		GameObject ring = HostParts.Child(shield.gameObject, "Ring");
 		for (int r = 0; r < 2; r++) {
 			GameObject row = HostParts.Child(ring, "Row" + r, 0f, r == 0 ? 2f : -2f);
-			for (int p = 0; p < 3; p++) {
-				GameObject panel = HostParts.Child(row, "Panel" + p, p - 1f, 0f);
+			for (int p = 0; p < 4; p++) {
+				GameObject panel = HostParts.Child(row, "Panel" + p, p - 1.5f, 0f);
 				HostParts.Sprite(panel);
 				GameObject panelHealth = HostParts.Child(panel, "Health");
 				panelHealth.AddComponent<CircleCollider2D>().radius = 0.5f;
@@ -318,7 +323,10 @@ internal static class BossScenes
 	{
 		return EngineHost.CreatePrefab("InnershipPiece", go => {
 			HostParts.Sprite(go);
-			health(go, 1f, 1f);
+			// A flat piece that beams hit as it falls (raycasts meet triggers); landed, it lies on the
+			// floor (PieceFloor) below a standing hero's gun. A trigger, it neither shoves the heroes it
+			// falls on nor walls them in where it lies.
+			health(go, 1f, 0.4f).GetComponent<BoxCollider2D>().isTrigger = true;
 			HostParts.Particles(go, "Smoke");
 			InnershipPiece piece = go.AddComponent<InnershipPiece>();
 			piece.explosion = explosion(go).gameObject;

@@ -413,10 +413,13 @@ public class BossTests : GameTest
 		Assert.True(beam(hero, boss.core.transform, () => opened, 3f));
 		EngineHost.RunSeconds(1f);
 		Assert.True(boss.shield.isActive);
+		// Of its eight panels, the fourth one shot down explodes the shield (InnershipBossShield).
 		Health[] panels = boss.shield.GetComponentsInChildren<Health>();
-		panels[0].ApplyDamage(1f);
+		for (int i = 0; i < 3; i++) {
+			panels[i].ApplyDamage(1f);
+		}
 		Assert.True(boss.shield.isActive);
-		panels[1].ApplyDamage(1f);
+		panels[3].ApplyDamage(1f);
 		Assert.False(boss.shield.isActive);
 		for (int i = 0; i < 6; i++) {
 			boss.core.ApplyDamage(1f);
@@ -430,6 +433,29 @@ public class BossTests : GameTest
 		Assert.DoesNotContain(script.futureHero, jetHero.normalHeroesOnBack);
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 20));
 		Assert.Equal("05-140-World5Level14", GameHost.currentLevelName);
+	}
+
+	/// <summary>
+	/// A hero beside the middle of the core (where one comes back after a piece killed it beneath)
+	/// beams straight up: the beam wears down the turning shield and, once it is down, hits the core.
+	/// </summary>
+	[Fact]
+	public void ABeamStraightUpThatBreaksTheInnershipShieldHitsTheCore()
+	{
+		Hero hero = startLevel("05-130-World5Level13");
+		InnershipBoss boss = find<World5Level13>().innershipBoss;
+		// The pieces the core throws all fall at the left end, away from the hero.
+		boss.PieceRight.position = boss.PieceLeft.position;
+		boss.core.ApplyDamage(1f);
+		boss.core.ApplyDamage(1f);
+		Assert.True(EngineHost.RunUntil(() => boss.shield.isActive, 60));
+		hero.SetPosition(new Vector2(boss.transform.position.x + 1.5f, hero.transform.position.y));
+		bool coreHit = false;
+		boss.core.onLosingHealth += (health, amount) => coreHit = true;
+		Transform above = new GameObject("Above").transform;
+		above.position = hero.transform.position + Vector3.up * 10f;
+		Assert.True(beam(hero, above, () => !boss.shield.isActive, 30f));
+		Assert.True(beam(hero, above, () => coreHit, 3f));
 	}
 
 	[Fact]
