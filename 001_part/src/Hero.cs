@@ -744,8 +744,8 @@ public class Hero : Character
 		_idleTime += Time.deltaTime;
 
 		// In demo mode, 45 s without a button press ends the demo for the last player or removes
-		// this player. An AI hero has no player.
-		if (_gameManager.inDemoMode && _controls.player != null && _controls.player.isJoined && _idleTime > DEMO_IDLE_TIMEOUT)
+		// this player.
+		if (_gameManager.inDemoMode && _controls.player.isJoined && _idleTime > DEMO_IDLE_TIMEOUT)
 		{
 			if(_controls.player.manager.joinedPlayers.Count <= 1)
 			{

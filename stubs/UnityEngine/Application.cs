@@ -6,13 +6,10 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		internal static int _loadedLevel = -1;
 		internal static string _loadedLevelName = "";
 
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 
-		public static int loadedLevel { get { return _loadedLevel; } }
 		public static string loadedLevelName { get { return _loadedLevelName; } }
 
 		// The scene is loaded at the end of the current frame; every root object not marked DontDestroyOnLoad goes.

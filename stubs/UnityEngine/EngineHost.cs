@@ -90,7 +90,6 @@ namespace UnityEngine
 			_additiveLoads = new List<KeyValuePair<int, AsyncOperation>>();
 			_resources.Clear();
 			_loadedResources.Clear();
-			Application._loadedLevel = -1;
 			Application._loadedLevelName = "";
 			Application.backgroundLoadingPriority = ThreadPriority.Normal;
 			quitRequested = _quitPending = false;
@@ -164,7 +163,6 @@ namespace UnityEngine
 			foreach (GameObject go in _gameObjects.ToArray()) {
 				if (!go._destroyed && go._transform._parent == null && !go._dontDestroyOnLoad) DestroyGameObject(go);
 			}
-			Application._loadedLevel = index;
 			Application._loadedLevelName = _scenes[index].Key;
 			_levelLoadTime = _time;
 			BuildScene(index);
@@ -233,7 +231,6 @@ namespace UnityEngine
 		public static void SetMousePosition(Vector3 pos) { Input.SetMousePosition(pos); }
 		public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
 		public static void TypeText(string text) { Input.TypeText(text ?? ""); }
-		public static void SetJoystickNames(params string[] names) { Input._joystickNames = names ?? new string[0]; }
 
 		// ---- Application events ----
 

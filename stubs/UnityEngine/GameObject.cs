@@ -41,8 +41,6 @@ namespace UnityEngine
 			set { _tag = value; }
 		}
 
-		public bool CompareTag(string tag) { return _tag == tag; }
-
 		public bool activeSelf { get { return _activeSelf; } }
 
 		public bool activeInHierarchy {

@@ -8,30 +8,23 @@ namespace UnityEngine
 		// What the host has set since the last frame began; applied when the next frame begins.
 		static readonly HashSet<KeyCode> _keysWanted = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> _keysPressed = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> _keysReleased = new HashSet<KeyCode>();
 		static readonly HashSet<int> _buttonsWanted = new HashSet<int>();
-		static readonly HashSet<int> _buttonsPressed = new HashSet<int>();
 		static readonly HashSet<int> _buttonsReleased = new HashSet<int>();
 		static string _typed = "";
 
 		// What this frame sees.
 		static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
 		static readonly HashSet<int> _buttons = new HashSet<int>();
-		static readonly HashSet<int> _buttonsDown = new HashSet<int>();
 		static readonly HashSet<int> _buttonsUp = new HashSet<int>();
 		static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 		static string _inputString = "";
 		static Vector3 _mousePosition;
-		internal static string[] _joystickNames = new string[0];
 
 		public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return _keysUp.Contains(key); }
 
 		public static bool GetMouseButton(int button) { return _buttons.Contains(button); }
-		public static bool GetMouseButtonDown(int button) { return _buttonsDown.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return _buttonsUp.Contains(button); }
 
 		public static Vector3 mousePosition { get { return _mousePosition; } }
@@ -42,25 +35,24 @@ namespace UnityEngine
 			return _axes.TryGetValue(axisName, out float v) ? v : 0f;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
 		public static string inputString { get { return _inputString; } }
 
-		public static string[] GetJoystickNames() { return (string[])_joystickNames.Clone(); }
+		// Pads reach the game through tinyAPI's controllers, not through the engine.
+		public static string[] GetJoystickNames() { return new string[0]; }
 
 		internal static void SetKey(KeyCode key, bool down)
 		{
 			if (down) {
 				if (_keysWanted.Add(key)) _keysPressed.Add(key);
-			} else if (_keysWanted.Remove(key)) {
-				_keysReleased.Add(key);
+			} else {
+				_keysWanted.Remove(key);
 			}
 		}
 
 		internal static void SetMouseButton(int button, bool down)
 		{
 			if (down) {
-				if (_buttonsWanted.Add(button)) _buttonsPressed.Add(button);
+				_buttonsWanted.Add(button);
 			} else if (_buttonsWanted.Remove(button)) {
 				_buttonsReleased.Add(button);
 			}
@@ -75,43 +67,36 @@ namespace UnityEngine
 		// Called as a frame begins: what changed since the last frame becomes this frame's state and edges.
 		internal static void BeginFrame()
 		{
-			Move(_keysWanted, _keysPressed, _keysReleased, _keys, _keysDown, _keysUp);
-			Move(_buttonsWanted, _buttonsPressed, _buttonsReleased, _buttons, _buttonsDown, _buttonsUp);
+			Move(_keysWanted, _keysPressed, _keys, _keysDown);
+			Move(_buttonsWanted, _buttonsReleased, _buttons, _buttonsUp);
 			_inputString = _typed;
 			_typed = "";
 		}
 
-		static void Move<T>(HashSet<T> wanted, HashSet<T> pressed, HashSet<T> released, HashSet<T> held, HashSet<T> down, HashSet<T> up)
+		// Keys see their press edges, mouse buttons their release edges.
+		static void Move<T>(HashSet<T> wanted, HashSet<T> edges, HashSet<T> held, HashSet<T> edgesSeen)
 		{
 			held.Clear();
 			held.UnionWith(wanted);
-			down.Clear();
-			down.UnionWith(pressed);
-			up.Clear();
-			up.UnionWith(released);
-			pressed.Clear();
-			released.Clear();
+			edgesSeen.Clear();
+			edgesSeen.UnionWith(edges);
+			edges.Clear();
 		}
 
 		internal static void Clear()
 		{
 			_keysWanted.Clear();
 			_keysPressed.Clear();
-			_keysReleased.Clear();
 			_buttonsWanted.Clear();
-			_buttonsPressed.Clear();
 			_buttonsReleased.Clear();
 			_keys.Clear();
 			_keysDown.Clear();
-			_keysUp.Clear();
 			_buttons.Clear();
-			_buttonsDown.Clear();
 			_buttonsUp.Clear();
 			_axes.Clear();
 			_typed = "";
 			_inputString = "";
 			_mousePosition = new Vector3(0f, 0f, 0f);
-			_joystickNames = new string[0];
 		}
 	}
 }

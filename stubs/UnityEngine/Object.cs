@@ -67,8 +67,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return _name; }
 		internal virtual void SetName(string value) { _name = value; }
 
-		public int GetInstanceID() { return _instanceId; }
-
 		// Unity's "fake null": a destroyed object compares equal to null.
 		static bool IsNull(Object o) { return o is null || o._destroyed; }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
 		static int _height = DefaultHeight;
 		static bool _fullScreen;
 		static bool _lockCursor;
-		static bool _showCursor = true;
 
 		const string WidthKey = "Screenmanager Resolution Width";
 		const string HeightKey = "Screenmanager Resolution Height";
@@ -23,7 +22,6 @@ namespace UnityEngine
 			{
 				load();
 				_lockCursor = false;
-				_showCursor = true;
 			};
 		}
 
@@ -47,12 +45,6 @@ namespace UnityEngine
 		{
 			get { return _lockCursor; }
 			set { _lockCursor = value; }
-		}
-
-		public static bool showCursor
-		{
-			get { return _showCursor; }
-			set { _showCursor = value; }
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen)

@@ -106,10 +106,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return _children.Count; } }
-
-		public Transform GetChild(int index) { return _children[index]; }
-
 		// A child by name, or a path of names separated by '/'; inactive children are found too.
 		public Transform Find(string name)
 		{

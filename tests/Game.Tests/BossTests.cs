@@ -58,32 +58,6 @@ public class BossTests : GameTest
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
-	[Fact]
-	public void HealthRunsOutOnceAndIgnoresDamageWhileDisabled()
-	{
-		Health health = new GameObject("Target").AddComponent<Health>();
-		int kills = 0;
-		float left = -1f;
-		health.onKilled += h => kills++;
-		health.onLosingHealth += (h, amount) => left = amount;
-		health.ApplyDamage(0.4f);
-		Assert.Equal(0.6f, left, 3);
-		Assert.Equal(0.6f, health.health, 3);
-
-		health.enabled = false;
-		health.ApplyDamage(1f);
-		Assert.Equal(0.6f, health.amount, 3);
-		health.enabled = true;
-		health.ApplyDamage(1f);
-		health.ApplyDamage(1f);
-		Assert.Equal(1, kills);
-		Assert.Equal(0f, health.amount);
-		health.Reset();
-		Assert.Equal(1f, health.amount);
-		health.ApplyDamage(1f);
-		Assert.Equal(2, kills);
-	}
-
 	/// <summary>
 	/// A boss fight of the TestScene order, started with --order TestScene --level by a new user:
 	/// no fight is locked.

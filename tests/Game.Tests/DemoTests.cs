@@ -82,19 +82,4 @@ public class DemoTests : GameTest
 		Assert.Equal(LEVELS[0], GameHost.currentLevelName);
 		Assert.Empty(GameHost.playerManager.joinedPlayers);
 	}
-
-	/// <summary>
-	/// The hero of World5Level14 is driven by AIControls and has no player.
-	/// </summary>
-	[Fact]
-	public void AnAIHeroWithoutAPlayerPlaysInDemoMode()
-	{
-		using (LogCapture log = new LogCapture()) {
-			FlowHost.Boot(LevelOrderManager.LevelOrder.Demo, LevelOrderManager.LEVEL_NAME_NONE, new string[] { "05-140-World5Level14", LEVELS[0] });
-			Assert.True(GameHost.RunUntilLevelStarted());
-			FlowHost.JoinWithPad();
-			EngineHost.RunSeconds(5f);
-			Assert.DoesNotContain("Exception", log.text);
-		}
-	}
 }

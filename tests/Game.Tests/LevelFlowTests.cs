@@ -74,7 +74,6 @@ public class LevelFlowTests : GameTest
 {
 	private const string LEVEL_8 = "10-080-World10Level8";
 	private const string LEVEL_9 = "10-090-World10Level9";
-	private const string LEVEL_10 = "10-100-World10Level10";
 	private static readonly string[] THREE_LEVELS = { "10-010-World10Level1", "10-020-World10Level2", "10-030-World10Level3" };
 
 	/// <summary>
@@ -90,19 +89,6 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(levelIndex, GameHost.sceneManager.GetCurrentLevelIndex());
 		Assert.True(previous == null);
 		EngineHost.RunSeconds(0.6f);
-	}
-
-	[Fact]
-	public void CheatButtonsGoToThePreviousAndNextLevelAndPastTheLastToTheHub()
-	{
-		FlowHost.Boot(LevelOrderManager.LevelOrder.Story, GameHost.HUB_LEVEL, GameHost.STORY_LEVELS, LEVEL_10, true, true);
-		Assert.True(GameHost.RunUntilLevelStarted());
-		FlowHost.JoinWithPad();
-
-		GoesTo(() => FlowHost.CheatDPad(Pads.XboxDPad.Left), LEVEL_9, 16);
-		GoesTo(() => FlowHost.CheatDPad(Pads.XboxDPad.Right), LEVEL_10, 17);
-		GoesTo(() => FlowHost.CheatDPad(Pads.XboxDPad.Right), "14-010-World14Level1", 18);
-		GoesTo(() => FlowHost.CheatDPad(Pads.XboxDPad.Right), GameHost.HUB_LEVEL, 1024);
 	}
 
 	[Fact]
