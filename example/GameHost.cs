@@ -44,11 +44,12 @@ public static class GameHost
 
 	/// <summary>
 	/// Story levels whose script goes on to the next level without completing this one
-	/// (World5Level14.gotoNextLevel, WalkingCastle's next-level trigger).
+	/// (World5Level14.gotoNextLevel, WalkingCastle's next-level trigger, RunnerBoss.gotoNextLevel).
 	/// </summary>
 	private static readonly string[] MOVE_ON_LEVELS = new string[] {
 		"05-140-World5Level14",
-		"07-010-WalkingCastle"
+		"07-010-WalkingCastle",
+		"14-010-World14Level1"
 	};
 
 	/// <summary>

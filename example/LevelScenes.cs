@@ -80,7 +80,13 @@ internal static class LevelScenes
 			case "RaptorRexPhase2Fight":
 			case "TinyBiteyFight":
 			case "CrocoFight": parts = BossScenes.fight(sceneName, script); break;
-			default: parts = level(sceneName); break;
+			default:
+				parts = level(sceneName);
+				// Each level of world 10 holds a cake on the way to the exit (Greedrun counts them).
+				if (sceneName.StartsWith("10-", StringComparison.Ordinal)) {
+					parts.items.AddItem(parts.level, parts.width - 10, FLOOR_ROWS, ItemsGenerator.ItemType.Cake);
+				}
+				break;
 		}
 		finish(parts);
 	}
@@ -361,6 +367,8 @@ internal static class LevelScenes
 			int world = int.Parse(levelName.Substring(0, 2));
 			if (world == 0 || hub.worldEntrancePoints[world - 1] != null) continue;
 			EntranceExitPoint portal = entranceExitPoint(parts, "World" + world + "Portal", EntranceExitPoint.EntranceOrExit.Exit, x);
+			// Heroes back from the world stand 1.5 below its portal (HubLevel), so it floats that high.
+			portal.transform.localPosition += new Vector3(0f, 1.5f, 0f);
 			portal.isBallPortal = true;
 			portal.ballPortalPreview = world;
 			portal.levelToLoad = EntranceExitPoint.LevelToLoad.CustomLevel;

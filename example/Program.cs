@@ -59,16 +59,21 @@ layout, a JSON 2D array, and stop).";
 		LevelOrderManager.LevelOrder levelOrder = LevelOrderManager.LevelOrder.Story;
 		string startLevel = null;
 		for (int i = 0; i < args.Length; i++) {
-			switch (args[i]) {
+			string option = args[i];
+			if ((option == "--order" || option == "--level" || option == "--convert") && ++i == args.Length) {
+				Console.Error.WriteLine(option + " needs a value\n" + USAGE);
+				return 2;
+			}
+			switch (option) {
 				case "--realtime": realtime = true; break;
 				case "--fast": realtime = false; break;
 				case "--order":
-					if (i + 1 < args.Length && Enum.TryParse(args[++i], true, out levelOrder) && Enum.IsDefined(typeof(LevelOrderManager.LevelOrder), levelOrder)) break;
-					Console.Error.WriteLine("Unknown level order " + (i < args.Length ? args[i] : "") + "\n" + USAGE);
+					if (Enum.TryParse(args[i], true, out levelOrder) && Enum.IsDefined(typeof(LevelOrderManager.LevelOrder), levelOrder)) break;
+					Console.Error.WriteLine("Unknown level order " + args[i] + "\n" + USAGE);
 					return 2;
-				case "--level": startLevel = args[++i]; break;
+				case "--level": startLevel = args[i]; break;
 				case "--development": EngineHost.onReset += () => EngineHost.isDebugBuild = true; break;
-				case "--convert": return convert(args[++i]);
+				case "--convert": return convert(args[i]);
 				case "--help":
 					Console.WriteLine(USAGE);
 					return 0;

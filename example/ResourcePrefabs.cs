@@ -376,11 +376,12 @@ internal static class ResourcePrefabs
 	// ---- The rainbow gun ----
 
 	/// <summary>
-	/// The shot: a sprite heroes can stand on (its collider is solid ground) that hurts enemies.
+	/// The shot: a sprite heroes can stand on (its collider is solid ground) that hurts enemies,
+	/// ahead of the gun along the shot's ray (mirrored with it), clear of the hero who fires.
 	/// </summary>
 	private static void rainbow(GameObject go)
 	{
-		GameObject sprite = HostParts.Child(go, "Sprite");
+		GameObject sprite = HostParts.Child(go, "Sprite", 2.1f, 0f);
 		HostParts.Animator(sprite, HostParts.Clip("Rainbow", 10));
 		sprite.layer = LayerMask.NameToLayer("SolidGround");
 		HostParts.Box(sprite, 3f, 0.5f);

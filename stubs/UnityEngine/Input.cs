@@ -37,8 +37,15 @@ namespace UnityEngine
 
 		public static string inputString { get { return _inputString; } }
 
-		// Pads reach the game through tinyAPI's controllers, not through the engine.
-		public static string[] GetJoystickNames() { return new string[0]; }
+		// The connected pads; the pad device is tinyAPI's controllers stand-in.
+		public static string[] GetJoystickNames()
+		{
+			List<string> names = new List<string>();
+			for (int i = 1; i <= tinyAPI.Controllers.maxControllers; i++) {
+				if (tinyAPI.Controllers.GetConnectStatus(i)) names.Add("Game pad " + i);
+			}
+			return names.ToArray();
+		}
 
 		internal static void SetKey(KeyCode key, bool down)
 		{

@@ -33,8 +33,9 @@ public class AchievementTests : GameTest
 		}
 
 		Assert.True(unlocked("Steedrun"));
-		Assert.True(unlocked("Speedrun") && unlocked("Dinorun") && unlocked("HatersGonnaHate"));
-		Assert.False(unlocked("Greedrun") || unlocked("MmyesIndeedrun"));
+		// The walk to each exit eats the level's cake: Greedrun too.
+		Assert.True(unlocked("Speedrun") && unlocked("Dinorun") && unlocked("HatersGonnaHate") && unlocked("Greedrun"));
+		Assert.False(unlocked("MmyesIndeedrun"));
 		Assert.Contains("Steedrun", File.ReadAllLines(Path.Combine(dataFolder, "steam", "achievements.txt")));
 	}
 

@@ -31,24 +31,35 @@ public class HubTests : GameTest
 	public void BreakingAPortalBallAndWalkingIntoItsPortalGoesToThatWorld()
 	{
 		Play.WriteCloud(dataFolder, "collectedHats-Story", ArraySerializer.IntArrayToBytes(new int[] { 31 }));
-		bootInTheHubAndJoin();
+		Player player = bootInTheHubAndJoin();
 		PortalBall world3 = portalBall(3);
 		Assert.True(world3.gameObject.activeSelf);
 
-		// The hero's beam (Y), aimed right, breaks the ball: none of the portal's triggers stops it.
+		// The hero's beam (Y), aimed up to the right, breaks the ball above the floor: none of the
+		// portal's triggers stops it.
 		Pads.SetAxis(Pads.XboxAxis.RightStickX, 1, 1f);
+		Pads.SetAxis(Pads.XboxAxis.RightStickY, 1, 0.15f);
 		Pads.SetButton(Pads.XboxButton.Y, 1, true);
 		Assert.True(EngineHost.RunUntil(() => world3.portal.activeSelf, 120));
 		Pads.SetButton(Pads.XboxButton.Y, 1, false);
 		Pads.SetAxis(Pads.XboxAxis.RightStickX, 1, 0f);
+		Pads.SetAxis(Pads.XboxAxis.RightStickY, 1, 0f);
 		Assert.Equal("1/1", world3.GetComponentsInChildren<NumHatsCollectedOverlay>()[0].numCollectedTextMesh.text);
-		LevelFlowTests.GoesTo(() => Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f), WORLD_3, 2);
+		// The portal floats above the floor: the hero walks under it and jumps in.
+		Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 1f);
+		Assert.True(EngineHost.RunUntil(() => player.hero.transform.position.x > 11.5f, 300));
+		LevelFlowTests.GoesTo(() => Pads.SetButton(Pads.XboxButton.A, 1, true), WORLD_3, 2);
 
-		// Back in the hub, the heroes come out below the portal of the world they played.
+		// Back in the hub, the heroes come out below the portal of the world they played, on the
+		// floor: no life is lost.
 		Pads.SetAxis(Pads.XboxAxis.LeftStickX, 1, 0f);
+		Pads.SetButton(Pads.XboxButton.A, 1, false);
+		int livesUsed = player.user.progress.totalLivesUsed;
 		LevelFlowTests.GoesTo(() => GameHost.sceneManager.GoToLevelSelect(SceneManager.TransitionEffect.HardCut), GameHost.HUB_LEVEL, 1024);
 		HubLevel hub = GameHost.currentLevel.GetComponent<HubLevel>();
 		Assert.Equal(hub.worldEntrancePoints[2].transform.position.x, hub.outside1EntrancePoint.transform.position.x);
+		EngineHost.RunSeconds(2f);
+		Assert.Equal(livesUsed, player.user.progress.totalLivesUsed);
 	}
 
 	[Fact]

@@ -157,14 +157,14 @@ public class ProgressTests : GameTest
 		Player player = Play.BootAndJoin(Order.Story, Play.LEVEL);
 		UserProgress progress = player.user.progress;
 
-		// 14 completable story levels (05-140 and 07-010 move on without completing), 59 hats to find (hat 1 is everyone's).
+		// 13 completable story levels (05-140, 07-010 and 14-010 move on without completing), 59 hats to find (hat 1 is everyone's).
 		Assert.Equal(2, progress.TotalLevelsCompleted());
 		Assert.True(progress.LevelCompleted("03-010-World3Level1") && progress.LevelCompleted(Play.LEVEL));
 		Assert.Equal(3, progress.TotalHatsCollected());
 		Assert.True(progress.HatCollected(36) && !progress.HatCollected(61) && !progress.HatCollected(0));
-		Assert.Equal(2f / 14f, progress.levelsProgress, 4);
+		Assert.Equal(2f / 13f, progress.levelsProgress, 4);
 		Assert.Equal(2f / 59f, progress.hatsProgress, 4);
-		Assert.Equal(0.8f * 2f / 14f + 0.2f * 2f / 59f, progress.gameProgress, 4);
+		Assert.Equal(0.8f * 2f / 13f + 0.2f * 2f / 59f, progress.gameProgress, 4);
 	}
 
 	[Fact]
@@ -177,17 +177,17 @@ public class ProgressTests : GameTest
 		UserProgress progress = player.user.progress;
 
 		// World tags: wo3 is world 03, wo8 world 10, woRUN world 14; the hats file is new, so the
-		// old hat tags are not read.
-		Assert.Equal(12, progress.TotalLevelsCompleted());
-		Assert.True(progress.LevelCompleted("03-010-World3Level1") && progress.LevelCompleted("10-100-World10Level10") && progress.LevelCompleted("14-010-World14Level1"));
-		Assert.False(progress.LevelCompleted("05-130-World5Level13"));
+		// old hat tags are not read. 14-010 moves on without completing, so it is not kept.
+		Assert.Equal(11, progress.TotalLevelsCompleted());
+		Assert.True(progress.LevelCompleted("03-010-World3Level1") && progress.LevelCompleted("10-100-World10Level10"));
+		Assert.False(progress.LevelCompleted("05-130-World5Level13") || progress.LevelCompleted("14-010-World14Level1"));
 		Assert.Equal(1, progress.TotalHatsCollected());
 		Assert.True(progress.HatCollected(7) && !progress.HatCollected(5));
 		Assert.False(progress.LevelCompleted(Order.TestScene, Play.LEVEL));
 
 		// Saving copies the migrated story into the new files.
 		GameHost.playerManager.SaveState();
-		Assert.Equal(12, ArraySerializer.BytesToStringArray(File.ReadAllBytes(Play.Cloud(dataFolder, "completedLevels-Story"))).Length);
+		Assert.Equal(11, ArraySerializer.BytesToStringArray(File.ReadAllBytes(Play.Cloud(dataFolder, "completedLevels-Story"))).Length);
 
 		// Without the marker the old save is not read; the hat tags alone (h1 is not taken from h12).
 		File.Delete(Play.Cloud(dataFolder, "completedLevels-Story"));
