@@ -748,18 +748,21 @@ internal static class BossScenes
 
 	/// <summary>
 	/// A missile's launch clip raises "blast"; its blast, its drop to the ground and the drop's
-	/// explosion are found by their default clips.
+	/// explosion are found by their default clips. The explosion's Danger burns the heroes it
+	/// goes off on (its trigger only hurts a Health, which heroes don't have); the drop takes a
+	/// second to fall, so a hero that keeps moving gets away from it.
 	/// </summary>
 	private static CakeBossMissile cakeBossMissile(GameObject parent)
 	{
 		GameObject go = HostParts.Child(parent, "Missile");
 		HostParts.Animator(go, HostParts.Clip("Launch", 8, 30f, tk2dSpriteAnimationClip.WrapMode.Once, "blast", 4));
 		HostParts.Animator(go, "Blast", HostParts.Clip("Blastoff", 8));
-		GameObject drop = HostParts.Animator(go, "Drop", HostParts.Clip("Drop", 8)).gameObject;
+		GameObject drop = HostParts.Animator(go, "Drop", HostParts.Clip("Drop", 30)).gameObject;
 		GameObject spark = HostParts.Animator(drop, "Spark", HostParts.Clip("ExplosionSpark", 8)).gameObject;
 		spark.layer = ResourcePrefabs.HERO_TRIGGER_LAYER;
 		HostParts.Box(spark, 2f, 2f, true);
 		spark.AddComponent<ColliderTrigger>().layerMask = HostParts.heroMask;
+		danger(spark, "Danger", 2f, 2f);
 		CakeBossMissile missile = go.AddComponent<CakeBossMissile>();
 		missile.solidGround = HostParts.solidGroundMask;
 		return missile;
@@ -767,7 +770,8 @@ internal static class BossScenes
 
 	/// <summary>
 	/// The guts boss: a head with eight lives behind a shield, an axe it swings, the acid it drops,
-	/// and the points it moves between.
+	/// and the points it moves between. The head and shield are triggers that beams meet, so the
+	/// low sweep carries the axe through a hero instead of shoving the hero ahead.
 	/// </summary>
 	internal static GutsBoss gutsBoss(GameObject parent, float x, float y)
 	{
@@ -784,7 +788,7 @@ internal static class BossScenes
 
 		GameObject head = HostParts.Child(boss.gameObject, "Head");
 		HostParts.Sprite(head);
-		health(head, 2f, 2f);
+		health(head, 2f, 2f).collider2D.isTrigger = true;
 		GutsBossHead gutsHead = head.AddComponent<GutsBossHead>();
 		gutsHead.hit = HostParts.Sprite(head, "Hit").gameObject;
 		gutsHead.heart = HostParts.Animator(head, "Heart", HostParts.Clip("Beat", 8, 24f, tk2dSpriteAnimationClip.WrapMode.Loop));
@@ -795,7 +799,7 @@ internal static class BossScenes
 		// The shield is larger than the head, so beams meet it first.
 		GameObject shield = HostParts.Child(boss.gameObject, "Shield");
 		HostParts.Sprite(shield);
-		health(shield, 3f, 3f);
+		health(shield, 3f, 3f).collider2D.isTrigger = true;
 		shield.AddComponent<Blink>();
 		boss.shield = shield.AddComponent<GutsBossShield>();
 
@@ -805,7 +809,9 @@ internal static class BossScenes
 		boss.acidDropPrefab = EngineHost.CreatePrefab("AcidDrop", acid => {
 			HostParts.Sprite(acid);
 			HostParts.Box(acid, 0.5f, 0.5f, true);
-			acid.AddComponent<ColliderTrigger>().layerMask = HostParts.solidGroundMask | HostParts.heroMask;
+			// It bursts on the floor, not on the boss's own Health boxes, which are on the
+			// heroes' layer; its Danger kills a hero it falls through.
+			acid.AddComponent<ColliderTrigger>().layerMask = HostParts.solidGroundMask;
 			AcidDrop drop = acid.AddComponent<AcidDrop>();
 			drop.acidPop = HostParts.Particles(acid, "Pop");
 		}).GetComponent<AcidDrop>();
@@ -914,7 +920,8 @@ internal static class BossScenes
 			weaselRock.explosion = inactive(explosion(rock).gameObject);
 		}).GetComponent<WeaselRock>();
 
-		retryPoint(go, 0f, 0f);
+		// At a standing hero's height on the floor (y 2.5), so a hero comes back standing.
+		retryPoint(go, 0f, 1.7f);
 		return weasel;
 	}
 
@@ -1056,7 +1063,10 @@ internal static class BossScenes
 
 	/// <summary>
 	/// The horned one: its head clip raises "Rocket1" to "Rocket3" (copies of the inactive
-	/// rockets) and ends, then the lasers sweep, their clips raising "StartDanger".
+	/// rockets, launched up and to the left at 15, 30 and 45 degrees, so they come down 10 to 21
+	/// left of it) and ends, then the lasers sweep, their clips raising "StartDanger". Its Health
+	/// is a trigger that beams meet: it walls no hero off from the lasers under it, and the body
+	/// that slides away when it dies pushes nobody.
 	/// </summary>
 	internal static Megaceratops megaceratops(GameObject parent, float x, float y)
 	{
@@ -1070,6 +1080,7 @@ internal static class BossScenes
 		boss.headAnimator = HostParts.Animator(go, "Head", head);
 		boss.headWhiteAnimator = HostParts.Animator(go, "HeadWhite", HostParts.Clip("Head", 30));
 		boss.health = health(HostParts.Child(go, "Health"), 3f, 2f);
+		boss.health.collider2D.isTrigger = true;
 		boss.explosion = inactive(explosion(go).gameObject);
 		boss.laserGlowLeft = HostParts.Animator(go, "LaserGlowLeft", HostParts.Clip("Glow", 8));
 		boss.laserLeft = HostParts.Animator(go, "LaserLeft", laserClip());
@@ -1077,10 +1088,29 @@ internal static class BossScenes
 		boss.laserGlowRight = HostParts.Animator(go, "LaserGlowRight", HostParts.Clip("Glow", 8));
 		boss.laserRight = HostParts.Animator(go, "LaserRight", laserClip());
 		boss.rightDanger = danger(boss.laserRight.gameObject, "Danger", 1f, 10f);
-		boss.rocket1 = inactive(HostParts.Sprite(go, "Rocket1").gameObject);
-		boss.rocket2 = inactive(HostParts.Sprite(go, "Rocket2").gameObject);
-		boss.rocket3 = inactive(HostParts.Sprite(go, "Rocket3").gameObject);
+		boss.rocket1 = missile(go, "Rocket1", boss.level, -1f, 1f, 15f);
+		boss.rocket2 = missile(go, "Rocket2", boss.level, -1f, 1f, 30f);
+		boss.rocket3 = missile(go, "Rocket3", boss.level, -1f, 1f, 45f);
 		return boss;
+	}
+
+	/// <summary>
+	/// An inactive missile at (x, y) turned by angle (its sprite faces up): a copy flies from there
+	/// under gravity, and explodes into the level when its Danger meets a hero or a beam ends its
+	/// Health (a trigger, so it shoves no hero it flies through).
+	/// </summary>
+	private static GameObject missile(GameObject parent, string name, Transform level, float x, float y, float angle)
+	{
+		GameObject go = HostParts.Sprite(parent, name).gameObject;
+		go.transform.localPosition = new Vector3(x, y, 0f);
+		go.transform.localEulerAngles = new Vector3(0f, 0f, angle);
+		Missile missile = go.AddComponent<Missile>();
+		missile.level = level;
+		missile.health = health(HostParts.Child(go, "Health"), 0.5f, 0.5f);
+		missile.health.collider2D.isTrigger = true;
+		missile.danger = danger(go, "Danger", 0.5f, 0.5f);
+		missile.explosion = inactive(explosion(go).gameObject);
+		return inactive(go);
 	}
 
 	private static tk2dSpriteAnimationClip laserClip()
@@ -1092,7 +1122,8 @@ internal static class BossScenes
 
 	/// <summary>
 	/// The raptor with the bazooka, whose clip raises an event for each missile (copies of the
-	/// inactive one).
+	/// inactive one, which the bazooka holds pointing left: as it tilts, they come down 15 to 25
+	/// left of it).
 	/// </summary>
 	internal static RaptorRex raptorRex(GameObject parent, float x, float y)
 	{
@@ -1104,7 +1135,7 @@ internal static class BossScenes
 		// Nothing in the code starts the bazooka: it plays from the start, as a scene animator set
 		// to play automatically does.
 		boss.bazookaAnimator.Play();
-		boss.missile = inactive(HostParts.Sprite(go, "Missile").gameObject);
+		boss.missile = missile(boss.bazookaAnimator.gameObject, "Missile", boss.level, 0f, 0f, 90f);
 		boss.danger = danger(go, "Danger", 3f, 2f);
 		boss.health = health(HostParts.Child(go, "Health"), 3f, 2f);
 		boss.blink = HostParts.Sprite(go, "Blink").gameObject.AddComponent<Blink>();
@@ -1113,7 +1144,8 @@ internal static class BossScenes
 
 	/// <summary>
 	/// The raptor's second form: bullet rings (copies of the inactive bullet), a swirl, and a
-	/// dying clip that raises "Die".
+	/// dying clip that raises "Die". The bullets and the swirl are dangers; the swirl grows
+	/// beneath it, down to the heroes on the floor (it holds its body at y 12).
 	/// </summary>
 	internal static RaptorRexPhase2 raptorRexPhase2(GameObject parent, Level level, float x, float y)
 	{
@@ -1128,9 +1160,12 @@ internal static class BossScenes
 		boss.danger = danger(go, "Danger", 3f, 3f);
 		GameObject bullet = HostParts.Sprite(go, "Bullet").gameObject;
 		bullet.AddComponent<BulletHellBullet>();
+		danger(bullet, "Danger", 0.5f, 0.5f);
 		boss.bulletHellBullet = inactive(bullet);
 		boss.swirl = HostParts.Animator(go, "Swirl", HostParts.Clip("Swirl", 8));
+		boss.swirl.transform.localPosition = new Vector3(0f, -8f, 0f);
 		HostParts.Box(boss.swirl.gameObject, 4f, 4f, true).enabled = false;
+		boss.swirl.gameObject.AddComponent<Danger>();
 		boss.explosions = new GameObject[9];
 		for (int i = 0; i < boss.explosions.Length; i++) {
 			boss.explosions[i] = inactive(explosion(go, "Explosion" + i).gameObject);
