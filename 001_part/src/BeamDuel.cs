@@ -84,7 +84,7 @@ public class BeamDuel {
 	}
 	
 	public void Update(HeroBeamAnimator beam, float force) {
-		_forceInfluenceTime += Time.deltaTime;
+		if (beam == beam1) _forceInfluenceTime += Time.deltaTime;
 		// Player force has no effect for the first 3 s, then ramps in linearly to full at 5 s. At
 		// 4 s the influence is 0.5.
 		forceInfluence = Mathf.Clamp((_forceInfluenceTime - 3) / 2, 0, 1);

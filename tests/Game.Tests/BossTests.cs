@@ -204,7 +204,7 @@ public class BossTests : GameTest
 		EngineHost.RunSeconds(5.5f);
 		belly.ApplyDamage(1f);
 		Assert.True(EngineHost.RunUntil(() => eye.beamAnimator.isFiring, 60 * 4));
-		Assert.True(beam(hero, weasel.Eye1, () => !eye.beamAnimator.isFiring, 8f));
+		Assert.True(beam(hero, weasel.Eye1, () => !eye.beamAnimator.isFiring, 10f));
 		Assert.True(lava);
 		Assert.False(killed);
 		Assert.True(hero.gameObject.activeSelf);
