@@ -52,7 +52,7 @@ public class CallDelayer
 
                     // Compares the target's string form to "null", which picks up Unity objects
                     // that have been destroyed but are still referenced.
-                    if (parmAction.Target.ToString() != "null")
+                    if (parmAction.Target == null || parmAction.Target.ToString() != "null")
                     {
                         parmAction.Invoke(parms);
                     }
@@ -68,7 +68,7 @@ public class CallDelayer
 
                 if (action != null)
                 {
-                    if (action.Target.ToString() != "null")
+                    if (action.Target == null || action.Target.ToString() != "null")
                     {
                         action.Invoke();
                     }
