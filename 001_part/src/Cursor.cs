@@ -91,6 +91,7 @@ public class Cursor : MonoBehaviour {
 		// Setting the position directly cancels any snap tween, so the tween cannot pull the
 		// cursor back.
 		HOTween.Kill(this);
+		_snapScreenPosition = position;
 		
 		_screenPosition = position;
 		_guiPosition = (Vector2) guiCam.ScreenToWorldPoint( new Vector3(_screenPosition.x, _screenPosition.y, 1) );
