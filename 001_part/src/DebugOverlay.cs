@@ -681,15 +681,18 @@ public class DebugOverlay : MonoBehaviour
 				for (int i = 0; i < ObjectPool.lightManager.fxColors.Length; ++i)
 				{
 					// A new 1x1 texture is made for each colour on every OnGUI call and assigned
-					// to the shared GUI skin's box background.
+					// to the shared GUI skin's box background for that one box.
 					Texture2D texture = new Texture2D( 1, 1 );
 					texture.SetPixel(0, 0, ObjectPool.lightManager.fxColors[i]);
 					texture.Apply();
 
+					Texture2D previousBackground = GUI.skin.box.normal.background;
 					GUI.skin.box.normal.background = texture;
 					// Integer division: each swatch is Screen.width / colourCount pixels wide, so
 					// leftover pixels remain at the right edge.
 					GUI.Box(new Rect(Screen.width / ObjectPool.lightManager.fxColors.Length * i, Screen.height - 100, Screen.width / ObjectPool.lightManager.fxColors.Length, 100), GUIContent.none);
+					GUI.skin.box.normal.background = previousBackground;
+					Destroy(texture);
 				}
 			}
 			
