@@ -11,6 +11,7 @@ using Holoville.HOTween.Core;
 public class EvilYouBoss : Boss
 {
   private CallDelayer changeModeCallDelayer = new CallDelayer();
+  private CallDelayer retargetCallDelayer = new CallDelayer();
 
   public Mode _mode = Mode.Follow;
   /// <summary>
@@ -686,13 +687,13 @@ public class EvilYouBoss : Boss
     
     if (state == State.Walk || state == State.JumpToPlatform)
     {
-      // Retargets every 7 seconds; each call adds another delayed call, so calls from events pile
-      // up into several chains.
-      new CallDelayer().DelayCall(setTargetPlatform, 7, UpdateType.Update);
+      // Retargets every 7 seconds; each call replaces the pending delayed call, so only one chain
+      // runs at a time.
+      retargetCallDelayer.DelayCall(setTargetPlatform, 7, UpdateType.Update);
     }
     else
     {
-      new CallDelayer().DelayCall(setTargetPlatform, 7, UpdateType.Update);
+      retargetCallDelayer.DelayCall(setTargetPlatform, 7, UpdateType.Update);
     }
     
     _targetPlatformPos = (Vector2) _targetPlatform.transform.position + new Vector2(_targetPlatformIndex, 0);
