@@ -287,7 +287,7 @@ public class GameMenu : MonoBehaviour
                 {
                     // Centres the options vertically, 0.5 apart. With 3 options, y is 0.5, 0 and
                     // -0.5.
-                    _menuOptions[i].transform.localPosition = 0.5f * new Vector3(_menuOptions[i].transform.localPosition.x, (_menuOptions.Length - 1) / 2.0f - i, 0.0f);
+                    _menuOptions[i].transform.localPosition = new Vector3(_menuOptions[i].transform.localPosition.x, 0.5f * ((_menuOptions.Length - 1) / 2.0f - i), 0.0f);
                     _menuOptions[i].Show(player, (i == _selectedOption), 0.5f);
                 }
             setupControls();
