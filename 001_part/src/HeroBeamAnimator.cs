@@ -389,7 +389,7 @@ public class HeroBeamAnimator : MonoBehaviour
 				{
 					StopBeamDuel();	
 				} else {
-					if(tmpGoHit.GetComponent<BeamTarget>() == null && tmpGoHit.GetComponent<BeamTargetRef>() == null)
+					if(tmpGoHit.GetComponent<BeamTarget>() == null && tmpGoHit.GetComponent<BeamTargetRef>() == null && tmpGoHit.GetComponent<HeroBeamShield>() == null)
 					{
 						StopBeamDuel();	
 					}
