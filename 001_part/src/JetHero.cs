@@ -63,6 +63,8 @@ public class JetHero : Hero
 	
 	public void KickHeroesOff(float minXBoost, float maxXBoost, float yBoost, bool dying)
 	{		
+		getNormalHeroesOnBack();
+		
 		// Walk backwards so removing a rider does not shift the riders still to be visited.
 		for (int i = _normalHeroesOnBack.Count - 1; i >= 0; i --)
 		{
