@@ -1009,7 +1009,7 @@ public class Level : MonoBehaviour {
 			for (int i = 0; i < _heroes.Count; i++) {
 				// In demo mode, players whose hero never moved and has been idle for more than
 				// five seconds are removed at level end.
-				if (!_heroes[i].hasMoved && _heroes[i].idleTime > DEMO_IDLE_TIMEOUT) {
+				if (_heroes[i].player != null && !_heroes[i].hasMoved && _heroes[i].idleTime > DEMO_IDLE_TIMEOUT) {
 					_heroes[i].player.Leave();
 				}
 			}
