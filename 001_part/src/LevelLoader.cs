@@ -141,6 +141,7 @@ public class LevelLoader : MonoBehaviour {
 	public void SetIsLoaded(Level level) {
 		
 		if(_wantsToBeDestroyed) {
+			_level = level;
 			destroy();
 			return;
 		}

@@ -471,11 +471,6 @@ public class SceneManager : MonoBehaviour {
 			return;
 		}
 
-		// A loader given up while its scene loaded destroys itself without taking the level.
-		if (levelLoader.wantsToBeDestroyed) {
-			level.gameObject.SetActive(false);
-			Destroy(level.gameObject);
-		}
 		levelLoader.SetIsLoaded(level);
 	}
 

@@ -156,6 +156,8 @@ public class LevelFlowTests : GameTest
 
 		GoesTo(() => scenes.TransitionToLevel(scenes.GetNextLevelIndex(), SceneManager.TransitionEffect.FadeToBlack), THREE_LEVELS[2], 2);
 		GoesTo(() => scenes.TransitionToLevel(scenes.GetNextLevelIndex(), SceneManager.TransitionEffect.FadeToBlack), THREE_LEVELS[0], 0);
+		// A loader given up while its level loaded took that level away with it.
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Level>());
 	}
 
 	[Fact]
