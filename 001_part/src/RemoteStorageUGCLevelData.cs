@@ -162,7 +162,7 @@ public class RemoteStorageUGCLevelData : UGCLevelData
 
 		if (ldData != null)
 		{
-			return getLevelData(Encoding.UTF8.GetString(ldData), Encoding.UTF8.GetString(metaData));
+			return getLevelData(Encoding.UTF8.GetString(ldData), metaData != null ? Encoding.UTF8.GetString(metaData) : "{}");
 		}
 		else
 		{

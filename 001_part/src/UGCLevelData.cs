@@ -743,6 +743,6 @@ public class UGCLevelData
 		if (File.Exists (metaFilename)) {
 			metaData = File.ReadAllBytes (metaFilename);
 		}
-		return LevelData.ConvertFromJSON(Encoding.UTF8.GetString(ldData), Encoding.UTF8.GetString(metaData));
+		return LevelData.ConvertFromJSON(Encoding.UTF8.GetString(ldData), metaData != null ? Encoding.UTF8.GetString(metaData) : "{}");
 	}
 }
