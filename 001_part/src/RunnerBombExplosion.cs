@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Does its damage in Start, so this runs once, on the first activation by RunnerBomb.Explode.
+/// Does its damage in OnEnable, so this runs on every activation by RunnerBomb.Explode.
 /// </summary>
 public class RunnerBombExplosion : MonoBehaviour
 {
@@ -18,9 +18,10 @@ public class RunnerBombExplosion : MonoBehaviour
     public void Reset()
     {
         _callDelayer.Cancel();
+        gameObject.SetActive(false);
     }
 
-    void Start()
+    void OnEnable()
     {
         Collider2D[] overlapColliders = Physics2D.OverlapCircleAll(transform.position, 2.0f);
         

@@ -319,7 +319,15 @@ public class BossTests : GameTest
 		Assert.True(script.speed < speed);
 		Assert.False(platform.collider2D.enabled);
 
-		boss.health.ApplyDamage(40f);
+		// The platform comes round again with its bomb reset, and that bomb goes off as well.
+		Assert.True(EngineHost.RunUntil(() => platform.collider2D.enabled, 60 * 20));
+		EngineHost.RunSeconds(4f);
+		platform.platformSpecial = RunnerPlatform.PlatformSpecial.Bomb;
+		platform.transform.position = boss.transform.position + new Vector3(3f, -1f, 0f);
+		Assert.True(EngineHost.RunUntil(() => boss.health.amount < 40f, 60));
+		Assert.Equal(30f, boss.health.amount);
+
+		boss.health.ApplyDamage(30f);
 		Assert.True(GameHost.RunUntilLevelStarted(level, 60 * 15));
 	}
 
