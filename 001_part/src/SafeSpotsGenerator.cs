@@ -632,7 +632,10 @@ public class SafeSpotsGenerator : MonoBehaviour
 				}
 			}
 
-            DebugDraw2D.Circle(safeSpot.transform.position, Vector2.one * 2.5f, Color.yellow, 1f);
+            if (safeSpot != null)
+            {
+                DebugDraw2D.Circle(safeSpot.transform.position, Vector2.one * 2.5f, Color.yellow, 1f);
+            }
 
             return safeSpot;
 		}
