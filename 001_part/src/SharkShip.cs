@@ -18,6 +18,8 @@ public class SharkShip : Boss
 
     public FollowCam shipCam;
 
+    private bool _leaving;
+
 	protected override void Start()
 	{
 		base.Start();
@@ -44,7 +46,7 @@ public class SharkShip : Boss
 			{
                 HOTween.Kill(heroes[i].transform);
                 // Runs on FixedUpdate so the pull stays in step with physics; every hero calls
-                // leave when it arrives, so leave runs once per hero.
+                // leave when it arrives, but only the first arrival carries the ship off.
                 HOTween.To(heroes[i].transform, 5, 
                     new TweenParms().Prop("position", new Vector3(transform.position.x, transform.position.y, heroes[i].transform.position.z)).Ease(EaseType.EaseInQuad).UpdateType(UpdateType.FixedUpdate).OnComplete(leave));
 			}
@@ -52,15 +54,21 @@ public class SharkShip : Boss
 			{
 				onBeam();
 			}
+			return;
 		}
 
-        // Reschedules itself every 5 seconds with no end condition, so the lift tween and onBeam
-        // are restarted for whatever heroes the level lists at that time.
+        // Reschedules itself every 5 seconds while the level lists no heroes, so the lift tween and onBeam
+        // start once heroes are listed.
         new CallDelayer().DelayCall(beamHeroesUp, 5, UpdateType.Update);
 	}
 
 	private void leave()
 	{
+		if (_leaving)
+		{
+			return;
+		}
+		_leaving = true;
 		beam.Play("StopBeam", false);
 		List<Hero> heroes = _level.heroes;
 		for (int i = 0; i < heroes.Count; i++)
