@@ -14,6 +14,7 @@ public class SubscribedUGCLevelData : UGCLevelData
 	private uint _steamPriority;
 	private PublishedFileId_t _steamPublishedFileId;
 	private CallResult<SteamUGCRequestUGCDetailsResult_t> _requestUGCDetailsCallResult;
+	private Callback<ItemInstalled_t> _itemInstalledCallback;
 
 	private CallDelayer _checkSubscriptionStateCallDelayer = new CallDelayer();
 
@@ -21,7 +22,7 @@ public class SubscribedUGCLevelData : UGCLevelData
 	{
 		// Reloads details when Steam reports an install, since the folder may not exist yet on
 		// construction.
-		Callback<ItemInstalled_t>.Create(onItemInstalled);
+		_itemInstalledCallback = Callback<ItemInstalled_t>.Create(onItemInstalled);
 
 		_steamPublishedFileId = publishedFileId;
 

@@ -8,6 +8,8 @@ public class WorkshopUGCLevelData : UGCLevelData
 {
 	protected PublishedFileId_t _steamPublishedFileId;
 	
+	private Callback<ItemInstalled_t> _itemInstalledCallback;
+	
 	private CallDelayer _checkSubscriptionStateCallDelayer = new CallDelayer();
 	
 	/// <summary>
@@ -19,7 +21,7 @@ public class WorkshopUGCLevelData : UGCLevelData
 		_steamDetails = steamDetails;
 		_steamPublishedFileId = steamDetails.m_nPublishedFileId;
 		
-		Callback<ItemInstalled_t>.Create(onItemInstalled);
+		_itemInstalledCallback = Callback<ItemInstalled_t>.Create(onItemInstalled);
 		
 		checkSubscribtionState();
 	}
