@@ -202,7 +202,7 @@ public class UGCLevelData
 
     	if (greyed)
     	{
-    		Callback<PersonaStateChange_t>.Create (onSteamPersonaStateChange);
+    		_personaStateChangeCallback = Callback<PersonaStateChange_t>.Create (onSteamPersonaStateChange);
 		}
 		else
 		{
