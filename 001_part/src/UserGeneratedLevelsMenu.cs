@@ -167,7 +167,11 @@ public class UserGeneratedLevelsMenu : GameMenu
 			
 			// Releases the query handle when leaving the menu.
 			if(tinyAPI.Platform.target == tinyAPI.Platform.Steam && SteamManager.Initialized)
+			{
+				if(_ugcQueryResult != null)
+					_ugcQueryResult.Cancel();
 				Steamworks.SteamUGC.ReleaseQueryUGCRequest(_ugcQueryHandle);
+			}
 			
 			_initialFolderName = string.Empty;
 		}
@@ -365,10 +369,10 @@ public class UserGeneratedLevelsMenu : GameMenu
 		
 		// Chains the next page request directly, so every page is fetched in turn without the
 		// player scrolling.
+		_isCreatingNewUGCLevelDataObjects = false;
+		
 		if(_numResultsReturned < totalMatchingResults)
 			createUGCLevelDataObjects();
-		
-		_isCreatingNewUGCLevelDataObjects = false;
 		
 		setSelectedOption();
 	}
@@ -583,7 +587,7 @@ public class UserGeneratedLevelsMenu : GameMenu
 			
 			for(int index=0; index<_UGLMenuOptions.Count; index++)
 			{
-				if(index > menuOptionToDelete)
+				if(_UGLMenuOptions[index].screenPos > _UGLMenuOptions[menuOptionToDelete].screenPos)
 					_UGLMenuOptions[index].tweenToScreenPos(_UGLMenuOptions[index].screenPos - 1);
 			}
 			
