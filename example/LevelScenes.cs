@@ -184,7 +184,7 @@ internal static class LevelScenes
 
 	/// <summary>
 	/// A full-screen video quad in front of the level camera, playing
-	/// StreamingAssets/~/&lt;moviePath&gt;.ogv of the data folder (null: the level loads one itself).
+	/// StreamingAssets/&lt;moviePath&gt;.ogv of the data folder (null: the level loads one itself).
 	/// The movies are art that is not here: without the file the player waits and shows nothing.
 	/// </summary>
 	private static VideoPlayer videoPlayer(Parts parts, string moviePath = null)

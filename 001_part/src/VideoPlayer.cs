@@ -126,9 +126,9 @@ public class VideoPlayer : MonoBehaviour
     {
         if(!string.IsNullOrEmpty(streamingMoviePath))
         {
-            // Combining with "~" and then taking the full path resolves the movie name relative to
-            // the streaming assets folder.
-            string path = System.IO.Path.GetFullPath(System.IO.Path.Combine(Application.streamingAssetsPath, System.IO.Path.Combine("~", streamingMoviePath)));
+            // Combining with the streaming assets folder and then taking the full path resolves the
+            // movie name relative to the streaming assets folder.
+            string path = System.IO.Path.GetFullPath(System.IO.Path.Combine(Application.streamingAssetsPath, streamingMoviePath));
             // On Xbox One no movie texture is created, so later calls skip the texture steps and
             // only drive state and sound.
             if(Platform.host != Platform.XboxOne)

@@ -155,12 +155,12 @@ public class IntroTests : GameTest
 	}
 
 	/// <summary>
-	/// Writes StreamingAssets/~/&lt;name&gt;.ogv: an Ogg file holding a Vorbis stream of the given length.
+	/// Writes StreamingAssets/&lt;name&gt;.ogv: an Ogg file holding a Vorbis stream of the given length.
 	/// </summary>
 	private static void writeMovie(string name, float seconds)
 	{
 		const int RATE = 1000;
-		string path = Path.Combine(Application.streamingAssetsPath, "~", name + ".ogv");
+		string path = Path.Combine(Application.streamingAssetsPath, name + ".ogv");
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		using (BinaryWriter writer = new BinaryWriter(File.Create(path))) {
 			byte[] header = new byte[42];
