@@ -64,10 +64,10 @@ public class WalkMover : HeroMover //horizontal
 			float horMoveDirection = _controls.horMoveDirection;
 			
 			// While rolling, velocity moves toward ±50 at 20 per second; with no roll direction it
-			// heads left.
+			// only drags toward zero at low speed.
 			if (_hero.isRolling) {
 				_isWalking = false;
-				if (_hero.rollDirection == Hero.RollDirection.None) {
+				if (_hero.rollDirection == Hero.RollDirection.Left) {
 					if (_localOnGroundVelocity > 0)
 						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, -50.0f, ROLLMOVEDECELERATION * Time.deltaTime);
 					else
