@@ -48,7 +48,10 @@ public class WaterTop : MonoBehaviour
 	
 	private void Awake()
 	{
-		_level.onInitializedHero += handleHeroInitialized;
+		if (_level != null)
+		{
+			_level.onInitializedHero += handleHeroInitialized;
+		}
 	}
 	
 	private void OnDestroy()
@@ -66,10 +69,10 @@ public class WaterTop : MonoBehaviour
 		Vector3[] vertices = mesh.vertices;
 
 		// Runs backwards so RemoveAt does not skip the next entry; a point is dropped once its
-		// tween has brought amount to zero or below.
+		// tween has brought amount to zero.
 		for (int i = _wobblePoints.Count - 1; i >= 0; i--)
 		{
-			if (_wobblePoints[i].amount > 0)
+			if (_wobblePoints[i].amount != 0)
 			{
 				_wobblePoints[i].time += Time.deltaTime;
 			}
@@ -127,6 +130,8 @@ public class WaterTop : MonoBehaviour
 	public void Create( Level level, int wx, int wy, int w, int h, Texture2D texture)
 	{
 		_level = level;
+		_level.onInitializedHero -= handleHeroInitialized;
+		_level.onInitializedHero += handleHeroInitialized;
 		_yPos = wy+h;
 		_h = h;
 		Mesh mesh = new Mesh();
