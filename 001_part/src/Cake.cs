@@ -68,7 +68,7 @@ public class Cake : Item
 			{
 				// Share of this item type already collected, including this cake; for example 2 of
 				// 4 gives 0.5. An empty list gives 0.
-				collectPerc = (float)sameItems.FindAll(item => (bool)(true == item.isCollected)).Count / (float)sameItems.Count;
+				collectPerc = (float)sameItems.FindAll(item => item.isCollected).Count / (float)sameItems.Count;
 			}
 			itemsGenerator.level.HeroAteCake(hero, collectPerc);
 		}

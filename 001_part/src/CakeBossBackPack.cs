@@ -23,12 +23,10 @@ public class CakeBossBackpack : MonoBehaviour
 		// Colors are reapplied only when the tone changes.
 		if (_oldTone != _tone)
 		{
-			tk2dSprite f = front;
-			tk2dSprite b = back;
 			// Each hit lowers the tone, so with damageTone -0.25 the tint goes 1, 0.75, 0.5.
 			Color c = new Color(_tone, _tone, _tone);
-			b.color = c;
-			f.color = c;
+			back.color = c;
+			front.color = c;
 		
 			_oldTone = _tone;
 		}

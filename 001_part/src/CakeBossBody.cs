@@ -212,25 +212,25 @@ public class CakeBossBody : Boss {
 	/// effect.
 	/// </summary>
 	public CakeBossState DoDamage() {
-		CakeBossState oldState = _state;
+		CakeBossState newState = _state;
 		
 		switch (_state) {
 			case CakeBossState.High:
-				oldState = CakeBossState.Mid;
+				newState = CakeBossState.Mid;
 				break;
 			case CakeBossState.Mid:
-				oldState = CakeBossState.Low;
+				newState = CakeBossState.Low;
 				break;
 			case CakeBossState.Low:
-				oldState = CakeBossState.Dead;
+				newState = CakeBossState.Dead;
 				break;
 		}
 		
-		if (oldState != _state) {
-			changeState(oldState);
+		if (newState != _state) {
+			changeState(newState);
 		}
 		
-		return oldState;
+		return newState;
 	}
 	
 	public void setSolid(bool solid = true) {
