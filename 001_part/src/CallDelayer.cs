@@ -42,13 +42,13 @@ public class CallDelayer
         {
             // With two entries, the second holding parameters, this is the Action<object[]>
             // overload; otherwise entry 0 is a plain Action.
-            if (((object[])(e.parms)).Length > 1 && ((object[])(e.parms))[1] != null)
+            if (e.parms.Length > 1 && e.parms[1] != null)
             {
-                Action<object[]> parmAction = ((object[])(e.parms))[0] as Action<object[]>;
+                Action<object[]> parmAction = e.parms[0] as Action<object[]>;
 
                 if (parmAction != null)
                 {
-                    object[] parms = ((object[])(e.parms))[1] as object[];
+                    object[] parms = e.parms[1] as object[];
 
                     // Compares the target's string form to "null", which picks up Unity objects
                     // that have been destroyed but are still referenced.
@@ -64,7 +64,7 @@ public class CallDelayer
             }
             else
             {
-                Action action = ((object[])(e.parms))[0] as Action;
+                Action action = e.parms[0] as Action;
 
                 if (action != null)
                 {
