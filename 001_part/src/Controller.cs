@@ -70,14 +70,14 @@ public class Controller
 		_controls 					= controls;
 		_controls.controllerToCheck	= this;
 		// Button index 26 releasing is the sign-in press; it is unhooked again in OnDestroy.
-		_controls.onButtonUp[26] 	+= handleSignIn;
+		_controls.onButtonUp[(int)Controls.Button.SignIn] 	+= handleSignIn;
 
 		_callDelayer 				= new CallDelayer();
 	}
 
 	public void OnDestroy()
 	{
-		_controls.onButtonUp[26] -= handleSignIn;
+		_controls.onButtonUp[(int)Controls.Button.SignIn] -= handleSignIn;
 		_callDelayer.Cancel();
 	}
 

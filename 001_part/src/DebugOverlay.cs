@@ -66,8 +66,8 @@ public class DebugOverlay : MonoBehaviour
 
 		_controls = GetComponent<Controls>();
 		// Button indices 17 and 18 step the page forward and back.
-		_controls.onButtonDown[17] += new Controls.ButtonEventDelegate(handleButtonDebugOverlayUp);
-		_controls.onButtonDown[18] += new Controls.ButtonEventDelegate(handleButtonDebugOverlayDown);
+		_controls.onButtonDown[(int)Controls.Button.DebugStateUp] += new Controls.ButtonEventDelegate(handleButtonDebugOverlayUp);
+		_controls.onButtonDown[(int)Controls.Button.DebugStateDown] += new Controls.ButtonEventDelegate(handleButtonDebugOverlayDown);
 
 		// Development builds open on the Log page; other builds start hidden.
 		_debugState = Debug.isDebugBuild ? DebugState.Log : DebugState.None;

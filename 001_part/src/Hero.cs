@@ -505,7 +505,7 @@ public class Hero : Character
 		fatBounceColliderTrigger.onFirstTrigger += handleFatBounceColliderTrigger;
 		acidColliderTrigger.onFirstTrigger += handleAcidColliderTrigger;
 
-		_controls.onButtonDown[0] += handleAnyButton;
+		_controls.onButtonDown[(int)Controls.Button.AnyButton] += handleAnyButton;
 		_controls.onButtonDown[Controls.SUICIDE] += handleSuicide;
 		_controls.onButtonDown[Controls.KILLOTHERS] += handleKillEverythingElse;
 		_controls.onButtonDown[Controls.UNLOCKALL] += handleProgressUnlockAll;
@@ -526,7 +526,7 @@ public class Hero : Character
 	{
 		_enableCollidersDelayedCall.Cancel();
 
-		_controls.onButtonDown[0] -= handleAnyButton;
+		_controls.onButtonDown[(int)Controls.Button.AnyButton] -= handleAnyButton;
 		_controls.onButtonDown[Controls.SUICIDE] -= handleSuicide;
 		_controls.onButtonDown[Controls.KILLOTHERS] -= handleKillEverythingElse;
 		_controls.onButtonDown[Controls.UNLOCKALL] -= handleProgressUnlockAll;
