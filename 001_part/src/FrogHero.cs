@@ -42,7 +42,7 @@ public class FrogHero : Hero
             // Casts one unit along the frog's local down (z + 270 degrees) so grounded slopes tilt
             // the body to match the surface normal.
             Ray2D downwardFacingRay = new Ray2D(transform.position, MathLap.AngleInDegreesToRotationVec2(transform.eulerAngles.z + 270));
-            RaycastHit2D downwardFacingHit = Physics2D.Raycast(downwardFacingRay.origin, downwardFacingRay.direction, 1f, (int)landLayerMask.value);
+            RaycastHit2D downwardFacingHit = Physics2D.Raycast(downwardFacingRay.origin, downwardFacingRay.direction, 1f, landLayerMask.value);
 
             if (downwardFacingHit.collider != null)
             {
@@ -54,7 +54,7 @@ public class FrogHero : Hero
                 Ray2D secondRay = new Ray2D(transform.position, MathLap.AngleInDegreesToRotationVec2(transform.eulerAngles.z + 270));
                 // Casts again from the new orientation; the first tilt can be off because the ray
                 // depended on the old angle.
-                RaycastHit2D secondHit = Physics2D.Raycast(secondRay.origin, secondRay.direction, 1f, (int)landLayerMask.value);
+                RaycastHit2D secondHit = Physics2D.Raycast(secondRay.origin, secondRay.direction, 1f, landLayerMask.value);
 
                 if (secondHit.collider != null)
                 {
@@ -86,7 +86,7 @@ public class FrogHero : Hero
                     // Airborne, the ray follows the velocity so the frog pre-rotates toward the
                     // surface it is about to hit; zero velocity gives a zero direction.
                     Ray2D downwardFacingRay = new Ray2D(transform.position, rigidbody2D.velocity.normalized);
-                    RaycastHit2D downwardFacingHit = Physics2D.Raycast(downwardFacingRay.origin, downwardFacingRay.direction, 1f, (int)landLayerMask.value);
+                    RaycastHit2D downwardFacingHit = Physics2D.Raycast(downwardFacingRay.origin, downwardFacingRay.direction, 1f, landLayerMask.value);
 
                     if (downwardFacingHit.collider != null)
                     {

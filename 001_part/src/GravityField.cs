@@ -25,7 +25,7 @@ public class GravityField : MonoBehaviour
 	public Vector2 GetGoalPosition(Vector2 goalTarget)
 	{
 		Vector2 goalPosition = Vector2.zero;
-		Vector2 goalTargetDistance = (Vector2)goalTarget - (Vector2)(transform.parent.position);
+		Vector2 goalTargetDistance = goalTarget - (Vector2)(transform.parent.position);
 		goalTargetDistance = MathLap.RotateVec2(goalTargetDistance, transform.localEulerAngles.z);		
 		Debug.DrawRay(goalTarget, goalTargetDistance, Color.red);
 		// Targets more than 0.1 above or below the parent's axis set the side; inside that band

@@ -1716,19 +1716,19 @@ public class Hero : Character
 	public virtual void BeingHitWithBeam(BeamTarget otherBeamTarget, HeroBeamAnimator otherBeamAnimator)
 	{
 		// These are exact type comparisons; subclasses do not match.
-		bool isHero = this.GetType() == typeof(EvilHero);
-		bool isOtherHero = false;
+		bool isEvilHero = this.GetType() == typeof(EvilHero);
+		bool isOtherEvilHero = false;
 		if(otherBeamTarget.GetType() == typeof(HeroBeamTarget))
 		{
 			HeroBeamTarget heroBeamTarget = otherBeamTarget as HeroBeamTarget;
-			isOtherHero = heroBeamTarget.hero.GetType() == typeof(EvilHero);
+			isOtherEvilHero = heroBeamTarget.hero.GetType() == typeof(EvilHero);
 		}
 		bool isOtherBoss = false;
 		if(otherBeamTarget.GetType() == typeof(BossBeamTarget))
 		{
 			isOtherBoss = true;
 		}
-		if(isHero || isOtherHero || isOtherBoss)
+		if(isEvilHero || isOtherEvilHero || isOtherBoss)
 		{	
 			if(_isInBeamDuel)
 			{
