@@ -91,8 +91,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 		// Rechecks every changeable spot against the stored tile data when the component starts.
 		this.updateOccupiedTilesData( this._safeSpotsData.FindAll( delegate ( SafeSpotData element )
 		{
-			bool b = true;
-			return element.canChange == b;
+			return element.canChange;
 		} ).ToArray() );
 	}
 
@@ -175,8 +174,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 				return t.x == localSafeSpotData.x && t.y == localSafeSpotData.y && !t.isGround;
 			} ) != null && this._occupiedTilesData.Find( delegate ( TileOccupiedData t )
 			{
-				bool b = true;
-				return t.x == localSafeSpotData.x && t.y == localSafeSpotData.y - 1 && t.isGround == b;
+				return t.x == localSafeSpotData.x && t.y == localSafeSpotData.y - 1 && t.isGround;
 			} ) != null && this._occupiedTilesData.Find( delegate ( TileOccupiedData t )
 			{
 				return t.x == localSafeSpotData.x && t.y == localSafeSpotData.y + 1 && !t.isGround && !t.isSolid;
@@ -476,8 +474,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
-							bool _true = true;
-							return t.x == x && t.y == y - 1 && t.isGround == _true;
+							return t.x == x && t.y == y - 1 && t.isGround;
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
@@ -491,8 +488,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
-							bool _true = true;
-							return t.x == x + 1 && t.y == y && t.isGround == _true;
+							return t.x == x + 1 && t.y == y && t.isGround;
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
@@ -506,8 +502,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
-							bool _true = true;
-							return t.x == x && t.y == y + 1 && t.isGround == _true;
+							return t.x == x && t.y == y + 1 && t.isGround;
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
@@ -521,8 +516,7 @@ public class SafeSpotsGenerator : MonoBehaviour
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
-							bool _true = true;
-							return t.x == x - 1 && t.y == y && t.isGround == _true;
+							return t.x == x - 1 && t.y == y && t.isGround;
 						} ) != null &&
 						this._occupiedTilesData.Find( delegate( TileOccupiedData t )
 						{
@@ -583,8 +577,7 @@ public class SafeSpotsGenerator : MonoBehaviour
         }) != null &&
             this._occupiedTilesData.Find(delegate(TileOccupiedData element)
             {
-                bool _true = true;
-                return element.x == x && element.y == y - 1 && element.isGround == _true;
+                return element.x == x && element.y == y - 1 && element.isGround;
             }) != null &&
             this._occupiedTilesData.Find(delegate(TileOccupiedData element)
             {
@@ -593,16 +586,14 @@ public class SafeSpotsGenerator : MonoBehaviour
         {
             isOnFloor = this._occupiedTilesData.Find(delegate(TileOccupiedData element)
             {
-                bool _true = true;
-                return element.x == x && element.y == y && element.isGround == _true;
+                return element.x == x && element.y == y && element.isGround;
             }) != null || this._occupiedTilesData.Find(delegate(TileOccupiedData element)
             {
                 return element.x == x && element.y == y - 1 && !element.isSolid;
             }) != null;
             isRestCandidate = this._occupiedTilesData.Find(delegate(TileOccupiedData element)
             {
-                bool _true = true;
-                return element.x == x && element.y == y - 1 && element.isSolid == _true;
+                return element.x == x && element.y == y - 1 && element.isSolid;
             }) != null;
         }
 
