@@ -592,7 +592,7 @@ public class LevelCreator : MonoBehaviour {
 			// The drag start position is recorded for every collider under the cursor; a hit on a
 			// border begins a resize drag.
 			foreach(Collider2D collider in colliders){
-				LevelSizeBorder levelSizeCursor = collider.GetComponent<LevelSizeBorder>();
+				LevelSizeBorder levelSizeBorder = collider.GetComponent<LevelSizeBorder>();
 				
 				Vector2 mousePositionTest = cursor.screenPositon;
 				Vector2 guiCursorPositionTest = cursor.ScreenToGUIPosition(mousePositionTest);
@@ -601,8 +601,8 @@ public class LevelCreator : MonoBehaviour {
 				_mouseClickStartLevelPosition = levelCursorPositionTest;
 				
 				
-				if(levelSizeCursor != null){
-					_draggingLevelSizeBorder = levelSizeCursor;
+				if(levelSizeBorder != null){
+					_draggingLevelSizeBorder = levelSizeBorder;
 				}
 			}
 			

@@ -297,11 +297,11 @@ public class OptionsMenu : GameMenu
 	}
 	//	------------------------------
 
-	private float optionMouseSensitivity(float mouseSensitivity, MenuOption menuOption, float deltaVolume, bool cap)
+	private float optionMouseSensitivity(float mouseSensitivity, MenuOption menuOption, float deltaSensitivity, bool cap)
 	{
 		// Unlike volume, the delta is added before rounding; 0.45 + 0.1 rounds to 0.6 (Mathf.Round
 		// rounds halves to even).
-		float newMouseSensitivity = Mathf.Round((mouseSensitivity + deltaVolume) * 10.0F) / 10.0F;
+		float newMouseSensitivity = Mathf.Round((mouseSensitivity + deltaSensitivity) * 10.0F) / 10.0F;
 		if (cap)
 		{
 			// Capped range is 0.1..0.9 so sensitivity never reaches zero; activation wraps 0.9 to

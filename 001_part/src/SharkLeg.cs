@@ -27,8 +27,7 @@ public class SharkLeg : MonoBehaviour {
 			// The bulge envelope is 4t(1-t): 0 at both ends and 1 at the middle, so the ends stay
 			// pinned.
 			float half = -4 * Mathf.Pow(anchorPos, 2) + 4*anchorPos;
-			Vector2 vector = Vector2.Lerp(startPos, endPos, anchorPos);
-			_points[i] = vector;
+			_points[i] = Vector2.Lerp(startPos, endPos, anchorPos);
 			// Wobble runs perpendicular to the leg, amplitude 0.25 times the envelope, travelling
 			// along the leg over real time.
 			_points[i] += 0.25f * MathLap.RotateVec2(endPos - startPos, 90).normalized * half * (Mathf.Cos((i/4f) + 10 * Time.realtimeSinceStartup + wobbleOffset));
