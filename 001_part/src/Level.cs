@@ -728,7 +728,7 @@ public class Level : MonoBehaviour {
 						entranceExitPoint.timeBurstEnabled, camFollowPoint, hero, this);
 					TimeBurst timeBurst = timeBurstObject.GetComponent<TimeBurst>();
 					
-					timeBurst.transform.position = (Vector3)entranceExitPoint.transform.position;
+					timeBurst.transform.position = entranceExitPoint.transform.position;
 					timeBurst.transform.parent = entranceExitPoint.transform.parent;
 
 					ZLayer zLayer = timeBurst.GetComponent<ZLayer>();

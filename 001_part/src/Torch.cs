@@ -16,7 +16,7 @@ public class Torch : Item {
 
 	void handleOnTrigger (Collider2D otherCollider) 
 	{
-		Hero hero = (Hero) otherCollider.GetComponent<Hero>();
+		Hero hero = otherCollider.GetComponent<Hero>();
 		if(hero != null &&  heroesToIgnore.IndexOf(hero) == -1)
 		{
 			hero.EnterFire(jumpWhenTouch);

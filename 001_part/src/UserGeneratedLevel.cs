@@ -180,7 +180,7 @@ public class UserGeneratedLevel : Level {
             // Substring(2) the hundreds (water). Example: 123 becomes "00123", giving A=3
             // (TopSlopeDown), B=2 (TopSlopeUp), water=1 (Full). Negative values or values above
             // 99999 change the string length and break the digit positions.
-            string mapDigit = ((int)map[i]).ToString("00000"); 
+            string mapDigit = map[i].ToString("00000"); 
 
             int digit4 = int.Parse(mapDigit.Substring(4, 1));
             if (digit4 == 1) {
