@@ -43,12 +43,12 @@ public class SubscribedUGCLevelData : UGCLevelData
 		bool isInstalled;
 		// Returns false while the item is not installed. Then nothing is set, and allDetailsSet
 		// stays false until onItemInstalled calls again.
-		bool itemInfo = SteamUGC.GetItemInstallInfo (_steamPublishedFileId, out sizeInByte, out pchFolder, cchFolderSize, out isInstalled);
+		bool hasInstallInfo = SteamUGC.GetItemInstallInfo (_steamPublishedFileId, out sizeInByte, out pchFolder, cchFolderSize, out isInstalled);
 
 		// Kept so the install callback repeats the request with the same priority.
 		_steamPriority = priority;
 
-		if (itemInfo)
+		if (hasInstallInfo)
 		{
 			string metaFilename = Path.Combine (pchFolder, "m");
 			byte[] metaData = null;

@@ -198,9 +198,9 @@ public class UGCLevelData
 
     	// With name-only true, this returns true when the name still has to be fetched. The name
     	// then arrives with PersonaStateChange_t.
-    	bool greyed = SteamFriends.RequestUserInformation (authorId, true);
+    	bool isNameRequestPending = SteamFriends.RequestUserInformation (authorId, true);
 
-    	if (greyed)
+    	if (isNameRequestPending)
     	{
     		_personaStateChangeCallback = Callback<PersonaStateChange_t>.Create (onSteamPersonaStateChange);
 		}
@@ -409,14 +409,14 @@ public class UGCLevelData
 			// example, "ugl3/ld" gives folder "ugl3".
 			if (fileName.StartsWith("ugl") && fileName.EndsWith("ld"))
 			{
-                string uglFilename = Path.GetDirectoryName(fileName);
-                byte[] metaData = PlatformTools.SteamCloudReadBytes(Path.Combine(uglFilename, "m"));
+                string uglFolderName = Path.GetDirectoryName(fileName);
+                byte[] metaData = PlatformTools.SteamCloudReadBytes(Path.Combine(uglFolderName, "m"));
                 if (metaData != null)
                 {
                     JSONNode json = JSON.Parse(Encoding.UTF8.GetString(metaData));
-                    ulong wsfIdString = 0;
-                    ulong.TryParse(json["pfid"], out wsfIdString);
-                    if (wsfIdString == publishedFileId.m_PublishedFileId)
+                    ulong workshopFileId = 0;
+                    ulong.TryParse(json["pfid"], out workshopFileId);
+                    if (workshopFileId == publishedFileId.m_PublishedFileId)
                     {
                         fileIdFound = true;
                         bool pState = false;

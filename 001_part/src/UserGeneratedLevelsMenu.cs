@@ -77,9 +77,9 @@ public class UserGeneratedLevelsMenu : GameMenu
 	
 	public void Update()
 	{
-		string lol = string.Empty;
+		string levelListing = string.Empty;
 		for(int index=0; index<_UGCLevelDataObjects.Count; index++)
-			lol += index + " " + _UGCLevelDataObjects[index].title + "\n";
+			levelListing += index + " " + _UGCLevelDataObjects[index].title + "\n";
 	}
 	
 	public void ShowInitialFolderName(Controller controller, MenuOption.Action action, string initialFolderName = "")
@@ -222,8 +222,8 @@ public class UserGeneratedLevelsMenu : GameMenu
 						if(buffer != null)
 						{
 							node = JSON.Parse(Encoding.UTF8.GetString(buffer));
-							ulong profileId = 0;
-							ulong.TryParse(node["pfid"].Value, out profileId);
+							ulong workshopFileId = 0;
+							ulong.TryParse(node["pfid"].Value, out workshopFileId);
 							
 							if(_uglType == UGLType.MyLevels)
 							{
