@@ -69,15 +69,15 @@ public class WalkMover : HeroMover //horizontal
 				_isWalking = false;
 				if (_hero.rollDirection == Hero.RollDirection.Left) {
 					if (_localOnGroundVelocity > 0)
-						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, -50.0f, ROLLMOVEDECELERATION * Time.deltaTime);
+						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, -MAXROLLMOVESPEED, ROLLMOVEDECELERATION * Time.deltaTime);
 					else
-						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, -50.0f, ROLLMOVEACCELERATION * Time.deltaTime);
+						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, -MAXROLLMOVESPEED, ROLLMOVEACCELERATION * Time.deltaTime);
 				}
 				else if (_hero.rollDirection == Hero.RollDirection.Right) {
 					if (_localOnGroundVelocity < 0)
-						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, 50.0f, ROLLMOVEDECELERATION * Time.deltaTime);
+						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, MAXROLLMOVESPEED, ROLLMOVEDECELERATION * Time.deltaTime);
 					else
-						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, 50.0f, ROLLMOVEACCELERATION * Time.deltaTime);
+						_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, MAXROLLMOVESPEED, ROLLMOVEACCELERATION * Time.deltaTime);
 				}
 				else if (Mathf.Abs(_localOnGroundVelocity) < MINROLLMOVESPEED) {
 					_localOnGroundVelocity = Mathf.MoveTowards(_localOnGroundVelocity, 0, ROLLMOVEDRAG * Time.deltaTime);
