@@ -3,7 +3,7 @@ using Xunit;
 using Pads = tinyAPI.Controllers;
 
 /// <summary>
-/// Job 3: a key or pad press joins a player, a lost controller pauses the game until one signs in.
+/// A key or pad press joins a player, a lost controller pauses the game until one signs in.
 /// </summary>
 public class ControllerTests : GameTest
 {

@@ -4,7 +4,7 @@ using Xunit;
 using Pads = tinyAPI.Controllers;
 
 /// <summary>
-/// Job 15: the cheat buttons (pad combos with X and Y held) and the debug overlay's pages work only
+/// The cheat buttons (pad combos with X and Y held) and the debug overlay's pages work only
 /// with cheats enabled.
 /// </summary>
 public class DebugOverlayTests : GameTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 20: demo (kiosk) mode.
+/// Demo (kiosk) mode.
 /// </summary>
 public class DemoTests : GameTest
 {

@@ -3,7 +3,7 @@ using Xunit;
 using Pads = tinyAPI.Controllers;
 
 /// <summary>
-/// Job 5: the hub's portals and the choice of the level an exit leads to.
+/// The hub's portals and the choice of the level an exit leads to.
 /// </summary>
 public class HubTests : GameTest
 {

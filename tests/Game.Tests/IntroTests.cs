@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 4: the title, the intros and their videos. The movies are art that is not here; a test
+/// The title, the intros and their videos. The movies are art that is not here; a test
 /// writes a small movie file where the video player looks for it (the movie stand-in reads its
 /// length from the Ogg pages).
 /// </summary>

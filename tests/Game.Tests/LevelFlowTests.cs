@@ -68,7 +68,7 @@ internal static class FlowHost
 }
 
 /// <summary>
-/// Job 2: the level order and the loading of levels; job 16: turning the level.
+/// The level order and the loading of levels; turning the level.
 /// </summary>
 public class LevelFlowTests : GameTest
 {

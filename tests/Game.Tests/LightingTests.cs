@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 17, lighting: the hero's beam, fire, acid and death play light effects that LightManager
+/// Lighting: the hero's beam, fire, acid and death play light effects that LightManager
 /// mixes onto the AlienFX lights (the stand-in keeps what LFX_Update applied). The host here is
 /// Steam, the one host that has them.
 /// </summary>

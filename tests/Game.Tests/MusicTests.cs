@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 21: the level music on the music manager's two channels, the pause, the volume settings and
+/// The level music on the music manager's two channels, the pause, the volume settings and
 /// the sound effects (the music and the effects play through AudioSources on the boot object).
 /// </summary>
 public class MusicTests : GameTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 12: the options menu changes the volumes, full screen, mouse sensitivity and split keyboard,
+/// The options menu changes the volumes, full screen, mouse sensitivity and split keyboard,
 /// which are kept in PlayerPrefs and read back by the next start.
 /// </summary>
 public class OptionsTests : GameTest

@@ -3,7 +3,7 @@ using Xunit;
 using Pads = tinyAPI.Controllers;
 
 /// <summary>
-/// Job 11: the menu button pauses, and each option of the pause menu does what it says.
+/// The menu button pauses, and each option of the pause menu does what it says.
 /// </summary>
 public class PauseMenuTests : GameTest
 {

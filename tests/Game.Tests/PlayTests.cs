@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 6, playing a level: heroes come in through time bursts, run and jump with the keys, die on
+/// Playing a level: heroes come in through time bursts, run and jump with the keys, die on
 /// dangers or outside the safe area and come back as the level's die action says; each hero type
 /// moves through its own mover; the level's game tick.
 /// </summary>

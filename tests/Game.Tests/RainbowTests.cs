@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 19, the rainbow gun: a player wearing Hat.HAT_KEYS at full game progress shoots pooled
+/// The rainbow gun: a player wearing Hat.HAT_KEYS at full game progress shoots pooled
 /// rainbows with the fire button, and each level that spawns such a hero spawns ten rainbow
 /// enemies for it.
 /// </summary>
