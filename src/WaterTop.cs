@@ -130,7 +130,6 @@ public class WaterTop : MonoBehaviour
 	public void Create( Level level, int wx, int wy, int w, int h, Texture2D texture)
 	{
 		_level = level;
-		_level.onInitializedHero -= handleHeroInitialized;
 		_level.onInitializedHero += handleHeroInitialized;
 		_yPos = wy+h;
 		_h = h;
