@@ -321,7 +321,7 @@ public class BossTests : GameTest
 
 		// The platform comes round again with its bomb reset, and that bomb goes off as well.
 		Assert.True(EngineHost.RunUntil(() => platform.collider2D.enabled, 60 * 20));
-		EngineHost.RunSeconds(4f);
+		EngineHost.RunSeconds(4f); // past the boss's 4 s guard after a hit
 		platform.platformSpecial = RunnerPlatform.PlatformSpecial.Bomb;
 		platform.transform.position = boss.transform.position + new Vector3(3f, -1f, 0f);
 		Assert.True(EngineHost.RunUntil(() => boss.health.amount < 40f, 60));
