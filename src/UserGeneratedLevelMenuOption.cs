@@ -293,8 +293,8 @@ public class UserGeneratedLevelMenuOption : MenuOption {
 		                              .Ease( EaseType.EaseOutExpo )		                                      
 		                              );
 		
-		// Selection highlight starts on the first button; _selectedButton itself is not reset
-		// here.
+		// Selection starts on the first button.
+		_selectedButton = 0;
 		_selectedButtonFloat = 0;
 	}
 

@@ -159,7 +159,9 @@ public class CommunityLevelTests : GameTest
 		Assert.Equal("NotPublished", list[1].stateSprite.CurrentSprite.name);
 
 		Level hub = GameHost.currentLevel;
-		activate(2, 0);
+		// Down to Delete on the last card, away and back: the card is selected on Play again.
+		foreach (KeyCode key in new[] { KeyCode.D, KeyCode.D, KeyCode.S, KeyCode.S, KeyCode.A }) GameHost.Tap(key);
+		activate(1, 0);
 		Assert.True(GameHost.RunUntilLevelStarted(hub));
 		UserGeneratedLevel played = (UserGeneratedLevel)GameHost.currentLevel;
 		Assert.Null(played.GetComponent<LevelCreator>());
