@@ -66,11 +66,11 @@ public class Portal : MonoBehaviour
 	/// entry point.
 	/// </summary>
 	public virtual void LateAwake(EntranceExitPoint entranceExitPoint, Level level) {
+		_levelToLoad = entranceExitPoint.levelIndexToLoad;
 		if(entranceExitPoint.initializeLevelOnAwake) initializeLevel();
 		else if(entranceExitPoint.initializeLevelOnCollider) loadLevelColliderTrigger.onFirstTrigger += handleOnLoadLevelColliderTrigger;
 		
 		_portalActive = entranceExitPoint.portalActive;
-		_levelToLoad = entranceExitPoint.levelIndexToLoad;
 		
 		_level = level;
 		_entranceExitPoint = entranceExitPoint;
